@@ -11,7 +11,7 @@ internal partial class Module1 {
         nInitial = size;
         *(int*)buffer = 0;
         *(int*)((nint)buffer + 4) = nInitial;
-        void* data = con((uint)nInitial, 2u);
+        void* data = AllocTaskMem((uint)nInitial, 2u);
         *(void**)((nint)buffer + 8) = data;
         // Empty-string termination is written only when allocation succeeded; a failed allocation
         // leaves data null with a zero position.
@@ -236,7 +236,7 @@ internal partial class Module1 {
             // The first-character compare is a cheap filter; the full compare of _Count chars runs
             // only when it matches, and the scan walks backwards so the last occurrence at or
             // before _Off wins.
-            while (*current != *_Ptr || coi(current, _Ptr, _Count) != 0) {
+            while (*current != *_Ptr || CompareChars(current, _Ptr, _Count) != 0) {
                 if (current == begin) {
                     return uint.MaxValue;
                 }
@@ -273,14 +273,14 @@ internal partial class Module1 {
         char* fixedBuffer = (char*)((nint)buffer + 4);
         // The 128-char inline buffer is used for short strings; a longer one gets a heap block,
         // which is why frees below compare against fixedBuffer.
-        cmk((char**)buffer, length, fixedBuffer, 128);
+        AllocateStringBuffer((char**)buffer, length, fixedBuffer, 128);
         // The first attempt converts into a buffer sized for the source length. On
         // ERROR_INSUFFICIENT_BUFFER (122), the required count is queried and the conversion is
         // retried once.
         if (0 == MultiByteToWideChar(nCodePage, 0u, psz, length, *(char**)buffer, length)) {
             if (GetLastError() == 122u) {
                 int required = MultiByteToWideChar(nCodePage, 0u, psz, length, null, 0);
-                cmk((char**)buffer, required, fixedBuffer, 128);
+                AllocateStringBuffer((char**)buffer, required, fixedBuffer, 128);
                 if (0 != MultiByteToWideChar(nCodePage, 0u, psz, length, *(char**)buffer, required)) {
                     return;
                 }
@@ -291,7 +291,7 @@ internal partial class Module1 {
             if (allocated != fixedBuffer) {
                 free((void*)allocated);
             }
-            cop();
+            ThrowLastError();
         }
     }
     internal static unsafe void StringFillChars(std.bd* str, uint _Off, uint _Count, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U2)] char _Ch) {
@@ -326,21 +326,21 @@ internal partial class Module1 {
     internal static unsafe void AllocateHeapBuffer(ATL.bf* buffer, uint nBytes) {
         byte* data = (byte*)malloc(nBytes);
         if (data == null) {
-            cdh(-2147024882);
+            ThrowHResult(-2147024882);
         }
         *(byte**)buffer = data;
     }
     internal static unsafe void AllocateHeapBuffer(ATL.bg* buffer, uint nBytes) {
         char* data = (char*)malloc(nBytes);
         if (data == null) {
-            cdh(-2147024882);
+            ThrowHResult(-2147024882);
         }
         *(char**)buffer = data;
     }
     internal static unsafe void AllocateHeapBuffer(ATL.bh* buffer, uint nBytes) {
         char* data = (char*)malloc(nBytes);
         if (data == null) {
-            cdh(-2147024882);
+            ThrowHResult(-2147024882);
         }
         *(char**)buffer = data;
     }
@@ -352,7 +352,7 @@ internal partial class Module1 {
         if (product <= 4294967295ul) {
             result = (uint)product;
         } else {
-            cdh(-2147024362);
+            ThrowHResult(-2147024362);
         }
         return result;
     }
@@ -595,7 +595,7 @@ internal partial class Module1 {
             } while (*end != '\0');
             length = (uint)(end - _Ptr);
         }
-        return crr(str, _Ptr, length);
+        return cfj(str, _Ptr, length);
     }
     internal static unsafe std.bd* StringCopyAssign(std.bd* str, std.bd* _Right) {
         if ((nint)str != (nint)_Right) {
@@ -604,7 +604,7 @@ internal partial class Module1 {
         return str;
     }
     internal static unsafe void ReleaseNodeHolder(std.lb* holder) {
-        cex(*(void**)holder, 1u, 20u);
+        DeallocateElements(*(void**)holder, 1u, 20u);
     }
     internal static unsafe void EraseSubtree(std.kn* tree, std.la* _Rootnode) {
         std.la* node = _Rootnode;
@@ -616,19 +616,19 @@ internal partial class Module1 {
                 node = *(std.la**)node;
                 // The node is freed only after its left link is read into node, since the memory
                 // is gone afterwards.
-                cex((void*)_Rootnode, 1u, 20u);
+                DeallocateElements((void*)_Rootnode, 1u, 20u);
                 _Rootnode = node;
             } while (*(sbyte*)((nint)node + 13) == 0);
         }
     }
     internal static unsafe void ReleaseNodeHolder(std.lh* holder) {
-        cex(*(void**)holder, 1u, 32u);
+        DeallocateElements(*(void**)holder, 1u, 32u);
     }
     internal static unsafe void ReleaseNodeHolder(std.li* holder) {
-        cex(*(void**)holder, 1u, 24u);
+        DeallocateElements(*(void**)holder, 1u, 24u);
     }
     internal static unsafe void ReleaseNodeHolder(std.lk* holder) {
-        cex(*(void**)holder, 1u, 88u);
+        DeallocateElements(*(void**)holder, 1u, 88u);
     }
     internal static unsafe void EmptyDestruct(std.ll* value) {
     }
@@ -639,7 +639,7 @@ internal partial class Module1 {
         return holder;
     }
     internal static unsafe void ReleaseProxy(std.lj* holder) {
-        cex(*(void**)holder, 1u, 8u);
+        DeallocateElements(*(void**)holder, 1u, 8u);
         *(int*)holder = 0;
     }
     internal static unsafe void DequePopBack(std.ku* deque) {
@@ -672,7 +672,7 @@ internal partial class Module1 {
                 node = *(std.kz**)node;
                 // The stored value is destroyed before its node is released.
                 dak((std.lg*)((nint)_Rootnode + 16), 0u);
-                cex((void*)_Rootnode, 1u, 32u);
+                DeallocateElements((void*)_Rootnode, 1u, 32u);
                 _Rootnode = node;
             } while (*(sbyte*)((nint)node + 13) == 0);
         }
@@ -683,7 +683,7 @@ internal partial class Module1 {
             do {
                 EraseSubtree(tree, *(std.lf**)((nint)node + 8));
                 node = *(std.lf**)node;
-                cex((void*)_Rootnode, 1u, 24u);
+                DeallocateElements((void*)_Rootnode, 1u, 24u);
                 _Rootnode = node;
             } while (*(sbyte*)((nint)node + 13) == 0);
         }
@@ -697,7 +697,7 @@ internal partial class Module1 {
                 std.lr* value = (std.lr*)((nint)_Rootnode + 16);
                 // Each value is cleaned up before the 88-byte node is freed.
                 NIIMCleanup((__MIDL___MIDL_itf_niim_0000_0000_0001*)value);
-                cex((void*)_Rootnode, 1u, 88u);
+                DeallocateElements((void*)_Rootnode, 1u, 88u);
                 _Rootnode = node;
             } while (*(sbyte*)((nint)node + 13) == 0);
         }
@@ -727,7 +727,7 @@ internal partial class Module1 {
             first = *(CmxuViewCache.HelpInfo**)vector;
             // The capacity in elements (end of storage minus first, over 76) is passed to the
             // deallocator after each element is destroyed.
-            cex((void*)first, (uint)(((nint)(*(void**)((nint)vector + 8)) - (nint)first) / 76), 76u);
+            DeallocateElements((void*)first, (uint)(((nint)(*(void**)((nint)vector + 8)) - (nint)first) / 76), 76u);
             *(int*)vector = 0;
             *(int*)((nint)vector + 4) = 0;
             *(int*)((nint)vector + 8) = 0;
@@ -752,7 +752,7 @@ internal partial class Module1 {
         return result;
     }
     internal static unsafe void ReleaseNodeHolder(std.mk* holder) {
-        cex(*(void**)holder, 1u, 12u);
+        DeallocateElements(*(void**)holder, 1u, 12u);
     }
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool CmdIDEquals(CmxCmdID* cmdID, _mxCmdID* other) {
@@ -783,10 +783,10 @@ internal partial class Module1 {
         return result;
     }
     internal static unsafe void ReleaseNodeHolder(std.nj* holder) {
-        cex(*(void**)holder, 1u, 112u);
+        DeallocateElements(*(void**)holder, 1u, 112u);
     }
     internal static unsafe void ReleaseNodeHolder(std.nm* holder) {
-        cex(*(void**)holder, 1u, 24u);
+        DeallocateElements(*(void**)holder, 1u, 24u);
     }
     internal static unsafe uint StringFind(std.bd* str, char* _Ptr, uint _Off, uint _Count) {
         // An empty pattern matches at _Off as long as _Off is not past the end; _Off == size is
@@ -820,7 +820,7 @@ internal partial class Module1 {
                             return uint.MaxValue;
                         }
                     }
-                    if (coi(match, _Ptr, _Count) == 0) {
+                    if (CompareChars(match, _Ptr, _Count) == 0) {
                         return (uint)(match - begin);
                     }
                     // Drops the candidates skipped by the inner scan plus the failed match, then
@@ -840,7 +840,7 @@ internal partial class Module1 {
                 node = *(std.nh**)node;
                 std.nb* value = (std.nb*)((nint)_Rootnode + 16);
                 dcu((CmxuItemCommand*)((nint)value + 4));
-                cex((void*)_Rootnode, 1u, 112u);
+                DeallocateElements((void*)_Rootnode, 1u, 112u);
                 _Rootnode = node;
             } while (*(sbyte*)((nint)node + 13) == 0);
         }
@@ -851,7 +851,7 @@ internal partial class Module1 {
             do {
                 EraseSubtree(tree, *(std.nk**)((nint)node + 8));
                 node = *(std.nk**)node;
-                cex((void*)_Rootnode, 1u, 24u);
+                DeallocateElements((void*)_Rootnode, 1u, 24u);
                 _Rootnode = node;
             } while (*(sbyte*)((nint)node + 13) == 0);
         }

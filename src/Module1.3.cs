@@ -84,7 +84,7 @@ internal partial class Module1
             // The capacity in elements is the byte span from the first pointer to the
             // end-of-storage pointer at offset 8, divided by the 20-byte element size; for example
             // a span of 100 bytes gives 5 elements of 20 bytes.
-            cex(first, (uint)((*(int*)((byte*)vector + 8) - (int)first) / 20), 20u);
+            DeallocateElements((void*)first, (uint)((*(int*)((byte*)vector + 8) - (int)first) / 20), 20u);
             *(int*)vector = 0;
             *(int*)((byte*)vector + 4) = 0;
             *(int*)((byte*)vector + 8) = 0;
@@ -267,12 +267,12 @@ internal partial class Module1
 
     internal static unsafe void FreeHeadNode(std.ou* tree)
     {
-        cex(*(int*)tree, 1u, 12u);
+        DeallocateElements((void*)*(int*)tree, 1u, 12u);
     }
 
     internal static unsafe void FreeHeadNode(std.ox* tree)
     {
-        cex(*(int*)tree, 1u, 28u);
+        DeallocateElements((void*)*(int*)tree, 1u, 28u);
     }
 
     internal static unsafe std.of* ToConstIterator(std.ot* source, std.of* target)
@@ -295,7 +295,7 @@ internal partial class Module1
             // The left child must be read before the node is freed, because the freed memory can
             // no longer be read.
             node = *(std.ow**)node;
-            cex((void*)rootNode, 1u, 28u);
+            DeallocateElements((void*)rootNode, 1u, 28u);
             rootNode = node;
         }
     }
@@ -776,7 +776,7 @@ internal partial class Module1
 
     internal static unsafe void FreeHeadNode(std.qs* tree)
     {
-        cex(*(int*)tree, 1u, 12u);
+        DeallocateElements((void*)*(int*)tree, 1u, 12u);
     }
 
     internal static unsafe void DestroyEmpty(std.qt* value)
@@ -785,12 +785,12 @@ internal partial class Module1
 
     internal static unsafe void FreeHeadNode(std.qy* tree)
     {
-        cex(*(int*)tree, 1u, 28u);
+        DeallocateElements((void*)*(int*)tree, 1u, 28u);
     }
 
     internal static unsafe void FreeHeadNode(std.rd* tree)
     {
-        cex(*(int*)tree, 1u, 72u);
+        DeallocateElements((void*)*(int*)tree, 1u, 72u);
     }
 
     internal static unsafe void EraseSubtree(std.ql* tree, std.rc* rootNode)
@@ -804,14 +804,14 @@ internal partial class Module1
             // The stored value's payload at offset 4 inside the node's value is released before
             // the 72-byte node is freed; freeing first would leave that payload unreachable.
             NIIMCleanup((__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)value + 4));
-            cex((void*)rootNode, 1u, 72u);
+            DeallocateElements((void*)rootNode, 1u, 72u);
             rootNode = node;
         }
     }
 
     internal static unsafe void FreeHeadNode(std.rf* tree)
     {
-        cex(*(int*)tree, 1u, 76u);
+        DeallocateElements((void*)*(int*)tree, 1u, 76u);
     }
 
     internal static unsafe void EraseSubtree(std.qo* tree, std.re* rootNode)
@@ -826,7 +826,7 @@ internal partial class Module1
             // allocator.
             CmxuNotifyTarget.NotifySelectedInfo* info = (CmxuNotifyTarget.NotifySelectedInfo*)((byte*)value + 4);
             NIIMCleanup((__MIDL___MIDL_itf_niim_0000_0000_0001*)info);
-            cex((void*)rootNode, 1u, 76u);
+            DeallocateElements((void*)rootNode, 1u, 76u);
             rootNode = node;
         }
     }
@@ -839,7 +839,7 @@ internal partial class Module1
             // The element count is the byte span from the first pointer to the end-of-storage
             // pointer at offset 8, shifted right by 2 for 4-byte elements; for example a span of
             // 32 bytes gives 8 elements.
-            cex(first, (uint)((int)((uint)(*(int*)((byte*)vector + 8)) - first) >> 2), 4u);
+            DeallocateElements((void*)first, (uint)((int)((uint)(*(int*)((byte*)vector + 8)) - first) >> 2), 4u);
             *(int*)vector = 0;
             *(int*)((byte*)vector + 4) = 0;
             *(int*)((byte*)vector + 8) = 0;
@@ -852,7 +852,7 @@ internal partial class Module1
 
     internal static unsafe void FreeContainerProxy(std.qz* container)
     {
-        cex(*(int*)container, 1u, 8u);
+        DeallocateElements((void*)*(int*)container, 1u, 8u);
         *(int*)container = 0;
     }
 
@@ -876,7 +876,7 @@ internal partial class Module1
         {
             EraseSubtree(tree, *(std.qw**)((byte*)node + 8));
             node = *(std.qw**)node;
-            cex((void*)rootNode, 1u, 28u);
+            DeallocateElements((void*)rootNode, 1u, 28u);
             rootNode = node;
         }
     }
@@ -908,7 +908,7 @@ internal partial class Module1
         // 72-byte block.
         std.qk* value = (std.qk*)((byte*)newNode + 16);
         NIIMCleanup((__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)value + 4));
-        cex((void*)newNode, 1u, 72u);
+        DeallocateElements((void*)newNode, 1u, 72u);
     }
 
     internal static unsafe void FreeNode(std.qo* tree, std.re* newNode)
@@ -918,7 +918,7 @@ internal partial class Module1
         std.qn* value = (std.qn*)((byte*)newNode + 16);
         CmxuNotifyTarget.NotifySelectedInfo* info = (CmxuNotifyTarget.NotifySelectedInfo*)((byte*)value + 4);
         NIIMCleanup((__MIDL___MIDL_itf_niim_0000_0000_0001*)info);
-        cex((void*)newNode, 1u, 76u);
+        DeallocateElements((void*)newNode, 1u, 76u);
     }
 
     internal static unsafe CmxuNotifyTarget.BaseDispatch** CopyRange(CmxuNotifyTarget.BaseDispatch** first, CmxuNotifyTarget.BaseDispatch** last, CmxuNotifyTarget.BaseDispatch** dest)

@@ -9,21 +9,21 @@ internal partial class Module1
     // flag bytes. Each slot goes through ffw, while the plain fields are copied directly. Offsets
     // 24/28 go with slot 0, 56/60/61 with slot 32, 88/92 with slot 64, 120 with slot 96, 148 with
     // slot 124, and 176 with slot 152.
-    ffw((std.bd*)d, (std.bd*)source);
+    StringCopyAssign((std.bd*)d, (std.bd*)source);
     *(int*)((IntPtr)d + 24) = *(int*)((IntPtr)source + 24);
     *(byte*)((IntPtr)d + 28) = *(byte*)((IntPtr)source + 28);
-    ffw((std.bd*)((IntPtr)d + 32), (std.bd*)((IntPtr)source + 32));
+    StringCopyAssign((std.bd*)((IntPtr)d + 32), (std.bd*)((IntPtr)source + 32));
     *(int*)((IntPtr)d + 56) = *(int*)((IntPtr)source + 56);
     *(byte*)((IntPtr)d + 60) = *(byte*)((IntPtr)source + 60);
     *(byte*)((IntPtr)d + 61) = *(byte*)((IntPtr)source + 61);
-    ffw((std.bd*)((IntPtr)d + 64), (std.bd*)((IntPtr)source + 64));
+    StringCopyAssign((std.bd*)((IntPtr)d + 64), (std.bd*)((IntPtr)source + 64));
     *(int*)((IntPtr)d + 88) = *(int*)((IntPtr)source + 88);
     *(byte*)((IntPtr)d + 92) = *(byte*)((IntPtr)source + 92);
-    ffw((std.bd*)((IntPtr)d + 96), (std.bd*)((IntPtr)source + 96));
+    StringCopyAssign((std.bd*)((IntPtr)d + 96), (std.bd*)((IntPtr)source + 96));
     *(int*)((IntPtr)d + 120) = *(int*)((IntPtr)source + 120);
-    ffw((std.bd*)((IntPtr)d + 124), (std.bd*)((IntPtr)source + 124));
+    StringCopyAssign((std.bd*)((IntPtr)d + 124), (std.bd*)((IntPtr)source + 124));
     *(int*)((IntPtr)d + 148) = *(int*)((IntPtr)source + 148);
-    ffw((std.bd*)((IntPtr)d + 152), (std.bd*)((IntPtr)source + 152));
+    StringCopyAssign((std.bd*)((IntPtr)d + 152), (std.bd*)((IntPtr)source + 152));
     *(int*)((IntPtr)d + 176) = *(int*)((IntPtr)source + 176);
     return d;
   }
@@ -299,7 +299,7 @@ internal partial class Module1
           changed = false;
         }
       }
-      ffw((std.bd*)((IntPtr)d + 96), help);
+      StringCopyAssign((std.bd*)((IntPtr)d + 96), help);
       *(int*)((IntPtr)d + 120) = (int)helpContextID;
     }
     else
@@ -325,7 +325,7 @@ internal partial class Module1
           changed = false;
         }
       }
-      ffw((std.bd*)d, help);
+      StringCopyAssign((std.bd*)d, help);
       *(int*)((IntPtr)d + 24) = (int)helpContextID;
       // Byte 28 is set only when helpType is 0.
       int isDefault = helpType == (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)0 ? 1 : 0;
@@ -364,7 +364,7 @@ internal partial class Module1
           changed = false;
         }
       }
-      ffw((std.bd*)((IntPtr)d + 152), help);
+      StringCopyAssign((std.bd*)((IntPtr)d + 152), help);
       *(int*)((IntPtr)d + 176) = (int)helpContextID;
     }
     else
@@ -388,7 +388,7 @@ internal partial class Module1
           changed = false;
         }
       }
-      ffw((std.bd*)((IntPtr)d + 64), help);
+      StringCopyAssign((std.bd*)((IntPtr)d + 64), help);
       *(int*)((IntPtr)d + 88) = (int)helpContextID;
       int isDefault = helpType == (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)0 ? 1 : 0;
       *(sbyte*)((IntPtr)d + 92) = (sbyte)isDefault;
@@ -425,7 +425,7 @@ internal partial class Module1
           changed = false;
         }
       }
-      ffw((std.bd*)((IntPtr)d + 124), help);
+      StringCopyAssign((std.bd*)((IntPtr)d + 124), help);
       *(int*)((IntPtr)d + 148) = (int)helpContextID;
     }
     else
@@ -449,7 +449,7 @@ internal partial class Module1
           changed = false;
         }
       }
-      ffw((std.bd*)((IntPtr)d + 32), help);
+      StringCopyAssign((std.bd*)((IntPtr)d + 32), help);
       *(int*)((IntPtr)d + 56) = (int)helpContextID;
       int isDefault = helpType == (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)0 ? 1 : 0;
       *(sbyte*)((IntPtr)d + 60) = (sbyte)isDefault;
@@ -1150,22 +1150,22 @@ internal partial class Module1
 
   unsafe internal static void emn(std.ue* d)
   {
-    cex(*(int*)d, 1U, 24U);
+    DeallocateElements((void*)*(int*)d, 1U, 24U);
   }
 
   unsafe internal static void emq(std.uf* d)
   {
-    cex(*(int*)d, 1U, 24U);
+    DeallocateElements((void*)*(int*)d, 1U, 24U);
   }
 
   unsafe internal static void emr(std.uh* d)
   {
-    cex(*(int*)d, 1U, 24U);
+    DeallocateElements((void*)*(int*)d, 1U, 24U);
   }
 
   unsafe internal static void emu(std.uj* d)
   {
-    cex(*(int*)d, 1U, 24U);
+    DeallocateElements((void*)*(int*)d, 1U, 24U);
   }
 
   unsafe internal static void emx(std.uk* d)
@@ -1174,16 +1174,16 @@ internal partial class Module1
 
   unsafe internal static void emy(std.um* d)
   {
-    cex(*(int*)d, 1U, 20U);
+    DeallocateElements((void*)*(int*)d, 1U, 20U);
   }
 
   unsafe internal static void ena(std.uo* d)
   {
-    cex(*(int*)d, 1U, 24U);
+    DeallocateElements((void*)*(int*)d, 1U, 24U);
   }
 
   unsafe internal static void ene(std.uq* d)
   {
-    cex(*(int*)d, 1U, 28U);
+    DeallocateElements((void*)*(int*)d, 1U, 28U);
   }
 }

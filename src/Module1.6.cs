@@ -1,0 +1,201 @@
+using System;
+
+internal partial class Module1
+{
+    // Dialog templates of this DLL: template id -> the control ids it holds.
+    internal const ushort IDD_CREATENEW_WIZARD = 10105, IDD_CREATENEW_START = 10106, IDD_RENAME_ITEM = 11140;
+    internal static readonly System.Collections.Generic.Dictionary<ushort, int[]> DialogTemplates = new System.Collections.Generic.Dictionary<ushort, int[]>
+    {
+        [IDD_CREATENEW_WIZARD] = new[] { 11017, 11016, 2, 11010, 11015 },
+        [IDD_CREATENEW_START] = new[] { 11012 },
+        [IDD_RENAME_ITEM] = new[] { 11141 },
+    };
+
+    // Vtables (GetMessageMap, DoDataExchange, OnInitDialog, PostNcDestroy) and the COM vtables of
+    // the wizard's site (IUnknown, then the Site* methods) and page wrapper (IUnknown, then PageWrapper*).
+    internal unsafe static readonly void** WizardVtable = AfxMakeVtable((nint)(delegate*<CmxuCreateNewWizard*, AFX_MSGMAP*>)&GetWizardMessageMap, (nint)(delegate*<CmxuCreateNewWizard*, CDataExchange*, void>)&WizardDoDataExchange, (nint)(delegate*<CmxuCreateNewWizard*, int>)&WizardOnInitDialog, 0);
+    internal unsafe static readonly void** StartPageVtable = AfxMakeVtable((nint)(delegate*<CmxuCreateNewStartPage*, AFX_MSGMAP*>)&GetStartPageMessageMap, (nint)(delegate*<CmxuCreateNewStartPage*, CDataExchange*, void>)&StartPageDoDataExchange, (nint)(delegate*<CDialog*, int>)&eyw, 0);
+    internal unsafe static readonly void** RenameDialogVtable = AfxMakeVtable(0, (nint)(delegate*<CmxuRenameItemDlg*, CDataExchange*, void>)&RenameDialogDoDataExchange, (nint)(delegate*<CmxuRenameItemDlg*, int>)&RenameDialogOnInitDialog, 0);
+    internal unsafe static readonly void** SizeBoxVtable = AfxMakeVtable((nint)(delegate*<CmxuSizeBox*, AFX_MSGMAP*>)&GetSizeBoxMessageMap, 0, 0, 0);
+    internal unsafe static readonly void** WndVtable = AfxMakeVtable((nint)(delegate*<CmxuWnd*, AFX_MSGMAP*>)&WndGetMessageMap, 0, 0, 0);
+    internal unsafe static readonly void** ViewCacheVtable = AfxMakeVtable((nint)(delegate*<CmxuViewCache*, AFX_MSGMAP*>)&ViewCacheGetMessageMap, 0, 0, 0);
+    internal unsafe static readonly void** WizardSiteVtable = AfxMakeVtable(0, 0, 0, (nint)(delegate*<CmxuCreateNewWizardSite*, ImxCreateNewPage*, int>)&SiteAddPage, (nint)(delegate*<CmxuCreateNewWizardSite*, uint, int>)&SiteSetButtons, (nint)(delegate*<CmxuCreateNewWizardSite*, int>)&SiteClose, (nint)(delegate*<CmxuCreateNewWizardSite*, int>)&SiteGoNext, (nint)(delegate*<CmxuCreateNewWizardSite*, int>)&SiteGoBack, (nint)(delegate*<CmxuCreateNewWizardSite*, ImxCreateNewWizard2*, _GUID*, _mxCreateCookie*, void>)&SiteSwitchProvider);
+    internal unsafe static readonly void** PageWrapperVtable = AfxMakeVtable(0, 0, 0, (nint)(delegate*<CmxuCreateNewPageWrapper*, _mxCreateCookie*, int>)&PageWrapperSetCookie, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnActivate, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnDeactivate, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnBack, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnNext, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnFinish, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnCancel, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnHelp);
+
+    // Message maps: (message, notify code, signature, handler).
+    unsafe static AFX_MSGMAP* startPageMap, wizardMap, wndMap, viewCacheMap, sizeBoxMap;
+    internal unsafe static AFX_MSGMAP* cgb()
+    {
+        return startPageMap != null ? startPageMap : startPageMap = AfxMakeMessageMap(null,
+            5, 0, Sig_vwii, (nint)(delegate*<CmxuCreateNewStartPage*, uint, int, int, void>)&StartPageOnSize);
+    }
+    internal unsafe static AFX_MSGMAP* cjt()
+    {
+        return wizardMap != null ? wizardMap : wizardMap = AfxMakeMessageMap(null,
+            1, 0, Sig_is, (nint)(delegate*<CmxuCreateNewWizard*, tagCREATESTRUCTW*, int>)&WizardOnCreate,
+            20, 0, Sig_bD, (nint)(delegate*<CmxuCreateNewWizard*, CDC*, int>)&WizardOnEraseBackground,
+            5, 0, Sig_vwii, (nint)(delegate*<CmxuCreateNewWizard*, uint, int, int, void>)&WizardOnSize,
+            32, 0, Sig_bWww, (nint)(delegate*<CmxuCreateNewWizard*, CWnd*, uint, uint, int>)&WizardOnSetCursor,
+            16, 0, Sig_vv, (nint)(delegate*<CmxuCreateNewWizard*, void>)&WizardClose);
+    }
+    internal unsafe static AFX_MSGMAP* ctf()
+    {
+        return wndMap != null ? wndMap : wndMap = AfxMakeMessageMap(null);
+    }
+    internal unsafe static AFX_MSGMAP* cuc()
+    {
+        return viewCacheMap != null ? viewCacheMap : viewCacheMap = AfxMakeMessageMap(null);
+    }
+    internal unsafe static AFX_MSGMAP* cnp()
+    {
+        return sizeBoxMap != null ? sizeBoxMap : sizeBoxMap = AfxMakeMessageMap(null,
+            32, 0, Sig_bWww, (nint)(delegate*<CmxuSizeBox*, CWnd*, uint, uint, int>)&SizeBoxOnSetCursor);
+    }
+
+    // Create New wizard: +288 the PageInfo history (title, page, window), +300 the provider,
+    // +304 the cookie, +312 the current PageInfo, +324 the site (its +12 is the wizard),
+    // +340 the button flags, +349 the busy byte, +368.. the five controls.
+    unsafe static int PageCall(int page, int slot)
+    {
+        return ((delegate*<int, int>)(*(void***)page)[slot])(page);
+    }
+    /// <summary>The newest dialog window (no control id) under the wizard: the page just made.</summary>
+    unsafe static int NewestPageWindow(int wizardWnd)
+    {
+        int found = 0;
+        lock (Windows)
+            foreach (Win win in Windows.Values)
+                if (win.Parent == wizardWnd && win.Id == 0 && win.Handle > found)
+                    found = win.Handle;
+        return found;
+    }
+    internal unsafe static int cka(int d, ImxCreateNewPage* page)
+    {
+        CmxuCreateNewWizard.PageInfo* current = (CmxuCreateNewWizard.PageInfo*)(d + 312);
+        if (*(int*)(d + 316) != 0)
+        {
+            PageCall(*(int*)(d + 316), 5);
+            ShowWindow(*(int*)(d + 320), 0);
+            // Push the current page onto the history, growing it when full.
+            if (*(int*)(d + 292) == *(int*)(d + 296))
+            {
+                uint count = (uint)(*(int*)(d + 292) - *(int*)(d + 288)) / 12U;
+                uint capacity = count == 0U ? 4U : count * 2U;
+                CmxuCreateNewWizard.PageInfo* buffer = (CmxuCreateNewWizard.PageInfo*)AllocateElements(capacity, 12U, true);
+                for (uint i = 0; i < capacity * 3U; i++)
+                    ((int*)buffer)[i] = 0;
+                CmxuCreateNewWizard.PageInfo* old = *(CmxuCreateNewWizard.PageInfo**)(d + 288);
+                MovePageInfos(old, (CmxuCreateNewWizard.PageInfo*)*(int*)(d + 292), buffer);
+                for (uint i = 0; i < count; i++)
+                    free(*(void**)((long)old + i * 12U));
+                if (old != null)
+                    DeallocateElements(old, count, 12U);
+                *(int*)(d + 288) = (int)buffer;
+                *(int*)(d + 292) = (int)buffer + (int)(count * 12U);
+                *(int*)(d + 296) = (int)buffer + (int)(capacity * 12U);
+            }
+            MovePageInfos(current, current + 1, (CmxuCreateNewWizard.PageInfo*)*(int*)(d + 292));
+            *(int*)(d + 292) += 12;
+        }
+        *(int*)(d + 316) = (int)page;
+        ((delegate*<int, int, int>)(*(void***)page)[3])((int)page, *(int*)(d + 304));
+        *(int*)(d + 320) = NewestPageWindow(*(int*)(d + 32));
+        // The title is the page window's text.
+        free(*(void**)current);
+        Win pageWnd = FindWindow(*(int*)(d + 320));
+        *(IntPtr*)current = pageWnd == null ? IntPtr.Zero : CopyToHeap(pageWnd.Text);
+        int hr = PageCall((int)page, 4);
+        ShowWindow(*(int*)(d + 320), 1);
+        ckh((CmxuCreateNewWizard*)d);
+        UpdateWizardButtons((CmxuCreateNewWizard*)d);
+        return hr;
+    }
+    internal unsafe static int cka(CmxuCreateNewWizardSite* site, ImxCreateNewPage* page)
+    {
+        return cka(*(int*)((long)site + 12), page);
+    }
+    internal unsafe static void ckk(int d)
+    {
+        if (*(int*)(d + 316) != 0)
+            PageCall(*(int*)(d + 316), 7);
+    }
+    /// <summary>Back: when the current page agrees, the last page of the history becomes current again.</summary>
+    internal unsafe static void cki(int d)
+    {
+        if (*(int*)(d + 316) == 0 || *(int*)(d + 292) == *(int*)(d + 288) || PageCall(*(int*)(d + 316), 6) != 0)
+            return;
+        PageCall(*(int*)(d + 316), 5);
+        ShowWindow(*(int*)(d + 320), 0);
+        CmxuCreateNewWizard.PageInfo* last = (CmxuCreateNewWizard.PageInfo*)(*(int*)(d + 292) - 12);
+        MovePageInfos(last, last + 1, (CmxuCreateNewWizard.PageInfo*)(d + 312));
+        free(*(void**)last);
+        *(int*)(d + 292) -= 12;
+        ShowWindow(*(int*)(d + 320), 1);
+        PageCall(*(int*)(d + 316), 4);
+        ckh((CmxuCreateNewWizard*)d);
+        UpdateWizardButtons((CmxuCreateNewWizard*)d);
+    }
+    /// <summary>Drops the history and the current page (each deactivated first).</summary>
+    unsafe static void ClearPages(int d)
+    {
+        if (*(int*)(d + 316) != 0)
+        {
+            PageCall(*(int*)(d + 316), 5);
+            ShowWindow(*(int*)(d + 320), 0);
+        }
+        for (int info = *(int*)(d + 288); info != *(int*)(d + 292); info += 12)
+            free(*(void**)info);
+        free(*(void**)(d + 312));
+        *(int*)(d + 312) = *(int*)(d + 316) = *(int*)(d + 320) = 0;
+        *(int*)(d + 292) = *(int*)(d + 288);
+    }
+    /// <summary>Close: the pages are dropped and the dialog ends.</summary>
+    internal unsafe static void ckj(int d, bool endDialog)
+    {
+        ClearPages(d);
+        if (endDialog)
+            DestroyWindow(*(int*)(d + 32));
+    }
+    internal unsafe static void ckj(CmxuCreateNewWizard* d, bool endDialog)
+    {
+        ckj((int)d, endDialog);
+    }
+    /// <summary>Hands over to another provider, which adds its pages through the site (slot 3).</summary>
+    internal unsafe static void ckq(int d, ImxCreateNewWizard2* provider, _GUID* type, _mxCreateCookie* cookie)
+    {
+        ClearPages(d);
+        *(int*)(d + 300) = (int)provider;
+        *(int*)(d + 304) = (int)cookie;
+        ((delegate*<int, int, _GUID*, _mxCreateCookie*, int>)(*(void***)provider)[3])((int)provider, d + 324, type, cookie);
+        UpdateWizardButtons((CmxuCreateNewWizard*)d);
+    }
+    /// <summary>The current page fills the client area above the buttons.</summary>
+    internal unsafe static void ckh(CmxuCreateNewWizard* d)
+    {
+        Win wizard = FindWindow(*(int*)((long)d + 32));
+        if (wizard == null || *(int*)((long)d + 320) == 0)
+            return;
+        int top = wizard.Height;
+        for (int offset = 368; offset <= 880; offset += 128)
+        {
+            Win button = FindWindow(*(int*)((long)d + offset + 32));
+            if (button != null && button.Height > 0 && button.Y < top)
+                top = button.Y;
+        }
+        MoveWindow(*(int*)((long)d + 320), 0, 0, wizard.Width, top);
+    }
+    /// <summary>The start page's OnActivate shows its window; finishing and cancelling need nothing more.</summary>
+    internal unsafe static int cgj(int d)
+    {
+        ShowWindow(*(int*)(d + 32), 1);
+        return 0;
+    }
+    internal unsafe static int cgn(int d)
+    {
+        return 0;
+    }
+    internal unsafe static int cgo(int d)
+    {
+        return 0;
+    }
+}

@@ -1,0 +1,117 @@
+// Stands in for the libraries this DLL imports besides Windows and MFC: the item-ID library (an
+// item ID is 52 bytes of plain data), the debug-trace library (records every call), the host
+// framework's CmxApp, and the pane layout of the help window (keyed by the layout's handle).
+using System;
+using System.Collections.Generic;
+
+internal unsafe partial class Module1
+{
+    internal const int ItemIdSize = 52;
+    internal static void NIIMCleanup(__MIDL___MIDL_itf_niim_0000_0000_0001* id)
+    {
+        for (int i = 0; i < ItemIdSize; i++)
+            ((byte*)id)[i] = 0;
+    }
+    internal static int NIIMCompare(__MIDL___MIDL_itf_niim_0000_0000_0001* a, __MIDL___MIDL_itf_niim_0000_0000_0001* b)
+    {
+        for (int i = 0; i < ItemIdSize; i++)
+            if (((byte*)a)[i] != ((byte*)b)[i])
+                return ((byte*)a)[i] < ((byte*)b)[i] ? -1 : 1;
+        return 0;
+    }
+
+    /// <summary>Every trace call: kind, level, expression, file, line, function, message.</summary>
+    internal static readonly List<object[]> TraceLog = new List<object[]>();
+    static void Trace(string kind, int level, char* expression, char* file, int line, char* function, char* msg)
+    {
+        lock (TraceLog)
+            TraceLog.Add(new object[] { kind, level, expression == null ? null : ToNETString(expression), ToNETString(file), line, ToNETString(function), ToNETString(msg) });
+    }
+    internal static void mxwDisplayDebugFailW(int level, char* file, int line, char* function, char* msg)
+    {
+        Trace("Fail", level, null, file, line, function, msg);
+    }
+    internal static void mxwDisplayDebugAssertW(int level, char* expression, char* file, int line, char* function, char* msg)
+    {
+        Trace("Assert", level, expression, file, line, function, msg);
+    }
+    internal static void mxwDisplayDebugMsgW(int level, char* file, int line, char* function, char* msg)
+    {
+        Trace("Msg", level, null, file, line, function, msg);
+    }
+
+    /// <summary>CmxApp::HandleContext: the app takes the context as its current one (+4).</summary>
+    internal static int fbw(CmxApp* app, uint contextID)
+    {
+        if (contextID == 0)
+            return -2147024809; // E_INVALIDARG
+        *(uint*)((byte*)app + 4) = contextID;
+        return 0;
+    }
+    /// <summary>CmxApp's destructor: the app has no context.</summary>
+    internal static void fcg(CmxApp* app)
+    {
+        *(uint*)((byte*)app + 4) = 0;
+    }
+
+    /// <summary>A layout of two panes: shares, expanded and tabbed state, selected pane.</summary>
+    internal class Layout
+    {
+        internal readonly List<int> Panes = new List<int>();
+        internal readonly double[] Share = { 0.5, 0.5 };
+        internal readonly bool[] Expanded = new bool[2];
+        internal bool Tabbed;
+        internal int Selected = -1;
+    }
+    internal static readonly Dictionary<int, Layout> Layouts = new Dictionary<int, Layout>();
+    internal static bool TabbedLayouts = true;
+    internal static Layout LayoutOf(int layout)
+    {
+        lock (Layouts)
+            return Layouts.TryGetValue(layout, out Layout l) ? l : Layouts[layout] = new Layout();
+    }
+    /// <summary>Whether layouts may show panes as tabs.</summary>
+    internal static bool fcj()
+    {
+        return TabbedLayouts;
+    }
+    /// <summary>Sizes a pane to a share of the total.</summary>
+    internal static void fcy(int layout, HWND__* pane, double total, double share, bool redraw)
+    {
+        Layout l = LayoutOf(layout);
+        if (!l.Panes.Contains((int)pane))
+            l.Panes.Add((int)pane);
+        l.Share[l.Panes.IndexOf((int)pane)] = share;
+    }
+    /// <summary>The share of a pane.</summary>
+    internal static double fcz(int layout, int index)
+    {
+        return LayoutOf(layout).Share[index];
+    }
+    /// <summary>Selects a pane.</summary>
+    internal static void fdc(int layout, int index, int flags, bool redraw)
+    {
+        LayoutOf(layout).Selected = index;
+    }
+    /// <summary>Sets a pane's expanded state and whether the layout shows tabs.</summary>
+    internal static void fdf(int layout, int index, bool expanded, bool tabbed, bool redraw)
+    {
+        Layout l = LayoutOf(layout);
+        l.Expanded[index] = expanded;
+        l.Tabbed = tabbed;
+    }
+    internal const uint HelpNotifyCode = 2000;
+    /// <summary>The views' help notification: WM_NOTIFY with the help code to the view's window.</summary>
+    internal static void fcu(uint view)
+    {
+        int hWnd = *(int*)(view + 32);
+        int* header = stackalloc int[3];
+        header[0] = hWnd;
+        header[2] = (int)HelpNotifyCode;
+        SendMessageW(hWnd, 78u, 0u, (int)header);
+    }
+    internal static void fct(uint view)
+    {
+        fcu(view);
+    }
+}
