@@ -129,6 +129,7 @@ internal partial class Module1
         CmxuCreateNewWizard.PageInfo* last = (CmxuCreateNewWizard.PageInfo*)(*(int*)(d + 292) - 12);
         MovePageInfos(last, last + 1, (CmxuCreateNewWizard.PageInfo*)(d + 312));
         free(*(void**)last);
+        *(int*)last = 0;
         *(int*)(d + 292) -= 12;
         ShowWindow(*(int*)(d + 320), 1);
         PageCall(*(int*)(d + 316), 4);
@@ -144,7 +145,10 @@ internal partial class Module1
             ShowWindow(*(int*)(d + 320), 0);
         }
         for (int info = *(int*)(d + 288); info != *(int*)(d + 292); info += 12)
+        {
             free(*(void**)info);
+            *(int*)info = 0;
+        }
         free(*(void**)(d + 312));
         *(int*)(d + 312) = *(int*)(d + 316) = *(int*)(d + 320) = 0;
         *(int*)(d + 292) = *(int*)(d + 288);

@@ -217,7 +217,7 @@ internal unsafe struct pg { }
 internal unsafe struct ph { }
 internal unsafe struct pi { }
 internal unsafe struct tp { }
-internal unsafe struct CmxuCreateNewWizard { internal unsafe struct PageInfo { } }
+internal unsafe struct CmxuCreateNewWizard { [StructLayout(LayoutKind.Sequential, Size = 12)] internal unsafe struct PageInfo { } }
 internal unsafe struct CmxuViewCache { internal unsafe struct HelpInfo { } internal unsafe struct CookieRecipe { } internal unsafe struct ViewInfo { } }
 internal unsafe struct CmxuNotifyTarget
 {
