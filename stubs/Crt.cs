@@ -12,21 +12,26 @@ internal unsafe partial class Module1
     [DllImport("libc")] internal static extern void* memmove(void* dest, void* src, uint count);
     [DllImport("libc")] internal static extern uint malloc_usable_size(void* p);
 
+    /// <summary>Blocks that operator new gave this thread, less those it deleted.</summary>
+    [ThreadStatic] internal static int HeapBlocks;
     /// <summary>operator new: throws the memory exception when the heap is exhausted.</summary>
     internal static void* @new(uint size)
     {
         void* p = malloc(size == 0 ? 1u : size);
         if (p == null)
             AfxThrowMemoryException();
+        HeapBlocks++;
         return p;
     }
     internal static void delete(void* p)
     {
+        if (p != null)
+            HeapBlocks--;
         free(p);
     }
     internal static void delete(void* p, uint size)
     {
-        free(p);
+        delete(p);
     }
     /// <summary>operator delete[]</summary>
     internal static void eyo(uint p)

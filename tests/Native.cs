@@ -21,19 +21,14 @@ static unsafe class Native
         return new string(p, 0, *(int*)((byte*)s + 16));
     }
 }
-static unsafe class Heap
+static class Heap
 {
-    struct MallInfo { public uint arena, ordblks, smblks, hblks, hblkhd, usmblks, fsmblks, uordblks, fordblks, keepcost; }
-    [DllImport("libc")] static extern MallInfo mallinfo2();
-    /// <summary>Bytes in use on the C heap.</summary>
-    public static uint Used() => mallinfo2().uordblks;
-    /// <summary>Bytes the action gives back to the C heap (run twice, so JIT work is not counted).</summary>
+    /// <summary>Heap blocks the action deletes.</summary>
     public static int Freed(Func<Action> setUp)
     {
-        setUp()();
         Action action = setUp();
-        uint before = Used();
+        int before = Module1.HeapBlocks;
         action();
-        return (int)(before - Used());
+        return before - Module1.HeapBlocks;
     }
 }
