@@ -93,14 +93,14 @@ public unsafe class ContainerTests
         Module1.ConstructWithHead(holder, null);
         int head = *(int*)holder;
         Assert.Equal(new[] { head, head, head, 0x101 }, new[] { *(int*)head, *(int*)(head + 4), *(int*)(head + 8), *(short*)(head + 12) });
-        Assert.Equal(0, -Heap.Freed(() => { int root = Chain(head, 20, 1000); return () => Module1.EraseSubtree((std.kn*)holder, (std.la*)root); }) + 2000);
+        Assert.Equal(2000, Heap.Freed(() => { int root = Chain(head, 20, 1000); return () => Module1.EraseSubtree((std.kn*)holder, (std.la*)root); }));
         Assert.Equal(1, *(byte*)(head + 13));
         Module1.ReleaseNodeHolder(holder);
 
         std.GuidTree* guids = Block<std.GuidTree>(8);
         *(int*)guids = head = Node(0, 44);
         *(byte*)(head + 13) = 1;
-        Assert.Equal(0, -Heap.Freed(() =>
+        Assert.Equal(30, Heap.Freed(() =>
         {
             int root = Chain(head, 44, 10);
             for (int node = root; node != head; node = *(int*)node)
@@ -109,10 +109,10 @@ public unsafe class ContainerTests
                 *(int*)(node + 40) = *(int*)(node + 32) + 6000;
             }
             return () => Module1.EraseGuidTreeNodes(guids, (std.GuidTreeNode*)root);
-        }) + 30);
+        }));
 
         std.qc* tree = Module1.InitializeTree(Block<std.qc>(8));
-        Assert.Equal(0, -Heap.Freed(() => { int root = Chain(*(int*)tree, 76, 500); return () => Module1.EraseSubtree((std.qo*)tree, (std.re*)root); }) + 1000);
+        Assert.Equal(1000, Heap.Freed(() => { int root = Chain(*(int*)tree, 76, 500); return () => Module1.EraseSubtree((std.qo*)tree, (std.re*)root); }));
         std.qd* other = Module1.InitializeTree(Block<std.qd>(8));
         int single = Node(*(int*)other, 72);
         Module1.FreeNode((std.ql*)other, (std.rc*)single);
