@@ -1,4 +1,5 @@
 // Windows, MFC, COM and host-framework types that this DLL imports: layouts only.
+using System.Runtime.InteropServices;
 internal unsafe struct HWND__ { }
 internal unsafe struct HDC__ { }
 internal unsafe struct HICON__ { }
@@ -9,7 +10,7 @@ internal unsafe struct tagMSG { }
 internal unsafe struct tagWINDOWPOS { }
 internal unsafe struct tagCREATESTRUCTW { }
 internal unsafe struct _RTL_CRITICAL_SECTION { }
-internal unsafe struct _GUID { }
+[StructLayout(LayoutKind.Sequential, Size = 16)] internal unsafe struct _GUID { }
 internal unsafe struct AFX_MSGMAP { }
 internal unsafe struct AFX_MODULE_STATE { }
 internal unsafe struct CObject { }
@@ -33,9 +34,9 @@ internal unsafe struct ImxToolbar { }
 internal unsafe struct IEnumNIIM { }
 internal unsafe struct CNIIM { }
 internal unsafe struct __MIDL___MIDL_itf_niim_0000_0000_0001 { }
-internal unsafe struct _mxCmdID { }
+[StructLayout(LayoutKind.Sequential, Size = 20)] internal unsafe struct _mxCmdID { }
 internal unsafe struct _mxCreateCookie { }
-internal unsafe struct _mxViewID { }
+[StructLayout(LayoutKind.Sequential, Size = 20)] internal unsafe struct _mxViewID { }
 internal unsafe struct _bstr_t { internal unsafe struct Data_t { } }
 internal enum __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 { }
 internal enum __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0031 { }
