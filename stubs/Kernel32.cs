@@ -131,10 +131,6 @@ internal unsafe partial class Module1
     {
         return DeleteGdi((int)dc, 1);
     }
-    internal static HDC__* GetDC(int hWnd)
-    {
-        return (HDC__*)NewGdi(3, 0, 0);
-    }
     internal static int ReleaseDC(int hWnd, int dc)
     {
         return DeleteGdi(dc, 3);
