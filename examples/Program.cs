@@ -1,5 +1,6 @@
-// The host's part: starts the DLL's UI thread, waits for the explorer frame, calls the frame's
-// functions with the views it names, then posts WM_QUIT and waits for the thread to end.
+// The host's part: runs the Create New wizard and the rename dialog by clicks, then starts the
+// DLL's UI thread, waits for the explorer frame, calls the frame's functions with the views it
+// names, then posts WM_QUIT and waits for the thread to end.
 using System;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -14,8 +15,58 @@ static unsafe class Program
         return id;
     }
 
+    const uint WM_SETTEXT = 12, WM_COMMAND = 273;
+    static CmxuCreateNewWizard* wizard;
+    static int* ownPage;
+    static int Ok(int page) => 0;
+    static int SetCookie(int page, int cookie) => 0;
+    static int OwnPageNext(int page) => Module1.SiteSetButtons((CmxuCreateNewWizardSite*)((byte*)wizard + 324), 16);
+    /// <summary>The provider adds the DLL's start page, then a page of its own (a CmxuWnd under the wizard).</summary>
+    static int Provide(int provider, int site, int type, int cookie)
+    {
+        HWND__* wizardWnd = *(HWND__**)((byte*)wizard + 32);
+        var start = Module1.ConstructStartPage((CmxuCreateNewStartPage*)Module1.@new((uint)sizeof(CmxuCreateNewStartPage)));
+        Module1.CreateStartPage(start, wizardWnd);
+        var wrapper = Module1.ConstructPageWrapper((CmxuCreateNewPageWrapper*)Module1.@new((uint)sizeof(CmxuCreateNewPageWrapper)), start);
+        Module1.SiteAddPage((CmxuCreateNewWizardSite*)site, (ImxCreateNewPage*)wrapper);
+        var pageWnd = Module1.ConstructWnd((CmxuWnd*)Module1.@new((uint)sizeof(CmxuWnd)));
+        Module1.AfxCreateWindow((CWnd*)pageWnd, 0x40000000, wizardWnd, 0);
+        ownPage = (int*)Module1.@new(4);
+        *(void***)ownPage = Module1.AfxMakeVtable(0, 0, 0, (nint)(delegate*<int, int, int>)&SetCookie, (nint)(delegate*<int, int>)&Ok, (nint)(delegate*<int, int>)&Ok,
+            (nint)(delegate*<int, int>)&Ok, (nint)(delegate*<int, int>)&OwnPageNext, (nint)(delegate*<int, int>)&Ok, (nint)(delegate*<int, int>)&Ok, (nint)(delegate*<int, int>)&Ok);
+        return Module1.SiteAddPage((CmxuCreateNewWizardSite*)site, (ImxCreateNewPage*)ownPage);
+    }
+    static string CurrentPage()
+    {
+        if (!Module1.IsWindow(*(int*)((byte*)wizard + 32)))
+            return "none, the wizard has closed";
+        return *(int**)((byte*)wizard + 316) == ownPage ? "the host's own page" : "the start page";
+    }
+    static void RunWizard()
+    {
+        wizard = Module1.ConstructWizard((CmxuCreateNewWizard*)Module1.@new((uint)sizeof(CmxuCreateNewWizard)));
+        Module1.CreateDialogFromTemplate((CDialog*)wizard, Module1.IDD_CREATENEW_WIZARD, null);
+        int wizardWnd = *(int*)((byte*)wizard + 32);
+        void*** provider = (void***)Module1.@new(4);
+        *provider = Module1.AfxMakeVtable(0, 0, 0, (nint)(delegate*<int, int, int, int, int>)&Provide);
+        Module1.SiteSwitchProvider((CmxuCreateNewWizardSite*)((byte*)wizard + 324), (ImxCreateNewWizard2*)provider, null, null);
+        Console.WriteLine("wizard page: " + CurrentPage());
+        foreach (var (name, id) in new[] { ("Next", 11010), ("Back", 11016), ("Finish", 11015) })
+        {
+            Module1.SendMessageW(wizardWnd, WM_COMMAND, (uint)id, 0);
+            Console.WriteLine("after " + name + ": " + CurrentPage());
+        }
+
+        var dialog = Module1.ConstructRenameDialog((CmxuRenameItemDlg*)Module1.@new((uint)sizeof(CmxuRenameItemDlg)), (char*)Marshal.StringToHGlobalUni("Signal 1"));
+        Module1.CreateDialogFromTemplate((CDialog*)dialog, Module1.IDD_RENAME_ITEM, null);
+        Module1.SendMessageW(*(int*)((byte*)dialog + 208), WM_SETTEXT, 0, (int)Marshal.StringToHGlobalUni("Signal 2"));
+        Module1.UpdateData((CDialog*)dialog, true);
+        Console.WriteLine("renamed \"Signal 1\" to \"" + Module1.ToNETString(*(char**)((byte*)dialog + 168)) + "\"");
+    }
+
     static int Main(string[] args)
     {
+        RunWizard();
         string commandLine = args.Length > 0 ? string.Join(" ", args) : "-project example";
         var host = (ImxApp*)Marshal.AllocHGlobal(16);
         Module1.MaxCreateThread2((sbyte*)Marshal.StringToHGlobalAnsi(commandLine), host);

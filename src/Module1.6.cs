@@ -2,25 +2,69 @@ using System;
 
 internal partial class Module1
 {
-    // Dialog templates of this DLL: template id -> the control ids it holds.
+    // Dialog templates of this DLL: template id -> the dialog's width and height, then each
+    // control's id, x, y, width and height.
     internal const ushort IDD_CREATENEW_WIZARD = 10105, IDD_CREATENEW_START = 10106, IDD_RENAME_ITEM = 11140;
     internal static readonly System.Collections.Generic.Dictionary<ushort, int[]> DialogTemplates = new System.Collections.Generic.Dictionary<ushort, int[]>
     {
-        [IDD_CREATENEW_WIZARD] = new[] { 11017, 11016, 2, 11010, 11015 },
-        [IDD_CREATENEW_START] = new[] { 11012 },
-        [IDD_RENAME_ITEM] = new[] { 11141 },
+        [IDD_CREATENEW_WIZARD] = new[] { 400, 300, 11017, 5, 270, 75, 25, 11016, 85, 270, 75, 25, 2, 325, 270, 75, 25, 11010, 165, 270, 75, 25, 11015, 245, 270, 75, 25 },
+        [IDD_CREATENEW_START] = new[] { 400, 260, 11012, 0, 0, 400, 260 },
+        [IDD_RENAME_ITEM] = new[] { 240, 60, 11141, 10, 20, 220, 22 },
     };
 
-    // Vtables (GetMessageMap, DoDataExchange, OnInitDialog, PostNcDestroy) and the COM vtables of
+    // Vtables (GetMessageMap, DoDataExchange, OnInitDialog, PostNcDestroy, PreCreateWindow) and the COM vtables of
     // the wizard's site (IUnknown, then the Site* methods) and page wrapper (IUnknown, then PageWrapper*).
     internal unsafe static readonly void** WizardVtable = AfxMakeVtable((nint)(delegate*<CmxuCreateNewWizard*, AFX_MSGMAP*>)&GetWizardMessageMap, (nint)(delegate*<CmxuCreateNewWizard*, CDataExchange*, void>)&WizardDoDataExchange, (nint)(delegate*<CmxuCreateNewWizard*, int>)&WizardOnInitDialog, 0);
     internal unsafe static readonly void** StartPageVtable = AfxMakeVtable((nint)(delegate*<CmxuCreateNewStartPage*, AFX_MSGMAP*>)&GetStartPageMessageMap, (nint)(delegate*<CmxuCreateNewStartPage*, CDataExchange*, void>)&StartPageDoDataExchange, (nint)(delegate*<CDialog*, int>)&eyw, 0);
     internal unsafe static readonly void** RenameDialogVtable = AfxMakeVtable(0, (nint)(delegate*<CmxuRenameItemDlg*, CDataExchange*, void>)&RenameDialogDoDataExchange, (nint)(delegate*<CmxuRenameItemDlg*, int>)&RenameDialogOnInitDialog, 0);
     internal unsafe static readonly void** SizeBoxVtable = AfxMakeVtable((nint)(delegate*<CmxuSizeBox*, AFX_MSGMAP*>)&GetSizeBoxMessageMap, 0, 0, 0);
-    internal unsafe static readonly void** WndVtable = AfxMakeVtable((nint)(delegate*<CmxuWnd*, AFX_MSGMAP*>)&WndGetMessageMap, 0, 0, 0);
+    internal unsafe static readonly void** WndVtable = AfxMakeVtable((nint)(delegate*<CmxuWnd*, AFX_MSGMAP*>)&WndGetMessageMap, 0, 0, 0, (nint)(delegate*<CmxuWnd*, tagCREATESTRUCTW*, int>)&WndPreCreateWindow);
     internal unsafe static readonly void** ViewCacheVtable = AfxMakeVtable((nint)(delegate*<CmxuViewCache*, AFX_MSGMAP*>)&ViewCacheGetMessageMap, 0, 0, 0);
     internal unsafe static readonly void** WizardSiteVtable = AfxMakeVtable(0, 0, 0, (nint)(delegate*<CmxuCreateNewWizardSite*, ImxCreateNewPage*, int>)&SiteAddPage, (nint)(delegate*<CmxuCreateNewWizardSite*, uint, int>)&SiteSetButtons, (nint)(delegate*<CmxuCreateNewWizardSite*, int>)&SiteClose, (nint)(delegate*<CmxuCreateNewWizardSite*, int>)&SiteGoNext, (nint)(delegate*<CmxuCreateNewWizardSite*, int>)&SiteGoBack, (nint)(delegate*<CmxuCreateNewWizardSite*, ImxCreateNewWizard2*, _GUID*, _mxCreateCookie*, void>)&SiteSwitchProvider);
     internal unsafe static readonly void** PageWrapperVtable = AfxMakeVtable(0, 0, 0, (nint)(delegate*<CmxuCreateNewPageWrapper*, _mxCreateCookie*, int>)&PageWrapperSetCookie, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnActivate, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnDeactivate, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnBack, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnNext, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnFinish, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnCancel, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnHelp);
+
+    // Constructors: the object's storage is zeroed, then its vtables and links are set.
+    internal unsafe static CmxuCreateNewWizard* ConstructWizard(CmxuCreateNewWizard* d)
+    {
+        memset(d, 0, (uint)sizeof(CmxuCreateNewWizard));
+        *(void***)d = WizardVtable;
+        *(void***)((long)d + 324) = WizardSiteVtable;
+        *(int*)((long)d + 336) = (int)d;
+        return d;
+    }
+    internal unsafe static CmxuCreateNewStartPage* ConstructStartPage(CmxuCreateNewStartPage* d)
+    {
+        memset(d, 0, (uint)sizeof(CmxuCreateNewStartPage));
+        *(void***)d = StartPageVtable;
+        return d;
+    }
+    internal unsafe static CmxuCreateNewPageWrapper* ConstructPageWrapper(CmxuCreateNewPageWrapper* d, CmxuCreateNewStartPage* page)
+    {
+        memset(d, 0, (uint)sizeof(CmxuCreateNewPageWrapper));
+        *(void***)d = PageWrapperVtable;
+        *(int*)((long)d + 20) = (int)page;
+        return d;
+    }
+    /// <summary>The rename dialog shows a copy of the name (a CString at +168).</summary>
+    internal unsafe static CmxuRenameItemDlg* ConstructRenameDialog(CmxuRenameItemDlg* d, char* name)
+    {
+        memset(d, 0, (uint)sizeof(CmxuRenameItemDlg));
+        *(void***)d = RenameDialogVtable;
+        *(char**)((long)d + 168) = _wcsdup(name);
+        return d;
+    }
+    internal unsafe static CmxuSizeBox* ConstructSizeBox(CmxuSizeBox* d)
+    {
+        memset(d, 0, (uint)sizeof(CmxuSizeBox));
+        *(void***)d = SizeBoxVtable;
+        return d;
+    }
+    internal unsafe static CmxuWnd* ConstructWnd(CmxuWnd* d)
+    {
+        memset(d, 0, (uint)sizeof(CmxuWnd));
+        *(void***)d = WndVtable;
+        return d;
+    }
 
     // Message maps: (message, notify code, signature, handler).
     unsafe static AFX_MSGMAP* startPageMap, wizardMap, wndMap, viewCacheMap, sizeBoxMap;
@@ -36,7 +80,12 @@ internal partial class Module1
             20, 0, Sig_bD, (nint)(delegate*<CmxuCreateNewWizard*, CDC*, int>)&WizardOnEraseBackground,
             5, 0, Sig_vwii, (nint)(delegate*<CmxuCreateNewWizard*, uint, int, int, void>)&WizardOnSize,
             32, 0, Sig_bWww, (nint)(delegate*<CmxuCreateNewWizard*, CWnd*, uint, uint, int>)&WizardOnSetCursor,
-            16, 0, Sig_vv, (nint)(delegate*<CmxuCreateNewWizard*, void>)&WizardClose);
+            16, 0, Sig_vv, (nint)(delegate*<CmxuCreateNewWizard*, void>)&WizardClose,
+            273, 11010, Sig_vv, (nint)(delegate*<int, void>)&ckk,
+            273, 11016, Sig_vv, (nint)(delegate*<int, void>)&cki,
+            273, 11015, Sig_vv, (nint)(delegate*<int, void>)&WizardOnFinish,
+            273, 2, Sig_vv, (nint)(delegate*<int, void>)&WizardOnCancel,
+            273, 11017, Sig_vv, (nint)(delegate*<int, void>)&WizardOnHelp);
     }
     internal unsafe static AFX_MSGMAP* ctf()
     {
@@ -163,6 +212,25 @@ internal partial class Module1
     internal unsafe static void ckj(CmxuCreateNewWizard* d, bool endDialog)
     {
         ckj((int)d, endDialog);
+    }
+    /// <summary>Finish, Cancel and Help go to the current page (slots 8, 9, 10); when it answers
+    /// S_OK to Finish or Cancel, the dialog ends.</summary>
+    unsafe static void PageButton(int d, int slot, bool end)
+    {
+        if ((*(int*)(d + 316) == 0 || PageCall(*(int*)(d + 316), slot) == 0) && end)
+            ckj(d, true);
+    }
+    internal unsafe static void WizardOnFinish(int d)
+    {
+        PageButton(d, 8, true);
+    }
+    internal unsafe static void WizardOnCancel(int d)
+    {
+        PageButton(d, 9, true);
+    }
+    internal unsafe static void WizardOnHelp(int d)
+    {
+        PageButton(d, 10, false);
     }
     /// <summary>Hands over to another provider, which adds its pages through the site (slot 3).</summary>
     internal unsafe static void ckq(int d, ImxCreateNewWizard2* provider, _GUID* type, _mxCreateCookie* cookie)

@@ -168,8 +168,8 @@ internal unsafe struct CmxCmdID { }
 internal unsafe struct CmxMaxApp { }
 internal unsafe struct CmxuActionStack { }
 internal unsafe struct CmxuItemCommand { }
-internal unsafe struct CmxuCreateNewPageWrapper { }
-internal unsafe struct CmxuCreateNewStartPage { }
+[StructLayout(LayoutKind.Sequential, Size = 24)] internal unsafe struct CmxuCreateNewPageWrapper { }
+[StructLayout(LayoutKind.Sequential, Size = 344)] internal unsafe struct CmxuCreateNewStartPage { }
 internal unsafe struct CmxuCreateNewTreeItem { }
 internal unsafe struct CmxuCreateNewWizardSite { }
 internal unsafe struct CmxuDispatchWnd { }
@@ -182,12 +182,12 @@ internal unsafe struct CmxuItemMenuBar { }
 internal unsafe struct CmxuItemPopupMenuBar { }
 internal unsafe struct CmxuItemToolBar { }
 internal unsafe struct CmxuMaxObserver { }
-internal unsafe struct CmxuRenameItemDlg { }
-internal unsafe struct CmxuSizeBox { }
+[StructLayout(LayoutKind.Sequential, Size = 304)] internal unsafe struct CmxuRenameItemDlg { }
+[StructLayout(LayoutKind.Sequential, Size = 128)] internal unsafe struct CmxuSizeBox { }
 internal unsafe struct CmxuStringProvider { }
 internal unsafe struct CmxuStringProvider2 { }
 internal unsafe struct CmxuViewWithHelp { }
-internal unsafe struct CmxuWnd { }
+[StructLayout(LayoutKind.Sequential, Size = 128)] internal unsafe struct CmxuWnd { }
 internal unsafe struct CniBStr { }
 internal unsafe struct CniBitmap { }
 internal unsafe struct CniDC { }
@@ -217,7 +217,7 @@ internal unsafe struct pg { }
 internal unsafe struct ph { }
 internal unsafe struct pi { }
 internal unsafe struct tp { }
-internal unsafe struct CmxuCreateNewWizard { [StructLayout(LayoutKind.Sequential, Size = 12)] internal unsafe struct PageInfo { } }
+[StructLayout(LayoutKind.Sequential, Size = 1008)] internal unsafe struct CmxuCreateNewWizard { [StructLayout(LayoutKind.Sequential, Size = 12)] internal unsafe struct PageInfo { } }
 internal unsafe struct CmxuViewCache { internal unsafe struct HelpInfo { } internal unsafe struct CookieRecipe { } internal unsafe struct ViewInfo { } }
 internal unsafe struct CmxuNotifyTarget
 {

@@ -11,6 +11,21 @@ internal unsafe partial class Module1
     [DllImport("libc")] internal static extern void* realloc(void* p, uint size);
     [DllImport("libc")] internal static extern void* memmove(void* dest, void* src, uint count);
     [DllImport("libc")] internal static extern uint malloc_usable_size(void* p);
+    [DllImport("libc")] internal static extern void* memset(void* dest, int value, uint count);
+
+    /// <summary>_wcsdup: a heap copy of a 16-bit wide string (libc's wchar_t is 32 bits).</summary>
+    internal static char* _wcsdup(char* text)
+    {
+        if (text == null)
+            return null;
+        int length = 0;
+        while (text[length] != '\0')
+            length++;
+        char* copy = (char*)malloc((uint)(length * 2 + 2));
+        if (copy != null)
+            memmove(copy, text, (uint)(length * 2 + 2));
+        return copy;
+    }
 
     /// <summary>Blocks that operator new gave this thread, less those it deleted.</summary>
     [ThreadStatic] internal static int HeapBlocks;

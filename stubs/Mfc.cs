@@ -1,8 +1,9 @@
 // Stands in for MFC: CWnd/CDialog over the window table, the window procedure that walks the
 // message maps, DDX, module state and MFC's exceptions. An object MFC calls back into carries a
-// vtable at +0 with the slots GetMessageMap, DoDataExchange, OnInitDialog, PostNcDestroy; a CWnd
-// keeps its window handle at +32. A message map is a base map and entries of
-// (message, notify code, signature, handler), ended by a zero signature.
+// vtable at +0 with the slots GetMessageMap, DoDataExchange, OnInitDialog, PostNcDestroy,
+// PreCreateWindow; a CWnd keeps its window handle at +32. A message map is a base map and entries
+// of (message, notify code, signature, handler), ended by a zero signature; for WM_COMMAND the
+// notify code is the command's wParam: control id | notification code << 16.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -24,7 +25,7 @@ internal unsafe partial class Module1
     }
     internal static void** AfxMakeVtable(params nint[] slots)
     {
-        nint* table = (nint*)calloc((uint)slots.Length, (uint)sizeof(nint));
+        nint* table = (nint*)calloc((uint)Math.Max(slots.Length, 5), (uint)sizeof(nint));
         for (int i = 0; i < slots.Length; i++)
             table[i] = slots[i];
         return (void**)table;
@@ -57,7 +58,7 @@ internal unsafe partial class Module1
             void* getMap = VtableSlot(wnd, 0);
             for (nint* map = getMap == null ? null : (nint*)((delegate*<void*, AFX_MSGMAP*>)getMap)(wnd); map != null; map = (nint*)map[0])
                 for (nint* e = (nint*)map[1]; e[2] != 0; e += 4)
-                    if ((uint)e[0] == msg && (msg != 78u || (uint)e[1] == *(uint*)((byte*)lParam + 8)))
+                    if ((uint)e[0] == msg && (msg != 78u || (uint)e[1] == *(uint*)((byte*)lParam + 8)) && (msg != 273u || (uint)e[1] == wParam))
                         return CallHandler(wnd, (int)e[2], (void*)e[3], wParam, lParam);
             return DefWindowProcW(hWnd, msg, wParam, lParam);
         }
@@ -123,14 +124,19 @@ internal unsafe partial class Module1
         *(int*)((byte*)wnd + 32) = 0;
         return (HWND__*)hWnd;
     }
-    /// <summary>CWnd::CreateEx: a window owned by the CWnd, which gets WM_CREATE.</summary>
+    /// <summary>CWnd::CreateEx: PreCreateWindow (vtable slot 4, else CWnd's), then a window owned by
+    /// the CWnd with the class and style it leaves, which gets WM_CREATE.</summary>
     internal static int AfxCreateWindow(CWnd* wnd, uint style, HWND__* parent, int id)
     {
-        int hWnd = CreateWindowRow((int)wnd, (int)parent, id, (int)style, null);
-        *(int*)((byte*)wnd + 32) = hWnd;
         int* cs = stackalloc int[12];
         cs[3] = (int)parent;
         cs[8] = (int)style;
+        void* preCreate = VtableSlot(wnd, 4);
+        if ((preCreate == null ? fab(wnd, (tagCREATESTRUCTW*)cs) : ((delegate*<void*, tagCREATESTRUCTW*, int>)preCreate)(wnd, (tagCREATESTRUCTW*)cs)) == 0)
+            return 0;
+        int hWnd = CreateWindowRow((int)wnd, cs[3], id, cs[8], null);
+        FindWindow(hWnd).Class = cs[10] == 0 ? null : ToNETString((char*)cs[10]);
+        *(int*)((byte*)wnd + 32) = hWnd;
         if (SendMessageW(hWnd, 1u, 0u, (int)cs) == -1)
         {
             DestroyWindow(hWnd);
@@ -138,19 +144,39 @@ internal unsafe partial class Module1
         }
         return 1;
     }
-    /// <summary>CDialog::Create: the dialog and the controls of its template, then OnInitDialog.</summary>
+    /// <summary>CDialog::Create: the dialog at its template's size (WM_CREATE), the controls at their
+    /// rectangles, then OnInitDialog.</summary>
     internal static int cev(CDialog* dialog, ushort templateId, CWnd* parent)
     {
-        if (!DialogTemplates.TryGetValue(templateId, out int[] controls))
+        if (!DialogTemplates.TryGetValue(templateId, out int[] t))
         {
             SetLastError(1814); // ERROR_RESOURCE_NAME_NOT_FOUND
             return 0;
         }
         int parentWnd = parent == null ? 0 : *(int*)((byte*)parent + 32);
-        int hWnd = CreateWindowRow((int)dialog, parentWnd, 0, parent == null ? 0 : 0x40000000, null);
+        int* cs = stackalloc int[12];
+        cs[3] = parentWnd;
+        cs[4] = t[1];
+        cs[5] = t[0];
+        cs[8] = parent == null ? 0 : 0x40000000;
+        int hWnd = CreateWindowRow((int)dialog, parentWnd, 0, cs[8], null);
+        Win win = FindWindow(hWnd);
+        win.Width = t[0];
+        win.Height = t[1];
         *(int*)((byte*)dialog + 32) = hWnd;
-        foreach (int id in controls)
-            CreateWindowRow(0, hWnd, id, 0x50000000, null);
+        if (SendMessageW(hWnd, 1u, 0u, (int)cs) == -1)
+        {
+            DestroyWindow(hWnd);
+            return 0;
+        }
+        for (int i = 2; i + 4 < t.Length; i += 5)
+        {
+            Win control = FindWindow(CreateWindowRow(0, hWnd, t[i], 0x50000000, null));
+            control.X = t[i + 1];
+            control.Y = t[i + 2];
+            control.Width = t[i + 3];
+            control.Height = t[i + 4];
+        }
         SendMessageW(hWnd, 272u, 0u, 0);
         return 1;
     }

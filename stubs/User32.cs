@@ -6,11 +6,11 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading;
 
-/// <summary>One window: its handle, owning CWnd, control id, parent, thread and state.</summary>
+/// <summary>One window: its handle, owning CWnd, control id, parent, thread, class and state.</summary>
 internal class Win
 {
     internal int Handle, Owner, Id, Parent, Thread, Style, X, Y, Width, Height, SelStart, SelEnd;
-    internal string Text = "";
+    internal string Text = "", Class;
     internal bool Enabled = true, Visible;
 }
 
