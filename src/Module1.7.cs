@@ -5,8 +5,8 @@ internal partial class Module1
     // Item help window (368 bytes): CWnd, +132 and +148 its two panes, +140/+156 their expanded
     // bytes, +141/+157 their tabbed bytes, +160 the layout (the window's own handle), +164 the
     // item, +168 the split ratio, +180 the help info (six strings with their IDs), +360 the defer
-    // count, +364 the view that owns it. A pane (CmxuItemHelpBase, 152 bytes) keeps its help
-    // window at +148.
+    // count, +364 the view that owns it. A pane (CmxuItemHelpBase, 152 bytes) keeps its toggle
+    // state at +144 and its help window at +148.
     internal unsafe static readonly void** HelpWndVtable = AfxMakeVtable((nint)(delegate*<CmxuItemHelpWnd*, AFX_MSGMAP*>)&GetMessageMap, 0, 0, 0);
     internal unsafe static readonly void** HelpPaneVtable = AfxMakeVtable((nint)(delegate*<CmxuItemHelpPane*, AFX_MSGMAP*>)&GetMessageMap, 0, 0, 0);
     internal unsafe static readonly void** HelpBaseVtable = AfxMakeVtable((nint)(delegate*<CmxuItemHelpBase*, AFX_MSGMAP*>)&GetMessageMap, 0, 0, 0);
@@ -73,19 +73,19 @@ internal partial class Module1
     /// <summary>Layout: an expanded pane fills the window; otherwise they split it by the layout's shares.</summary>
     internal unsafe static void ebw(CmxuItemHelpWnd* d)
     {
-        Win wnd = FindWindow(*(int*)((long)d + 32));
         CWnd* first = *(CWnd**)((long)d + 132);
         CWnd* second = *(CWnd**)((long)d + 148);
-        if (wnd == null || first == null || second == null)
+        int* rect = stackalloc int[4];
+        if (first == null || second == null || GetClientRect(*(int*)((long)d + 32), (tagRECT*)rect) == 0)
             return;
         if (*(byte*)((long)d + 140) != 0 || *(byte*)((long)d + 156) != 0)
         {
-            eyy(*(byte*)((long)d + 140) != 0 ? first : second, 0, 0, wnd.Width, wnd.Height, 1);
+            eyy(*(byte*)((long)d + 140) != 0 ? first : second, 0, 0, rect[2], rect[3], 1);
             return;
         }
-        int height = (int)(wnd.Height * fcz(*(int*)((long)d + 160), 0));
-        eyy(first, 0, 0, wnd.Width, height, 1);
-        eyy(second, 0, height, wnd.Width, wnd.Height - height, 1);
+        int height = (int)(rect[3] * fcz(*(int*)((long)d + 160), 0));
+        eyy(first, 0, 0, rect[2], height, 1);
+        eyy(second, 0, height, rect[2], rect[3] - height, 1);
     }
     /// <summary>The first pane shows the text ecr chooses, the second the one ecs chooses.</summary>
     internal unsafe static void ecf(CmxuItemHelpWnd* d)
@@ -113,10 +113,15 @@ internal partial class Module1
         *(short*)((long)d + 60) = 0;
         *(byte*)((long)d + 92) = 0;
     }
+    /// <summary>Sets a pane's toggle (expand button) state, kept at +144 of the pane, and redraws the
+    /// pane when asked. Which pane shows is the layout's work.</summary>
     internal unsafe static void ebe(uint pane, bool show, bool redraw)
     {
-        if (pane != 0)
-            ShowWindow(*(int*)(pane + 32), show ? 5 : 0);
+        if (pane == 0)
+            return;
+        *(byte*)(pane + 144) = (byte)(show ? 1 : 0);
+        if (redraw)
+            InvalidateRect(*(int*)(pane + 32), null, 1);
     }
     internal unsafe static void ebe(int pane, bool show, bool redraw)
     {

@@ -54,10 +54,10 @@ internal unsafe partial class Module1
         *(uint*)((byte*)app + 4) = 0;
     }
 
-    /// <summary>A layout of two panes: shares, expanded and tabbed state, selected pane.</summary>
+    /// <summary>A layout of two panes, the child windows of the layout's window (its handle) in
+    /// the order they were made: shares, expanded and tabbed state, selected pane.</summary>
     internal class Layout
     {
-        internal readonly List<int> Panes = new List<int>();
         internal readonly double[] Share = { 0.5, 0.5 };
         internal readonly bool[] Expanded = new bool[2];
         internal bool Tabbed;
@@ -70,6 +70,35 @@ internal unsafe partial class Module1
         lock (Layouts)
             return Layouts.TryGetValue(layout, out Layout l) ? l : Layouts[layout] = new Layout();
     }
+    static List<int> LayoutPanes(int layout)
+    {
+        List<int> panes = new List<int>();
+        lock (Windows)
+            foreach (Win win in Windows.Values)
+                if (win.Parent == layout)
+                    panes.Add(win.Handle);
+        panes.Sort();
+        return panes;
+    }
+    /// <summary>Redraws the layout: tabbed, the selected pane fills the window and the other is
+    /// hidden; split, the panes share the window's height and both show.</summary>
+    static void ApplyLayout(int layout)
+    {
+        Win wnd = FindWindow(layout);
+        if (wnd == null)
+            return;
+        Layout l = LayoutOf(layout);
+        List<int> panes = LayoutPanes(layout);
+        int first = (int)(wnd.Height * l.Share[0]);
+        for (int i = 0; i < panes.Count && i < 2; i++)
+        {
+            if (l.Tabbed)
+                MoveWindow(panes[i], 0, 0, wnd.Width, wnd.Height);
+            else
+                MoveWindow(panes[i], 0, i == 0 ? 0 : first, wnd.Width, i == 0 ? first : wnd.Height - first);
+            ShowWindow(panes[i], !l.Tabbed || i == l.Selected ? 5 : 0);
+        }
+    }
     /// <summary>Whether layouts may show panes as tabs.</summary>
     internal static bool fcj()
     {
@@ -78,10 +107,11 @@ internal unsafe partial class Module1
     /// <summary>Sizes a pane to a share of the total.</summary>
     internal static void fcy(int layout, HWND__* pane, double total, double share, bool redraw)
     {
-        Layout l = LayoutOf(layout);
-        if (!l.Panes.Contains((int)pane))
-            l.Panes.Add((int)pane);
-        l.Share[l.Panes.IndexOf((int)pane)] = share;
+        int index = LayoutPanes(layout).IndexOf((int)pane);
+        if (index >= 0)
+            LayoutOf(layout).Share[index] = share;
+        if (redraw)
+            ApplyLayout(layout);
     }
     /// <summary>The share of a pane.</summary>
     internal static double fcz(int layout, int index)
@@ -92,6 +122,8 @@ internal unsafe partial class Module1
     internal static void fdc(int layout, int index, int flags, bool redraw)
     {
         LayoutOf(layout).Selected = index;
+        if (redraw)
+            ApplyLayout(layout);
     }
     /// <summary>Sets a pane's expanded state and whether the layout shows tabs.</summary>
     internal static void fdf(int layout, int index, bool expanded, bool tabbed, bool redraw)
@@ -99,6 +131,8 @@ internal unsafe partial class Module1
         Layout l = LayoutOf(layout);
         l.Expanded[index] = expanded;
         l.Tabbed = tabbed;
+        if (redraw)
+            ApplyLayout(layout);
     }
     internal const uint HelpNotifyCode = 2000;
     /// <summary>The views' help notification: WM_NOTIFY with the help code to the view's window.</summary>

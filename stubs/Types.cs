@@ -5,6 +5,7 @@ internal unsafe struct HDC__ { }
 internal unsafe struct HICON__ { }
 internal unsafe struct HINSTANCE__ { }
 internal unsafe struct tagPOINT { }
+[StructLayout(LayoutKind.Sequential, Size = 16)] internal unsafe struct tagRECT { }
 internal unsafe struct tagNMHDR { }
 internal unsafe struct tagMSG { }
 internal unsafe struct tagWINDOWPOS { }

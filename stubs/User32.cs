@@ -11,7 +11,7 @@ internal class Win
 {
     internal int Handle, Owner, Id, Parent, Thread, Style, X, Y, Width, Height, SelStart, SelEnd;
     internal string Text = "", Class;
-    internal bool Enabled = true, Visible;
+    internal bool Enabled = true, Visible, Invalid;
 }
 
 internal unsafe partial class Module1
@@ -163,6 +163,25 @@ internal unsafe partial class Module1
             return 0;
         win.X = x; win.Y = y; win.Width = cx; win.Height = cy;
         SendMessageW(hWnd, 5u, 0u, cx & 0xFFFF | cy << 16);
+        return 1;
+    }
+    internal static int GetClientRect(int hWnd, tagRECT* rect)
+    {
+        Win win = FindWindow(hWnd);
+        if (win == null)
+            return 0;
+        ((int*)rect)[0] = ((int*)rect)[1] = 0;
+        ((int*)rect)[2] = win.Width;
+        ((int*)rect)[3] = win.Height;
+        return 1;
+    }
+    /// <summary>Marks the window for repainting.</summary>
+    internal static int InvalidateRect(int hWnd, tagRECT* rect, int erase)
+    {
+        Win win = FindWindow(hWnd);
+        if (win == null)
+            return 0;
+        win.Invalid = true;
         return 1;
     }
     internal static int ShowWindow(int hWnd, int show)

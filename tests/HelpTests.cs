@@ -64,27 +64,35 @@ public unsafe class HelpTests
         Assert.Equal(0, *(int*)((byte*)info + 56));
     }
 
+    static void Toggle(byte* help, int offset)
+    {
+        int* header = stackalloc int[] { 0, 0, (int)Module1.HelpNotifyCode };
+        Module1.SendMessageW(Pane(help, offset).Handle, 78, 0, (int)header);
+    }
+    static string Shown(byte* help, int offset) => Pane(help, offset).Visible ? Pane(help, offset).Y + "+" + Pane(help, offset).Height + "x" + Pane(help, offset).Width : "hidden";
+
     [Fact]
     public void PaneToggleExpandsAndRestoresTheSplit()
     {
         byte* help = NewHelpWindow();
-        int layout = *(int*)(help + 160);
-        Module1.fcy(layout, (HWND__*)Pane(help, 132).Handle, 100, 0.3, false);
-        int* header = stackalloc int[] { 0, 0, (int)Module1.HelpNotifyCode };
-        int second = Pane(help, 148).Handle;
-        Module1.SendMessageW(second, 78, 0, (int)header);
+        Module1.fcy(*(int*)(help + 160), (HWND__*)Pane(help, 132).Handle, 100, 0.3, false);
+        Module1.MoveWindow(*(int*)(help + 32), 0, 0, 200, 100);
+        Toggle(help, 148);
         Assert.Equal(0, help[156]);
         Module1.eco(Info(help), 0, Str("a"), 1);
         Module1.eco(Info(help), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)1, Str("b"), 2);
         help[141] = 1;
-        Module1.SendMessageW(second, 78, 0, (int)header);
+        Toggle(help, 148);
         Assert.Equal(0, help[156]);
         help[141] = 0;
-        Module1.SendMessageW(second, 78, 0, (int)header);
-        var state = Module1.LayoutOf(layout);
-        Assert.Equal(new object[] { (byte)1, (byte)0, 0.3, 1, true, true }, new object[] { help[156], help[140], *(double*)(help + 168), state.Selected, state.Tabbed, Pane(help, 148).Visible });
-        Module1.SendMessageW(second, 78, 0, (int)header);
-        Assert.Equal(new object[] { (byte)0, false, 0.3, 0.7, false }, new object[] { help[156], state.Tabbed, state.Share[0], state.Share[1], Pane(help, 148).Visible });
+        foreach (int offset in new[] { 148, 132 })
+        {
+            Toggle(help, offset);
+            Assert.Equal(new[] { offset == 132 ? "0+100x200" : "hidden", offset == 148 ? "0+100x200" : "hidden" }, new[] { Shown(help, 132), Shown(help, 148) });
+            Assert.Equal(new[] { offset == 148 ? 1 : 0, offset == 148 ? 1 : 0 }, new[] { (int)(*(byte**)(help + 132))[144], (int)(*(byte**)(help + 148))[144] });
+            Toggle(help, offset);
+            Assert.Equal(new[] { "0+30x200", "30+70x200" }, new[] { Shown(help, 132), Shown(help, 148) });
+        }
     }
 
     static readonly List<int> notified = new List<int>();
