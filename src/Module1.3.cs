@@ -422,6 +422,12 @@ internal partial class Module1
     /// the item id at offset 12 of the source; if construction throws, the finally block returns
     /// the block; if allocation gave null, the method returns null.
     /// </summary>
+    internal static unsafe void Dispatch(CmxuNotifyTarget.NotifyAddItemDispatch* dispatch)
+    {
+        int target = *(int*)((byte*)dispatch + 4);
+        ((delegate*<int, __MIDL___MIDL_itf_niim_0000_0000_0001*, void>)(*(void***)target)[2])(target, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)dispatch + 12));
+    }
+
     internal static unsafe CmxuNotifyTarget.BaseDispatch* Clone(CmxuNotifyTarget.NotifyAddItemDispatch* source)
     {
         CmxuNotifyTarget.NotifyAddItemDispatch* copy = (CmxuNotifyTarget.NotifyAddItemDispatch*)@new(64u);
@@ -443,6 +449,12 @@ internal partial class Module1
             }
         }
         return (CmxuNotifyTarget.BaseDispatch*)result;
+    }
+
+    internal static unsafe void Dispatch(CmxuNotifyTarget.NotifyAddItemInterfaceDispatch* dispatch)
+    {
+        int target = *(int*)((byte*)dispatch + 4);
+        ((delegate*<int, ImxItemUI*, void>)(*(void***)target)[3])(target, (ImxItemUI*)(*(int*)((byte*)dispatch + 12)));
     }
 
     internal static unsafe CmxuNotifyTarget.BaseDispatch* Clone(CmxuNotifyTarget.NotifyAddItemInterfaceDispatch* source)
@@ -468,6 +480,12 @@ internal partial class Module1
         return (CmxuNotifyTarget.BaseDispatch*)result;
     }
 
+    internal static unsafe void Dispatch(CmxuNotifyTarget.NotifyRemoveItemDispatch* dispatch)
+    {
+        int target = *(int*)((byte*)dispatch + 4);
+        ((delegate*<int, __MIDL___MIDL_itf_niim_0000_0000_0001*, void>)(*(void***)target)[4])(target, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)dispatch + 12));
+    }
+
     internal static unsafe CmxuNotifyTarget.BaseDispatch* Clone(CmxuNotifyTarget.NotifyRemoveItemDispatch* source)
     {
         CmxuNotifyTarget.NotifyRemoveItemDispatch* copy = (CmxuNotifyTarget.NotifyRemoveItemDispatch*)@new(64u);
@@ -491,6 +509,12 @@ internal partial class Module1
         return (CmxuNotifyTarget.BaseDispatch*)result;
     }
 
+    internal static unsafe void Dispatch(CmxuNotifyTarget.NotifyRemovingItemDispatch* dispatch)
+    {
+        int target = *(int*)((byte*)dispatch + 4);
+        ((delegate*<int, __MIDL___MIDL_itf_niim_0000_0000_0001*, void>)(*(void***)target)[5])(target, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)dispatch + 12));
+    }
+
     internal static unsafe CmxuNotifyTarget.BaseDispatch* Clone(CmxuNotifyTarget.NotifyRemovingItemDispatch* source)
     {
         CmxuNotifyTarget.NotifyRemovingItemDispatch* copy = (CmxuNotifyTarget.NotifyRemovingItemDispatch*)@new(64u);
@@ -512,6 +536,12 @@ internal partial class Module1
             }
         }
         return (CmxuNotifyTarget.BaseDispatch*)result;
+    }
+
+    internal static unsafe void Dispatch(CmxuNotifyTarget.NotifyItemAttributeChangeDispatch* dispatch)
+    {
+        int target = *(int*)((byte*)dispatch + 4);
+        ((delegate*<int, __MIDL___MIDL_itf_niim_0000_0000_0001*, uint, uint*, void>)(*(void***)target)[6])(target, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)dispatch + 12), (uint)(*(int*)((byte*)dispatch + 64)), (uint*)(*(int*)((byte*)dispatch + 68)));
     }
 
     internal static unsafe CmxuNotifyTarget.BaseDispatch* Clone(CmxuNotifyTarget.NotifyItemAttributeChangeDispatch* source)
@@ -569,6 +599,12 @@ internal partial class Module1
         return (CmxuNotifyTarget.BaseDispatch*)result;
     }
 
+    internal static unsafe void Dispatch(CmxuNotifyTarget.NotifyDelayedSelectedDispatch* dispatch)
+    {
+        int target = *(int*)((byte*)dispatch + 4);
+        ((delegate*<int, __MIDL___MIDL_itf_niim_0000_0000_0001*, HWND__*, void>)(*(void***)target)[9])(target, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)dispatch + 12), (HWND__*)(*(int*)((byte*)dispatch + 64)));
+    }
+
     internal static unsafe void DispatchWindow(CmxuNotifyTarget.NotifyDelayedSelectedDispatch* dispatch, CmxuDispatchWnd* targetWnd)
     {
         // The notification is delivered only when the target window and the window stored in the
@@ -602,6 +638,12 @@ internal partial class Module1
         return (CmxuNotifyTarget.BaseDispatch*)result;
     }
 
+    internal static unsafe void Dispatch(CmxuNotifyTarget.NotifyUpdateUIDispatch* dispatch)
+    {
+        int target = *(int*)((byte*)dispatch + 4);
+        ((delegate*<int, __MIDL___MIDL_itf_niim_0000_0000_0001*, uint, _GUID*, uint, void>)(*(void***)target)[13])(target, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)dispatch + 12), (uint)(*(int*)((byte*)dispatch + 64)), (_GUID*)(*(int*)((byte*)dispatch + 72)), (uint)(*(int*)((byte*)dispatch + 68)));
+    }
+
     internal static unsafe CmxuNotifyTarget.BaseDispatch* Clone(CmxuNotifyTarget.NotifyUpdateUIDispatch* source)
     {
         CmxuNotifyTarget.NotifyUpdateUIDispatch* copy = (CmxuNotifyTarget.NotifyUpdateUIDispatch*)@new(76u);
@@ -627,6 +669,12 @@ internal partial class Module1
         return (CmxuNotifyTarget.BaseDispatch*)result;
     }
 
+    internal static unsafe void Dispatch(CmxuNotifyTarget.NotifyUpdateItemViewsDispatch* dispatch)
+    {
+        int target = *(int*)((byte*)dispatch + 4);
+        ((delegate*<int, __MIDL___MIDL_itf_niim_0000_0000_0001*, HWND__*, HWND__*, uint, uint, uint, void>)(*(void***)target)[14])(target, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)dispatch + 12), (HWND__*)(*(int*)((byte*)dispatch + 64)), (HWND__*)(*(int*)((byte*)dispatch + 68)), (uint)(*(int*)((byte*)dispatch + 72)), (uint)(*(int*)((byte*)dispatch + 76)), (uint)(*(int*)((byte*)dispatch + 80)));
+    }
+
     internal static unsafe CmxuNotifyTarget.BaseDispatch* Clone(CmxuNotifyTarget.NotifyUpdateItemViewsDispatch* source)
     {
         CmxuNotifyTarget.NotifyUpdateItemViewsDispatch* copy = (CmxuNotifyTarget.NotifyUpdateItemViewsDispatch*)@new(84u);
@@ -650,6 +698,12 @@ internal partial class Module1
         return (CmxuNotifyTarget.BaseDispatch*)result;
     }
 
+    internal static unsafe void Dispatch(CmxuNotifyTarget.NotifySetActiveHelpDispatch* dispatch)
+    {
+        int target = *(int*)((byte*)dispatch + 4);
+        ((delegate*<int, __MIDL___MIDL_itf_niim_0000_0000_0001*, HWND__*, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016, std.bd*, uint, void>)(*(void***)target)[15])(target, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)dispatch + 12), (HWND__*)(*(int*)((byte*)dispatch + 64)), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)(*(int*)((byte*)dispatch + 68)), (std.bd*)((byte*)dispatch + 72), (uint)(*(int*)((byte*)dispatch + 96)));
+    }
+
     internal static unsafe CmxuNotifyTarget.BaseDispatch* Clone(CmxuNotifyTarget.NotifySetActiveHelpDispatch* source)
     {
         CmxuNotifyTarget.NotifySetActiveHelpDispatch* copy = (CmxuNotifyTarget.NotifySetActiveHelpDispatch*)@new(100u);
@@ -671,6 +725,12 @@ internal partial class Module1
             }
         }
         return (CmxuNotifyTarget.BaseDispatch*)result;
+    }
+
+    internal static unsafe void Dispatch(CmxuNotifyTarget.NotifySetActiveViewHelpDispatch* dispatch)
+    {
+        int target = *(int*)((byte*)dispatch + 4);
+        ((delegate*<int, __MIDL___MIDL_itf_niim_0000_0000_0001*, _mxViewID, HWND__*, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016, std.bd*, uint, void>)(*(void***)target)[16])(target, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)dispatch + 12), *(_mxViewID*)((byte*)dispatch + 64), (HWND__*)(*(int*)((byte*)dispatch + 84)), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)(*(int*)((byte*)dispatch + 88)), (std.bd*)((byte*)dispatch + 92), (uint)(*(int*)((byte*)dispatch + 116)));
     }
 
     internal static unsafe CmxuNotifyTarget.BaseDispatch* Clone(CmxuNotifyTarget.NotifySetActiveViewHelpDispatch* source)

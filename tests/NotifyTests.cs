@@ -2,21 +2,35 @@ using System.Collections.Generic;
 using System.Threading;
 using Xunit;
 using static Native;
+using ID = __MIDL___MIDL_itf_niim_0000_0000_0001;
+using HelpType = __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016;
 
 public unsafe class NotifyTests
 {
     static readonly List<string> calls = new List<string>();
-    static void Begin(void* target) { calls.Add("begin"); }
-    static void End(void* target) { calls.Add("end"); }
-    static void Selected(void* target, __MIDL___MIDL_itf_niim_0000_0000_0001* id, HWND__* context, bool immediate) { calls.Add("selected " + ((byte*)id)[0] + " " + (int)context + " " + immediate); }
+    static int windowThread;
+    static void Call(string call) { calls.Add(Module1.GetCurrentThreadId() == windowThread ? call : call + " on another thread"); }
+    static void Begin(void* t) => Call("begin");
+    static void End(void* t) => Call("end");
+    static void Add(void* t, ID* id) => Call("add " + *(byte*)id);
+    static void AddUI(void* t, ImxItemUI* item) => Call("add item " + (int)item);
+    static void Remove(void* t, ID* id) => Call("remove " + *(byte*)id);
+    static void Removing(void* t, ID* id) => Call("removing " + *(byte*)id);
+    static void Attributes(void* t, ID* id, uint count, uint* attributes) => Call($"attributes {*(byte*)id} {count} {(int)attributes}");
+    static void Selected(void* t, ID* id, HWND__* context, bool immediate) => Call($"selected {*(byte*)id} {(int)context} {immediate}");
+    static void Delayed(void* t, ID* id, HWND__* context) => Call($"delayed {*(byte*)id} {(int)context}");
+    static void UpdateUI(void* t, ID* id, uint action, _GUID* extra, uint data) => Call($"update ui {*(byte*)id} {action} {(int)extra} {data}");
+    static void UpdateViews(void* t, ID* id, HWND__* context, HWND__* sibling, uint msg, uint p1, uint p2) => Call($"update views {*(byte*)id} {(int)context} {(int)sibling} {msg} {p1} {p2}");
+    static void Help(void* t, ID* id, HWND__* context, HelpType type, std.bd* path, uint help) => Call($"help {*(byte*)id} {(int)context} {type} {Text(path)} {help}");
+    static void ViewHelp(void* t, ID* id, _mxViewID view, HWND__* context, HelpType type, std.bd* path, uint help) => Call($"view help {*(byte*)id} {((int*)&view)[4]} {(int)context} {type} {Text(path)} {help}");
     static void* Target()
     {
-        void** vtable = (void**)Block<int>(17 * 4);
-        for (int i = 0; i < 17; i++)
-            vtable[i] = Module1.NotifyTargetVtable[i];
-        vtable[0] = (delegate*<void*, void>)&Begin;
-        vtable[1] = (delegate*<void*, void>)&End;
-        vtable[8] = (delegate*<void*, __MIDL___MIDL_itf_niim_0000_0000_0001*, HWND__*, bool, void>)&Selected;
+        void** vtable = (void**)Module1.AfxMakeVtable((nint)(delegate*<void*, void>)&Begin, (nint)(delegate*<void*, void>)&End, (nint)(delegate*<void*, ID*, void>)&Add,
+            (nint)(delegate*<void*, ImxItemUI*, void>)&AddUI, (nint)(delegate*<void*, ID*, void>)&Remove, (nint)(delegate*<void*, ID*, void>)&Removing,
+            (nint)(delegate*<void*, ID*, uint, uint*, void>)&Attributes, 0, (nint)(delegate*<void*, ID*, HWND__*, bool, void>)&Selected,
+            (nint)(delegate*<void*, ID*, HWND__*, void>)&Delayed, 0, 0, 0, (nint)(delegate*<void*, ID*, uint, _GUID*, uint, void>)&UpdateUI,
+            (nint)(delegate*<void*, ID*, HWND__*, HWND__*, uint, uint, uint, void>)&UpdateViews, (nint)(delegate*<void*, ID*, HWND__*, HelpType, std.bd*, uint, void>)&Help,
+            (nint)(delegate*<void*, ID*, _mxViewID, HWND__*, HelpType, std.bd*, uint, void>)&ViewHelp);
         void** target = (void**)Block<int>(8);
         *target = vtable;
         return target;
@@ -79,48 +93,66 @@ public unsafe class NotifyTests
             Module1.DispatchMessageW((tagMSG*)msg);
     }
 
+    /// <summary>The dispatch's DispatchWindow (vtable slot 2) hands it to the dispatch window.</summary>
+    static void Deliver(int dispatch, int wnd) => ((delegate*<int, int, void>)(*(void***)dispatch)[2])(dispatch, wnd);
+
     [Fact]
-    public void DispatchesReachTheTarget()
+    public void EveryKindCallsTheTargetOnTheWindowThread()
     {
-        void* target = Target();
+        windowThread = Module1.GetCurrentThreadId();
+        byte* wnd = Block<byte>(132);
+        *(void***)wnd = Module1.DispatchWndVtable;
+        *(void**)(wnd + 128) = Target();
+        Module1.AfxCreateWindow((CWnd*)wnd, 0, null, 0);
+        int hWnd = *(int*)(wnd + 32);
+        var id = Id(6);
+        std.bd* path = Str("a.chm");
+        _mxViewID* view = Block<_mxViewID>(20);
+        ((int*)view)[4] = 3;
         int* mxs = Block<int>(16), ui = Block<int>(16);
         *(void***)mxs = Module1.BeginChangesMXSDispatchVtable;
         *(void***)ui = Module1.BeginChangesUIDispatchVtable;
-        mxs[1] = ui[1] = (int)target;
         mxs[3] = 1;
-        Module1.Dispatch((CmxuNotifyTarget.NotifyBeginChangesMXSDispatch*)mxs);
-        Module1.Dispatch((CmxuNotifyTarget.NotifyBeginChangesUIDispatch*)ui);
+        var kinds = new (int dispatch, string call)[]
+        {
+            ((int)mxs, "begin"),
+            ((int)ui, "end"),
+            ((int)Module1.dtc(Block<CmxuNotifyTarget.NotifyAddItemDispatch>(64), id), "add 6"),
+            ((int)Module1.dtj(Block<CmxuNotifyTarget.NotifyAddItemInterfaceDispatch>(16), 77), "add item 77"),
+            ((int)Module1.dto(Block<CmxuNotifyTarget.NotifyRemoveItemDispatch>(64), id), "remove 6"),
+            ((int)Module1.dtv(Block<CmxuNotifyTarget.NotifyRemovingItemDispatch>(64), id), "removing 6"),
+            ((int)Module1.duc(Block<CmxuNotifyTarget.NotifyItemAttributeChangeDispatch>(72), id, 2, 500), "attributes 6 2 500"),
+            ((int)Module1.duj(Block<CmxuNotifyTarget.NotifyItemSelectedDispatch>(72), id, 33, true), "selected 6 33 True"),
+            ((int)Module1.duo(Block<CmxuNotifyTarget.NotifyDelayedSelectedDispatch>(68), id, hWnd), "delayed 6 " + hWnd),
+            ((int)Module1.duu(Block<CmxuNotifyTarget.NotifyUpdateUIDispatch>(76), id, 5, 600, 7), "update ui 6 5 600 7"),
+            ((int)Module1.dva(Block<CmxuNotifyTarget.NotifyUpdateItemViewsDispatch>(84), id, 302, 303, 8, 9, 10), "update views 6 302 303 8 9 10"),
+            ((int)Module1.dvf(Block<CmxuNotifyTarget.NotifySetActiveHelpDispatch>(100), id, 304, (HelpType)1, path, 11), "help 6 304 1 a.chm 11"),
+            ((int)Module1.dvk(Block<CmxuNotifyTarget.NotifySetActiveViewHelpDispatch>(120), id, *view, 305, (HelpType)2, path, 12), "view help 6 3 305 2 a.chm 12"),
+        };
+        foreach (var (dispatch, call) in kinds)
+            foreach (bool fromOtherThread in new[] { false, true })
+            {
+                calls.Clear();
+                int window = (int)wnd;
+                if (fromOtherThread)
+                {
+                    var other = new Thread(() => Deliver(dispatch, window));
+                    other.Start();
+                    other.Join();
+                }
+                else
+                    Deliver(dispatch, window);
+                Assert.Empty(calls);
+                RunMessages();
+                Assert.Equal(new[] { call }, calls.ToArray());
+            }
 
-        byte* wnd = Block<byte>(132);
-        *(void***)wnd = Module1.DispatchWndVtable;
-        *(void**)(wnd + 128) = target;
-        Module1.AfxCreateWindow((CWnd*)wnd, 0, null, 0);
-        var selected = Module1.duj(Block<CmxuNotifyTarget.NotifyItemSelectedDispatch>(72), Id(6), 33, true);
-        Module1.dsf((CmxuNotifyTarget.BaseDispatch*)selected, (CmxuDispatchWnd*)wnd);
-        Assert.Equal(2, calls.Count);
-        RunMessages();
-        Assert.Equal(new[] { "begin", "end", "selected 6 33 True" }, calls.ToArray());
-
-        int blocks = Module1.HeapBlocks;
-        int otherWindow = 0;
-        var other = new Thread(() => otherWindow = Module1.CreateWindowRow(0, 0, 0, 0, null));
-        other.Start();
-        other.Join();
-        var delayed = Module1.duo(Block<CmxuNotifyTarget.NotifyDelayedSelectedDispatch>(68), Id(7), otherWindow);
-        Module1.DispatchWindow(delayed, (CmxuDispatchWnd*)wnd);
+        int blocks = Module1.HeapBlocks, otherWindow = 0;
+        var maker = new Thread(() => otherWindow = Module1.CreateWindowRow(0, 0, 0, 0, null));
+        maker.Start();
+        maker.Join();
+        Module1.DispatchWindow(Module1.duo(Block<CmxuNotifyTarget.NotifyDelayedSelectedDispatch>(68), id, otherWindow), (CmxuDispatchWnd*)wnd);
         Assert.Equal(blocks, Module1.HeapBlocks);
-        *(int*)((byte*)delayed + 64) = *(int*)(wnd + 32);
-        Module1.DispatchWindow(delayed, (CmxuDispatchWnd*)wnd);
-        Assert.Equal(blocks + 1, Module1.HeapBlocks);
-        RunMessages();
-        Assert.Equal(blocks, Module1.HeapBlocks);
-        Assert.Equal(3, calls.Count);
-
-        *(void***)target = Module1.NotifyTargetVtable;
-        *(void**)((byte*)selected + 4) = target;
-        Module1.Dispatch((CmxuNotifyTarget.NotifyBeginChangesMXSDispatch*)mxs);
-        Module1.Dispatch(selected);
-        Assert.Equal(3, calls.Count);
     }
 
     [Fact]
