@@ -73,7 +73,7 @@ internal partial class Module1
             return;
         char* text = *(char**)source;
         free(*(void**)d);
-        *(IntPtr*)d = text == null ? IntPtr.Zero : CopyToHeap(ToNETString(text));
+        *(char**)d = _wcsdup(text);
     }
     /// <summary>memcpy_s: 0, 22 for a null pointer, 34 when count exceeds the destination (zeroed).</summary>
     internal unsafe static int com(void* dest, uint destBytes, void* src, uint count)
@@ -267,10 +267,8 @@ internal partial class Module1
             ReleaseDC(*(int*)((long)d + 12), *(int*)((long)d + 4));
         *(int*)((long)d + 4) = 0;
     }
-    /// <summary>At exit: the window classes this DLL registered are unregistered.</summary>
+    /// <summary>At exit: nothing is left to release; MFC unregisters the window classes it registered.</summary>
     internal static void ceu()
     {
-        lock (WindowClasses)
-            WindowClasses.Clear();
     }
 }

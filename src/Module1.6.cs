@@ -111,12 +111,10 @@ internal partial class Module1
     /// <summary>The newest dialog window (no control id) under the wizard: the page just made.</summary>
     unsafe static int NewestPageWindow(int wizardWnd)
     {
-        int found = 0;
-        lock (Windows)
-            foreach (Win win in Windows.Values)
-                if (win.Parent == wizardWnd && win.Id == 0 && win.Handle > found)
-                    found = win.Handle;
-        return found;
+        int child = GetWindow(wizardWnd, 5U); // GW_CHILD: the top of the Z order, the newest
+        while (child != 0 && GetDlgCtrlID(child) != 0)
+            child = GetWindow(child, 2U); // GW_HWNDNEXT
+        return child;
     }
     internal unsafe static int cka(int d, ImxCreateNewPage* page)
     {
@@ -151,8 +149,9 @@ internal partial class Module1
         *(int*)(d + 320) = NewestPageWindow(*(int*)(d + 32));
         // The title is the page window's text.
         free(*(void**)current);
-        Win pageWnd = FindWindow(*(int*)(d + 320));
-        *(IntPtr*)current = pageWnd == null ? IntPtr.Zero : CopyToHeap(pageWnd.Text);
+        int length = GetWindowTextLengthW(*(int*)(d + 320));
+        *(char**)current = (char*)malloc((uint)(length * 2 + 2));
+        GetWindowTextW(*(int*)(d + 320), *(char**)current, length + 1);
         int hr = PageCall((int)page, 4);
         ShowWindow(*(int*)(d + 320), 1);
         ckh((CmxuCreateNewWizard*)d);
@@ -244,17 +243,20 @@ internal partial class Module1
     /// <summary>The current page fills the client area above the buttons.</summary>
     internal unsafe static void ckh(CmxuCreateNewWizard* d)
     {
-        Win wizard = FindWindow(*(int*)((long)d + 32));
-        if (wizard == null || *(int*)((long)d + 320) == 0)
+        int* client = stackalloc int[4];
+        int* button = stackalloc int[4];
+        if (*(int*)((long)d + 320) == 0 || GetClientRect(*(int*)((long)d + 32), (tagRECT*)client) == 0)
             return;
-        int top = wizard.Height;
+        int top = client[3];
         for (int offset = 368; offset <= 880; offset += 128)
         {
-            Win button = FindWindow(*(int*)((long)d + offset + 32));
-            if (button != null && button.Height > 0 && button.Y < top)
-                top = button.Y;
+            if (GetWindowRect(*(int*)((long)d + offset + 32), (tagRECT*)button) == 0 || button[3] <= button[1])
+                continue;
+            ScreenToClient(*(int*)((long)d + 32), (tagPOINT*)button);
+            if (button[1] < top)
+                top = button[1];
         }
-        MoveWindow(*(int*)((long)d + 320), 0, 0, wizard.Width, top);
+        MoveWindow(*(int*)((long)d + 320), 0, 0, client[2], top);
     }
     /// <summary>The start page's OnActivate shows its window; finishing and cancelling need nothing more.</summary>
     internal unsafe static int cgj(int d)

@@ -8,7 +8,8 @@ internal partial class Module1
     // Explorer frame (720 bytes): CWnd, +308 the help-displayed byte, +312 the help window,
     // +336 the active item, +476 the project (the host app), +687 the update byte, +700 the
     // managed frame's handle, +704 its delegate map (proxy handle at +708), +712 the active view.
-    // Context (20 bytes): +0 the command line, +4 the flags, +8 the host app, +12 the frame.
+    // Context (20 bytes): +0 the command line, +4 the flags, +8 the host app, +12 the frame, +16
+    // its thread's handle.
     internal const uint WM_GETACTIVEITEM = 1130, WM_UPDATEFRAME = 1134, WM_ISMENUSHOWN = 1141, WM_GETUITHREAD = 1142;
     internal unsafe static HICON__* bed;
     internal static int btx;
@@ -62,10 +63,7 @@ internal partial class Module1
         int hWnd = *(int*)msg;
         if (onlyThisThread && GetWindowThreadProcessId(hWnd, 0) != GetCurrentThreadId())
             return false;
-        for (Win win = FindWindow(hWnd); win != null; win = FindWindow(win.Parent))
-            if (win.Handle == *(int*)((long)d + 32))
-                return true;
-        return false;
+        return hWnd == *(int*)((long)d + 32) || IsChild(*(int*)((long)d + 32), hWnd) != 0;
     }
     internal unsafe static void ejm(CmxuExplorerFrame* d, ViewInfo view)
     {
@@ -121,10 +119,11 @@ internal partial class Module1
     internal unsafe static void* MaxCreateThread3(sbyte* _commandLine, int flags, ImxApp* theApp)
     {
         int* context = (int*)calloc(1U, 20U);
-        context[0] = (int)CopyToHeap(_commandLine == null ? "" : new string(_commandLine));
+        context[0] = _commandLine == null ? 0 : (int)_strdup(_commandLine);
         context[1] = flags;
         context[2] = (int)theApp;
-        new Thread(() => ContextThreadProc(context)) { IsBackground = true }.Start();
+        uint threadId;
+        context[4] = CreateThread(null, 0U, &ContextThreadProc, context, 0U, &threadId);
         return context;
     }
     /// <summary>The context's run: creates the frame, runs this thread's messages until WM_QUIT, destroys the frame.</summary>

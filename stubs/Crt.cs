@@ -12,6 +12,7 @@ internal unsafe partial class Module1
     [DllImport("libc")] internal static extern void* memmove(void* dest, void* src, uint count);
     [DllImport("libc")] internal static extern uint malloc_usable_size(void* p);
     [DllImport("libc")] internal static extern void* memset(void* dest, int value, uint count);
+    [DllImport("libc", EntryPoint = "strdup")] internal static extern sbyte* _strdup(sbyte* text);
 
     /// <summary>_wcsdup: a heap copy of a 16-bit wide string (libc's wchar_t is 32 bits).</summary>
     internal static char* _wcsdup(char* text)

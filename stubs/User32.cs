@@ -165,6 +165,66 @@ internal unsafe partial class Module1
         SendMessageW(hWnd, 5u, 0u, cx & 0xFFFF | cy << 16);
         return 1;
     }
+    /// <summary>GW_CHILD (5): the child at the top of the Z order, the newest; GW_HWNDNEXT (2): the
+    /// sibling below, the next older.</summary>
+    internal static int GetWindow(int hWnd, uint cmd)
+    {
+        Win win = FindWindow(hWnd);
+        if (win == null)
+            return 0;
+        int parent = cmd == 5u ? hWnd : win.Parent, below = cmd == 5u ? int.MaxValue : hWnd, found = 0;
+        lock (Windows)
+            foreach (Win sibling in Windows.Values)
+                if (sibling.Parent == parent && sibling.Handle < below && sibling.Handle > found)
+                    found = sibling.Handle;
+        return found;
+    }
+    internal static int GetDlgCtrlID(int hWnd)
+    {
+        Win win = FindWindow(hWnd);
+        return win == null ? 0 : win.Id;
+    }
+    internal static int IsChild(int parent, int hWnd)
+    {
+        for (Win win = FindWindow(FindWindow(hWnd)?.Parent ?? 0); win != null; win = FindWindow(win.Parent))
+            if (win.Handle == parent)
+                return 1;
+        return 0;
+    }
+    internal static int GetWindowTextLengthW(int hWnd)
+    {
+        Win win = FindWindow(hWnd);
+        return win == null ? 0 : win.Text.Length;
+    }
+    /// <summary>Copies up to max - 1 characters of the text and a terminator; returns the count.</summary>
+    internal static int GetWindowTextW(int hWnd, char* buffer, int max)
+    {
+        Win win = FindWindow(hWnd);
+        if (max <= 0)
+            return 0;
+        int count = win == null ? 0 : Math.Min(win.Text.Length, max - 1);
+        for (int i = 0; i < count; i++)
+            buffer[i] = win.Text[i];
+        buffer[count] = '\0';
+        return count;
+    }
+    /// <summary>The window's rectangle in screen coordinates (each window's origin adds its parent's).</summary>
+    internal static int GetWindowRect(int hWnd, tagRECT* rect)
+    {
+        Win win = FindWindow(hWnd);
+        if (win == null)
+            return 0;
+        int* r = (int*)rect;
+        r[0] = r[1] = 0;
+        for (Win w = win; w != null; w = FindWindow(w.Parent))
+        {
+            r[0] += w.X;
+            r[1] += w.Y;
+        }
+        r[2] = r[0] + win.Width;
+        r[3] = r[1] + win.Height;
+        return 1;
+    }
     internal static int GetClientRect(int hWnd, tagRECT* rect)
     {
         Win win = FindWindow(hWnd);
@@ -259,11 +319,28 @@ internal unsafe partial class Module1
                 lastError = 6; // ERROR_INVALID_HANDLE
                 return 0;
             }
-            int handle = 0x30000 + threadHandles.Count;
-            threadHandles[handle] = thread;
-            *(int*)target = handle;
+            *(int*)target = NewThreadHandle(thread);
             return 1;
         }
+    }
+    static int NewThreadHandle(Thread thread)
+    {
+        lock (threadHandles)
+        {
+            int handle = 0x30000 + threadHandles.Count;
+            threadHandles[handle] = thread;
+            return handle;
+        }
+    }
+    /// <summary>Starts a real thread that runs the routine with its parameter; returns its handle.</summary>
+    internal static int CreateThread(void* attributes, uint stackSize, delegate*<void*, uint> start, void* parameter, uint flags, uint* threadId)
+    {
+        IntPtr routine = (IntPtr)start, argument = (IntPtr)parameter;
+        Thread thread = new Thread(() => ((delegate*<void*, uint>)routine)((void*)argument)) { IsBackground = true };
+        if (threadId != null)
+            *threadId = (uint)thread.ManagedThreadId;
+        thread.Start();
+        return NewThreadHandle(thread);
     }
     internal static Thread ThreadFromHandle(int handle)
     {

@@ -31,7 +31,9 @@ public unsafe class WizardTests
         int* page = Block<int>(8);
         *(void***)page = pageVtable;
         page[1] = number;
-        Module1.AfxCreateWindow((CWnd*)Module1.ConstructWnd(Block<CmxuWnd>(128)), 0x40000000, (HWND__*)wizardWnd, 0);
+        var wnd = (CWnd*)Module1.ConstructWnd(Block<CmxuWnd>(128));
+        Module1.AfxCreateWindow(wnd, 0x40000000, (HWND__*)wizardWnd, 0);
+        Module1.fac(wnd, W("page " + number));
         return (ImxCreateNewPage*)page;
     }
     static Win Control(byte* wizard, int offset) => Module1.FindWindow(*(int*)(wizard + offset + 32));
@@ -59,7 +61,7 @@ public unsafe class WizardTests
         Assert.Equal(new object[] { 11012, 400, 270, 400, 270, 400, 270, false, true }, new object[] { startList.Id, startPage.Width, startPage.Height, startList.Width, startList.Height, page1.Width, page1.Height, startPage.Visible, page1.Visible });
 
         Click(11010);
-        Assert.Equal(2, Current(wizard));
+        Assert.Equal(new object[] { 2, "page 1" }, new object[] { Current(wizard), Module1.ToNETString(*(char**)(*(int*)(wizard + 288) + 12)) });
         Module1.SiteSetButtons(site, 16);
         Assert.Equal(new[] { false, true, true }, new[] { Control(wizard, 752).Enabled, Control(wizard, 496).Enabled, Control(wizard, 880).Enabled });
         Click(11015);
