@@ -243,11 +243,11 @@ internal partial class Module1
         SimpleMapRemoveAll((ATL.bj*)d);
         return 0;
     }
-    /// <summary>The registry script is a resource, and this DLL has none: the lookup fails.</summary>
+    /// <summary>The registry script is a "REGISTRY" resource of this DLL; a failed lookup gives its error as an HRESULT.</summary>
     internal unsafe static int cqu(ATL.CAtlModule* d, char* lpszRes, int bRegister, ATL._ATL_REGMAP_ENTRY* pMapEntries)
     {
-        SetLastError(1813); // ERROR_RESOURCE_TYPE_NOT_FOUND
-        return LastErrorToHResult();
+        fixed (char* type = "REGISTRY")
+            return FindResourceW(AfxGetResourceHandle(), lpszRes, type) == null ? LastErrorToHResult() : 0;
     }
     internal unsafe static int cqu(ATL.CAtlModule* d, uint nResID, int bRegister, ATL._ATL_REGMAP_ENTRY* pMapEntries)
     {

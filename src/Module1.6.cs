@@ -11,6 +11,12 @@ internal partial class Module1
         [IDD_CREATENEW_START] = new[] { 400, 260, 11012, 0, 0, 400, 260 },
         [IDD_RENAME_ITEM] = new[] { 240, 60, 11141, 10, 20, 220, 22 },
     };
+    // The DLL's other resources: resource type -> id -> data. Icon 11000 (RT_ICON) is a blank 16x16
+    // placeholder: its width and height, every pixel transparent.
+    internal static readonly System.Collections.Generic.Dictionary<int, System.Collections.Generic.Dictionary<int, int[]>> Resources = new System.Collections.Generic.Dictionary<int, System.Collections.Generic.Dictionary<int, int[]>>
+    {
+        [3] = new System.Collections.Generic.Dictionary<int, int[]> { [11000] = new[] { 16, 16 } },
+    };
 
     // Vtables (GetMessageMap, DoDataExchange, OnInitDialog, PostNcDestroy, PreCreateWindow) and the COM vtables of
     // the wizard's site (IUnknown, then the Site* methods) and page wrapper (IUnknown, then PageWrapper*).
@@ -22,6 +28,24 @@ internal partial class Module1
     internal unsafe static readonly void** ViewCacheVtable = AfxMakeVtable((nint)(delegate*<CmxuViewCache*, AFX_MSGMAP*>)&ViewCacheGetMessageMap, 0, 0, 0);
     internal unsafe static readonly void** WizardSiteVtable = AfxMakeVtable(0, 0, 0, (nint)(delegate*<CmxuCreateNewWizardSite*, ImxCreateNewPage*, int>)&SiteAddPage, (nint)(delegate*<CmxuCreateNewWizardSite*, uint, int>)&SiteSetButtons, (nint)(delegate*<CmxuCreateNewWizardSite*, int>)&SiteClose, (nint)(delegate*<CmxuCreateNewWizardSite*, int>)&SiteGoNext, (nint)(delegate*<CmxuCreateNewWizardSite*, int>)&SiteGoBack, (nint)(delegate*<CmxuCreateNewWizardSite*, ImxCreateNewWizard2*, _GUID*, _mxCreateCookie*, void>)&SiteSwitchProvider);
     internal unsafe static readonly void** PageWrapperVtable = AfxMakeVtable(0, 0, 0, (nint)(delegate*<CmxuCreateNewPageWrapper*, _mxCreateCookie*, int>)&PageWrapperSetCookie, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnActivate, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnDeactivate, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnBack, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnNext, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnFinish, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnCancel, (nint)(delegate*<CmxuCreateNewPageWrapper*, int>)&PageWrapperOnHelp);
+
+    // The DLL's load: its global initializers run once and the app is constructed (CWinApp's
+    // constructor makes it the module's app); the app is destroyed at exit, as MFC's global app is.
+    internal unsafe static readonly CniTiming* Timing = (CniTiming*)calloc(1u, (uint)sizeof(CniTiming));
+    internal unsafe static readonly CNImswUIApp* TheApp = (CNImswUIApp*)calloc(1u, (uint)sizeof(CNImswUIApp));
+    unsafe static Module1()
+    {
+        RegisterExitHandler();
+        InitializeTiming(Timing);
+        RegisterTimingCleanup();
+        edj();
+        ConstructWinApp((CWinApp*)TheApp);
+        _atexit_m(&DestroyTheApp);
+    }
+    internal unsafe static void DestroyTheApp()
+    {
+        DestroyApp(TheApp);
+    }
 
     // Constructors: the object's storage is zeroed, then its vtables and links are set.
     internal unsafe static CmxuCreateNewWizard* ConstructWizard(CmxuCreateNewWizard* d)

@@ -163,7 +163,7 @@ namespace ATL
 }
 
 internal unsafe struct CDib { }
-internal unsafe struct CNImswUIApp { }
+[StructLayout(LayoutKind.Sequential, Size = 256)] internal unsafe struct CNImswUIApp { }
 internal unsafe struct CmxCmdID { }
 internal unsafe struct CmxMaxApp { }
 internal unsafe struct CmxuActionStack { }

@@ -88,17 +88,18 @@ internal unsafe partial class Module1
     {
         dtor(p);
     }
+    /// <summary>COM task memory is libc's heap (as Mono's); null when the memory can't be had.</summary>
     internal static void* CoTaskMemAlloc(uint size)
     {
-        return (void*)Marshal.AllocCoTaskMem((int)size);
+        return malloc(size);
     }
     internal static void* CoTaskMemRealloc(void* p, uint size)
     {
-        return (void*)Marshal.ReAllocCoTaskMem((IntPtr)p, (int)size);
+        return realloc(p, size);
     }
     internal static void CoTaskMemFree(void* p)
     {
-        Marshal.FreeCoTaskMem((IntPtr)p);
+        free(p);
     }
     internal static void SysFreeString(uint bstr)
     {
@@ -108,10 +109,15 @@ internal unsafe partial class Module1
     {
         return *(uint*)(bstr - 4) / 2;
     }
-    /// <summary>_com_util::ConvertStringToBSTR</summary>
+    /// <summary>_com_util::ConvertStringToBSTR: the text is in the ANSI code page.</summary>
     internal static int fch(sbyte* text)
     {
-        return text == null ? 0 : (int)Marshal.StringToBSTR(new string(text));
+        if (text == null)
+            return 0;
+        int length = 0;
+        while (text[length] != 0)
+            length++;
+        return (int)Marshal.StringToBSTR(new string(text, 0, length, AnsiCodePage));
     }
     internal static void _com_issue_error(int hr)
     {

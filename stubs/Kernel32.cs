@@ -42,12 +42,15 @@ internal unsafe partial class Module1
     {
         return Monitor.IsEntered(Section(section));
     }
+    /// <summary>The ANSI code page (CP_ACP): Windows-1252.</summary>
+    internal static readonly Encoding AnsiCodePage = Encoding.GetEncoding(1252);
     internal static int MultiByteToWideChar(uint codePage, uint flags, sbyte* source, int sourceLength, char* dest, int destLength)
     {
         Encoding encoding;
         switch (codePage)
         {
-            case 0: case 1252: case 28591: encoding = Encoding.GetEncoding(28591); break;
+            case 0: case 1252: encoding = AnsiCodePage; break;
+            case 28591: encoding = Encoding.GetEncoding(28591); break;
             case 65001: encoding = Encoding.UTF8; break;
             default:
                 SetLastError(87);
@@ -64,6 +67,22 @@ internal unsafe partial class Module1
         for (int i = 0; i < text.Length; i++)
             dest[i] = text[i];
         return text.Length;
+    }
+    /// <summary>FindResourceW: a resource of this DLL (src/), by type and id; a type or name given as a
+    /// string is none of them.</summary>
+    internal static void* FindResourceW(HINSTANCE__* module, char* name, char* type)
+    {
+        if (module != DllInstance || !Resources.TryGetValue((int)type, out var ids))
+        {
+            SetLastError(1813); // ERROR_RESOURCE_TYPE_NOT_FOUND
+            return null;
+        }
+        if (!ids.ContainsKey((int)name))
+        {
+            SetLastError(1814); // ERROR_RESOURCE_NAME_NOT_FOUND
+            return null;
+        }
+        return (void*)(((int)type << 16) | (int)name);
     }
     [ThreadStatic] internal static int OleInitCount;
     internal static int OleInitialize(void* reserved)

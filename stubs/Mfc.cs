@@ -292,15 +292,33 @@ internal unsafe partial class Module1
             WindowClasses[name] = (int)cursor;
         return (char*)Marshal.StringToHGlobalUni(name);
     }
-    static readonly AFX_MODULE_STATE* moduleState = (AFX_MODULE_STATE*)calloc(1u, 64u);
+    /// <summary>This DLL's instance handle.</summary>
+    internal static readonly HINSTANCE__* DllInstance = (HINSTANCE__*)0x10000000;
+    /// <summary>The module state: the app at +4, the instance and resource handles at +8 and +12.</summary>
+    static readonly AFX_MODULE_STATE* moduleState = NewModuleState();
+    static AFX_MODULE_STATE* NewModuleState()
+    {
+        int* state = (int*)calloc(1u, 64u);
+        state[2] = state[3] = (int)DllInstance;
+        return (AFX_MODULE_STATE*)state;
+    }
     internal static AFX_MODULE_STATE* AfxGetModuleState()
     {
         return moduleState;
     }
-    /// <summary>The module that holds the resource: this DLL's instance handle.</summary>
+    internal static HINSTANCE__* AfxGetResourceHandle()
+    {
+        return (HINSTANCE__*)((int*)moduleState)[3];
+    }
+    /// <summary>The module that holds the resource; null, with the lookup's error, when none does.</summary>
     internal static HINSTANCE__* AfxFindResourceHandle(int id, int type)
     {
-        return (HINSTANCE__*)0x10000000;
+        return FindResourceW(AfxGetResourceHandle(), (char*)id, (char*)type) != null ? AfxGetResourceHandle() : null;
+    }
+    /// <summary>CWinApp's constructor: the module's app is this one.</summary>
+    internal static void ConstructWinApp(CWinApp* app)
+    {
+        *(int*)((byte*)moduleState + 4) = (int)app;
     }
     /// <summary>CWinApp's destructor: the module no longer has this app.</summary>
     internal static void fbs(CWinApp* app)

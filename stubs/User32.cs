@@ -272,14 +272,11 @@ internal unsafe partial class Module1
         return (HICON__*)currentCursor;
     }
     internal static readonly List<int[]> Icons = new List<int[]>();
-    /// <summary>Loads an image resource of the module; the table keeps its id, type and size.</summary>
+    /// <summary>Loads an image resource of the module (a bitmap, icon or cursor); the table keeps its id, type and size.</summary>
     internal static void* LoadImageW(HINSTANCE__* instance, int id, uint type, int cx, int cy, uint flags)
     {
-        if (instance == null)
-        {
-            lastError = 1813; // ERROR_RESOURCE_TYPE_NOT_FOUND
+        if (FindResourceW(instance, (char*)id, (char*)new[] { 2, 3, 1 }[type]) == null)
             return null;
-        }
         lock (Icons)
         {
             Icons.Add(new[] { id, (int)type, cx, cy });

@@ -76,6 +76,7 @@ public unsafe class HelperTests
         Module1.ParseBufferFree(parse);
         Assert.Equal(200, *(int*)((byte*)Module1.ParseBufferInit(parse, 200) + 4));
         Module1.ParseBufferFree(parse);
+        Assert.True(*(void**)((byte*)Module1.ParseBufferInit(parse, 0x7fffffff) + 8) == null);
         ATL.bj* map = Block<ATL.bj>(12);
         char* key = W("k"), value = W("v");
         Assert.Equal(1, Module1.SimpleMapAdd(map, &key, &value));
@@ -88,11 +89,11 @@ public unsafe class HelperTests
     [Fact]
     public void TextConvertsAndEscapes()
     {
-        foreach (string text in new[] { "caf\u00e9", new string('\u00e9', 200) })
+        foreach (string text in new[] { "\u20ac\u201cA\u201d caf\u00e9", new string('\u00e9', 200) })
             foreach (uint codePage in new uint[] { 0, 65001 })
             {
                 ATL.jh* buffer = Block<ATL.jh>(4 + 256);
-                byte[] bytes = codePage == 0 ? System.Text.Encoding.GetEncoding(28591).GetBytes(text + "\0") : Utf8(text);
+                byte[] bytes = codePage == 0 ? System.Text.Encoding.GetEncoding(1252).GetBytes(text + "\0") : Utf8(text);
                 fixed (byte* source = bytes)
                     Module1.ConversionBufferInit(buffer, (sbyte*)source, codePage);
                 Assert.Equal(text, Module1.ToNETString(*(char**)buffer));
@@ -118,6 +119,9 @@ public unsafe class HelperTests
         Assert.Equal("hello", Marshal.PtrToStringBSTR((IntPtr)(**(int**)bstr)));
         Module1.DestroyBstr(bstr);
         Assert.Equal(0, *(int*)bstr);
+        fixed (byte* ansi = new byte[] { 0x4D, 0xFC, 0x6C, 0x80, 0 })
+            Module1.ConstructBstr(bstr, (sbyte*)ansi);
+        Assert.Equal("M\u00fcl\u20ac", Marshal.PtrToStringBSTR((IntPtr)(**(int**)bstr)));
         CniBStr* plain = Block<CniBStr>(4);
         Assert.Equal(0u, Module1.ecw(plain));
         *(IntPtr*)plain = Marshal.StringToBSTR("ab");
@@ -192,6 +196,7 @@ public unsafe class HelperTests
     [Fact]
     public void AppBitsReachTheirLibraries()
     {
+        Assert.True(Module1.AfxGetApp() == (CWinApp*)Module1.TheApp);
         CWinApp* app = Block<CWinApp>(256);
         *(int*)((byte*)app + 172) = 0x2A;
         Assert.Equal(new[] { 0, 2, 0, 8, 0, 32 }, new[] { Module1.SupportsRestartManager(app), Module1.SupportsApplicationRecovery(app), Module1.SupportsAutosaveAtRestart(app), Module1.SupportsAutosaveAtInterval(app), Module1.ReopenPreviousFilesAtRestart(app), Module1.RestoreAutosavedFilesAtRestart(app) });
