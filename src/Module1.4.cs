@@ -156,9 +156,9 @@ internal partial class Module1
           *(sbyte*)((IntPtr)d + 156) = 0;
       }
       ebe(nextHelpWnd, *(byte*)((IntPtr)d + 156) != 0, true);
-      byte showNow = (byte)(*(byte*)((IntPtr)d + 140) == 0 ? 1 : 0);
-      // These set the panes' toggle states: the pane at offset 132 gets the opposite of flag
-      // 140, the pane at offset 148 gets flag 156. The layout calls below show the panes.
+      byte showNow = (byte)(*(byte*)((IntPtr)d + 140) != 0 ? 1 : 0);
+      // These set the panes' toggle states: the pane at offset 132 gets flag 140, the pane at
+      // offset 148 gets flag 156. The layout calls below show the panes.
       ebe(*(int*)((IntPtr)d + 132), showNow != 0, true);
       byte useNow = *(byte*)((IntPtr)d + 140);
       if (useNow == 0 && *(byte*)((IntPtr)d + 156) == 0)

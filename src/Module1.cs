@@ -452,7 +452,7 @@ internal partial class Module1
         if (fab((CWnd*)d, cs) != 0)
             result = 1;
         else
-            result = 0;
+            result = -1;
         return result;
     }
     internal unsafe static int WizardOnInitDialog(CmxuCreateNewWizard* d)

@@ -89,9 +89,10 @@ public unsafe class HelpTests
         {
             Toggle(help, offset);
             Assert.Equal(new[] { offset == 132 ? "0+100x200" : "hidden", offset == 148 ? "0+100x200" : "hidden" }, new[] { Shown(help, 132), Shown(help, 148) });
-            Assert.Equal(new[] { offset == 148 ? 1 : 0, offset == 148 ? 1 : 0 }, new[] { (int)(*(byte**)(help + 132))[144], (int)(*(byte**)(help + 148))[144] });
+            Assert.Equal(new[] { offset == 132 ? 1 : 0, offset == 148 ? 1 : 0 }, new[] { (int)(*(byte**)(help + 132))[144], (int)(*(byte**)(help + 148))[144] });
             Toggle(help, offset);
             Assert.Equal(new[] { "0+30x200", "30+70x200" }, new[] { Shown(help, 132), Shown(help, 148) });
+            Assert.Equal(new[] { 0, 0 }, new[] { (int)(*(byte**)(help + 132))[144], (int)(*(byte**)(help + 148))[144] });
         }
     }
 
