@@ -70,23 +70,23 @@ static unsafe class Program
         string commandLine = args.Length > 0 ? string.Join(" ", args) : "-project example";
         var host = (ImxApp*)Marshal.AllocHGlobal(16);
         Module1.MaxCreateThread2((sbyte*)Marshal.StringToHGlobalAnsi(commandLine), host);
-        for (int i = 0; i < 500 && Module1.efx() == null; i++)
+        for (int i = 0; i < 500 && Module1.GetFrameWindow() == null; i++)
             Thread.Sleep(10);
-        HWND__* frame = Module1.efx();
+        HWND__* frame = Module1.GetFrameWindow();
         Console.WriteLine("frame window: " + (int)frame);
         if (frame == null)
             return 1;
 
         _mxViewID explorer = View("6f9619ff-8b86-d011-b42d-00c04fc964ff", 1), properties = View("6f9619ff-8b86-d011-b42d-00c04fc964ff", 2);
-        var managed = Module1.egk(Module1.efy());
+        var managed = Module1.GetManagedFrame(Module1.GetFrame());
         managed.ShowView(Module1.ToNETmxViewID(explorer));
-        Console.WriteLine("pin explorer: " + Module1.ekm(null, explorer, 1));
-        Console.WriteLine("options of explorer: " + Module1.ekp(explorer, 0, 1, 1));
-        Console.WriteLine("options of properties (not shown): 0x" + Module1.ekp(properties, 1, 1, 1).ToString("x8"));
-        Console.WriteLine("tooltip: " + Module1.eko(1, 40, 60, (char*)Marshal.StringToHGlobalUni("Hint"), (char*)Marshal.StringToHGlobalUni("A tooltip"), 0, null));
-        Console.WriteLine("hide explorer: " + Module1.ekl(null, explorer));
-        Console.WriteLine("set CanClosePanes from this thread: 0x" + Module1.ekk(0).ToString("x8"));
-        Console.WriteLine("menu shown (1 = no): " + Module1.ehi());
+        Console.WriteLine("pin explorer: " + Module1.PinView(null, explorer, 1));
+        Console.WriteLine("options of explorer: " + Module1.SetViewOptions(explorer, 0, 1, 1));
+        Console.WriteLine("options of properties (not shown): 0x" + Module1.SetViewOptions(properties, 1, 1, 1).ToString("x8"));
+        Console.WriteLine("tooltip: " + Module1.ShowToolTip(1, 40, 60, (char*)Marshal.StringToHGlobalUni("Hint"), (char*)Marshal.StringToHGlobalUni("A tooltip"), 0, null));
+        Console.WriteLine("hide explorer: " + Module1.HideView(null, explorer));
+        Console.WriteLine("set CanClosePanes from this thread: 0x" + Module1.SetCanClosePanes(0).ToString("x8"));
+        Console.WriteLine("menu shown (1 = no): " + Module1.IsMenuClosed());
 
         int thread = 0;
         Module1.PostMessageW(frame, Module1.WM_GETUITHREAD, 0, (int)&thread);
@@ -94,7 +94,7 @@ static unsafe class Program
             Thread.Sleep(10);
         Module1.PostMessageW(frame, Module1.WM_QUIT, 0, 0);
         Console.WriteLine("thread ended: " + (Module1.WaitForSingleObject(thread, 5000) == 0));
-        Console.WriteLine("frame window after quit: " + (int)Module1.efx());
+        Console.WriteLine("frame window after quit: " + (int)Module1.GetFrameWindow());
         return 0;
     }
 }

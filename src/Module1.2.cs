@@ -39,7 +39,7 @@ internal partial class Module1 {
         // with other users of that lock.
         ATL.CRegObject* section = (ATL.CRegObject*)((nint)regObject + 16);
         EnterCriticalSection((_RTL_CRITICAL_SECTION*)section);
-        int result = cpr((ATL.CExpansionVector*)((nint)regObject + 4));
+        int result = ClearExpansionVector((ATL.CExpansionVector*)((nint)regObject + 4));
         LeaveCriticalSection((_RTL_CRITICAL_SECTION*)section);
         return result;
     }
@@ -111,7 +111,7 @@ internal partial class Module1 {
         return 5000u;
     }
     internal static unsafe void DestroyApp(CNImswUIApp* app) {
-        fbs((CWinApp*)app);
+        DestroyWinApp((CWinApp*)app);
     }
     internal static unsafe void* MaxCreateThread2(sbyte* _commandLine, ImxApp* theApp) {
         return MaxCreateThread3(_commandLine, 0, theApp);
@@ -120,8 +120,8 @@ internal partial class Module1 {
         // Self-assignment is skipped; otherwise the old contents are released before taking over
         // _Right's storage.
         if ((nint)str != (nint)_Right) {
-            cfi(str, true, 0u);
-            cok(str, _Right);
+            StringTidy(str, true, 0u);
+            MoveString(str, _Right);
         }
         return str;
     }
@@ -143,7 +143,7 @@ internal partial class Module1 {
         }
     }
     internal static unsafe void ReleaseResource(ATL.bi* holder) {
-        eyo(*(int*)holder);
+        DeleteArray(*(int*)holder);
         *(int*)holder = 0;
     }
     internal static unsafe void SimpleMapRemoveAll(ATL.bj* map) {
@@ -388,7 +388,7 @@ internal partial class Module1 {
         return result;
     }
     internal static unsafe int MaxAppHandleContext(CmxMaxApp* app, uint contextID) {
-        return fbw((CmxApp*)app, contextID);
+        return HandleContext((CmxApp*)app, contextID);
     }
     internal static unsafe int MaxAppGetFlags(CmxMaxApp* app, uint* flags) {
         *(int*)flags = 3;
@@ -399,7 +399,7 @@ internal partial class Module1 {
         return 0;
     }
     internal static unsafe void SingleLockDestruct(CSingleLock* singleLock) {
-        fby(singleLock);
+        DestroySingleLock(singleLock);
     }
     internal static unsafe int CriticalSectionInit(CCriticalSection* criticalSection) {
         if (InitializeCriticalSectionAndSpinCount((_RTL_CRITICAL_SECTION*)((nint)criticalSection + 8), 0u) == 0) {
@@ -420,17 +420,17 @@ internal partial class Module1 {
         // OLE is initialized on this thread for the whole context run and released when it
         // returns.
         OleInitialize(null);
-        ctd((CmxuContext*)data);
+        RunContext((CmxuContext*)data);
         OleUninitialize();
         return 0u;
     }
     internal static unsafe AFX_MSGMAP* WndGetMessageMap(CmxuWnd* wnd) {
-        return ctf();
+        return WndMessageMap();
     }
     internal static unsafe int WndPreCreateWindow(CmxuWnd* wnd, tagCREATESTRUCTW* cs) {
         // Only when base creation passes is the window class swapped for one with the standard
         // arrow cursor (IDC_ARROW) and class style 8.
-        if (fab((CWnd*)wnd, cs) != 0) {
+        if (PreCreateWindow((CWnd*)wnd, cs) != 0) {
             *(char**)((nint)cs + 40) = AfxRegisterWndClass(8u, LoadCursorW(null, (char*)32512), null, null);
             return 1;
         }
@@ -446,8 +446,8 @@ internal partial class Module1 {
     internal static unsafe int RenameDialogOnInitDialog(CmxuRenameItemDlg* dialog) {
         // Base initialization runs first so the edit control is attached before its text is set
         // from the stored string.
-        eyw((CDialog*)dialog);
-        fac((CWnd*)((nint)dialog + 176), ezi((ATL.bl*)((nint)dialog + 168)));
+        OnInitDialog((CDialog*)dialog);
+        SetWindowTextW((CWnd*)((nint)dialog + 176), GetString((ATL.bl*)((nint)dialog + 168)));
         // EM_SETSEL from 0 to -1 selects all of the current name, so typing replaces it.
         SendMessageW(*(HWND__**)((nint)dialog + 208), 177u, 0u, -1);
         return 1;
@@ -457,7 +457,7 @@ internal partial class Module1 {
     internal static unsafe void EmptyDestruct(std._Iterator_base12* iterator) {
     }
     internal static unsafe AFX_MSGMAP* ViewCacheGetMessageMap(CmxuViewCache* cache) {
-        return cuc();
+        return ViewCacheMessageMap();
     }
     internal static unsafe void EmptyDestruct(std.kg* value) {
     }
@@ -503,23 +503,23 @@ internal partial class Module1 {
             nint index = ((nint)_Val - (nint)(*(CmxuViewCache.HelpInfo**)vector)) / 76;
             // Grows by one slot only when the size has reached the capacity.
             if (last == *(CmxuViewCache.HelpInfo**)((nint)vector + 8)) {
-                cxd(vector, 1u);
+                GrowCachedHelpInfos(vector, 1u);
             }
             CmxuViewCache.HelpInfo* slot = *(CmxuViewCache.HelpInfo**)((nint)vector + 4);
             CmxuViewCache.HelpInfo* source = (CmxuViewCache.HelpInfo*)(index * 76 + (nint)(*(CmxuViewCache.HelpInfo**)vector));
             // The copy into the new end slot happens before the end pointer advances by one
             // element.
             if (slot != null) {
-                cvg(slot, source);
+                CopyCachedHelpInfo(slot, source);
             }
             *(int*)((nint)vector + 4) = *(int*)((nint)vector + 4) + 76;
         } else {
             if (last == *(CmxuViewCache.HelpInfo**)((nint)vector + 8)) {
-                cxd(vector, 1u);
+                GrowCachedHelpInfos(vector, 1u);
             }
             CmxuViewCache.HelpInfo* slot = *(CmxuViewCache.HelpInfo**)((nint)vector + 4);
             if (slot != null) {
-                cvg(slot, _Val);
+                CopyCachedHelpInfo(slot, _Val);
             }
             *(int*)((nint)vector + 4) = *(int*)((nint)vector + 4) + 76;
         }
@@ -580,7 +580,7 @@ internal partial class Module1 {
         return result;
     }
     internal static unsafe void VectorDestruct(std.ki* vector) {
-        cxj(vector);
+        TidyVector(vector);
     }
     internal static unsafe std.bd* StringAssign(std.bd* str, char* _Ptr) {
         uint length;
@@ -595,11 +595,11 @@ internal partial class Module1 {
             } while (*end != '\0');
             length = (uint)(end - _Ptr);
         }
-        return cfj(str, _Ptr, length);
+        return StringAssign(str, _Ptr, length);
     }
     internal static unsafe std.bd* StringCopyAssign(std.bd* str, std.bd* _Right) {
         if ((nint)str != (nint)_Right) {
-            cfj(str, _Right, 0u, uint.MaxValue);
+            StringAssign(str, _Right, 0u, uint.MaxValue);
         }
         return str;
     }
@@ -635,7 +635,7 @@ internal partial class Module1 {
     internal static unsafe std.lb* ConstructWithHead(std.lb* holder, std.lc* _Parg) {
         *(int*)holder = 0;
         *(int*)((nint)holder + 4) = 0;
-        *(void**)holder = cyf(holder);
+        *(void**)holder = AllocateHeadNode(holder);
         return holder;
     }
     internal static unsafe void ReleaseProxy(std.lj* holder) {
@@ -671,7 +671,7 @@ internal partial class Module1 {
                 EraseSubtree(tree, *(std.kz**)((nint)node + 8));
                 node = *(std.kz**)node;
                 // The stored value is destroyed before its node is released.
-                dak((std.lg*)((nint)_Rootnode + 16), 0u);
+                DestroyKeyVectorPair((std.lg*)((nint)_Rootnode + 16), 0u);
                 DeallocateElements((void*)_Rootnode, 1u, 32u);
                 _Rootnode = node;
             } while (*(sbyte*)((nint)node + 13) == 0);
@@ -720,7 +720,7 @@ internal partial class Module1 {
             CmxuViewCache.HelpInfo* item = first;
             if (item != last) {
                 do {
-                    cvh(item);
+                    DestroyCachedHelpInfo(item);
                     item = (CmxuViewCache.HelpInfo*)((nint)item + 76);
                 } while (item != last);
             }
@@ -772,7 +772,7 @@ internal partial class Module1 {
         return (byte)equal != 0;
     }
     internal static unsafe void CommandPairDestruct(std.nb* pair) {
-        dcu((CmxuItemCommand*)((nint)pair + 4));
+        DestroyItemCommand((CmxuItemCommand*)((nint)pair + 4));
     }
     internal static unsafe std.nc* GetHeadIterator(std.nd* tree, std.nc* result) {
         *(int*)result = *(int*)tree;
@@ -839,7 +839,7 @@ internal partial class Module1 {
                 EraseSubtree(tree, *(std.nh**)((nint)node + 8));
                 node = *(std.nh**)node;
                 std.nb* value = (std.nb*)((nint)_Rootnode + 16);
-                dcu((CmxuItemCommand*)((nint)value + 4));
+                DestroyItemCommand((CmxuItemCommand*)((nint)value + 4));
                 DeallocateElements((void*)_Rootnode, 1u, 112u);
                 _Rootnode = node;
             } while (*(sbyte*)((nint)node + 13) == 0);
@@ -859,18 +859,18 @@ internal partial class Module1 {
     internal static unsafe void DestroyNode(std.ni* allocator, std.nh** _Ptr) {
     }
     internal static unsafe CmxuItemToolBar* CreateItemToolBar(HWND__* context, nr* toolbar, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool dlgMode, NationalInstruments.SignalExpress.UI.mswToolStrip strip) {
-        CmxuItemToolBar* bar = dgq();
-        dez(bar, toolbar, dlgMode, context, strip);
+        CmxuItemToolBar* bar = AllocItemToolBar();
+        ConstructItemToolBar(bar, toolbar, dlgMode, context, strip);
         return bar;
     }
     internal static unsafe CmxuItemMenuBar* CreateItemMenuBar(HWND__* context, ns* toolbar, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool dlgMode, NationalInstruments.SignalExpress.UI.mswToolStrip strip) {
-        CmxuItemMenuBar* bar = dgs();
-        dfm(bar, toolbar, dlgMode, context, strip);
+        CmxuItemMenuBar* bar = AllocItemMenuBar();
+        ConstructItemMenuBar(bar, toolbar, dlgMode, context, strip);
         return bar;
     }
     internal static unsafe CmxuItemPopupMenuBar* CreateItemPopupMenuBar(HWND__* context, ImxPopupMenu* toolbar, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool dlgMode, NationalInstruments.SignalExpress.UI.mswToolStrip strip) {
-        CmxuItemPopupMenuBar* bar = dgu();
-        dfs(bar, toolbar, dlgMode, context, strip);
+        CmxuItemPopupMenuBar* bar = AllocItemPopupMenuBar();
+        ConstructItemPopupMenuBar(bar, toolbar, dlgMode, context, strip);
         return bar;
     }
     internal static unsafe std.nv* VectorEnd(std.nw* vector, std.nv* result) {

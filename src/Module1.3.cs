@@ -23,7 +23,7 @@ internal partial class Module1
 
     internal static unsafe void DestroyVector(std.nx* vector)
     {
-        dgh(vector);
+        TidyVector(vector);
     }
 
     [SecuritySafeCritical]
@@ -131,7 +131,7 @@ internal partial class Module1
             {
                 *(int*)((byte*)data + 4) = 0;
                 *(int*)((byte*)data + 8) = 1;
-                *(int*)data = fch(text);
+                *(int*)data = ConvertStringToBSTR(text);
                 result = data;
             }
             // Reached even when the allocation returned null, so the null path frees nothing in
@@ -162,7 +162,7 @@ internal partial class Module1
         uint data = (uint)(*(int*)target);
         if (data != 0u)
         {
-            dip(data);
+            BstrDataRelease(data);
             *(int*)target = 0;
         }
     }
@@ -180,7 +180,7 @@ internal partial class Module1
         uint narrowText = (uint)(*(int*)((byte*)data + 4));
         if (narrowText != 0u)
         {
-            eyo(narrowText);
+            DeleteArray(narrowText);
             *(int*)((byte*)data + 4) = 0;
         }
     }
@@ -240,10 +240,10 @@ internal partial class Module1
 
     internal static unsafe int EnsureIconLoaded()
     {
-        if (bed == null)
+        if (CachedIcon == null)
         {
             // The icon is loaded once and cached; later calls return 1 without reloading it.
-            bed = (HICON__*)LoadImageW(AfxFindResourceHandle(11000, 3), 11000, 1u, 16, 16, 32768u);
+            CachedIcon = (HICON__*)LoadImageW(AfxFindResourceHandle(11000, 3), 11000, 1u, 16, 16, 32768u);
         }
         return 1;
     }
@@ -317,17 +317,17 @@ internal partial class Module1
 
     internal static unsafe uint ReleaseObserver(pi* observer)
     {
-        return djh((CmxuMaxObserver*)observer);
+        return ObserverRelease((CmxuMaxObserver*)observer);
     }
 
     internal static unsafe void DestroyMaxApp(CmxMaxApp* app)
     {
-        fcg((CmxApp*)app);
+        DestroyCmxApp((CmxApp*)app);
     }
 
     internal static unsafe AFX_MSGMAP* GetMessageMap(CmxuDispatchWnd* window)
     {
-        return dql();
+        return DispatchWndMessageMap();
     }
 
     internal static unsafe void PostNcDestroy(CmxuDispatchWnd* window)
@@ -409,12 +409,12 @@ internal partial class Module1
 
     internal static unsafe void Dispatch(CmxuNotifyTarget.NotifyBeginChangesMXSDispatch* dispatch)
     {
-        dri(*(int*)((byte*)dispatch + 4), (uint)(*(int*)((byte*)dispatch + 12)));
+        TargetBeginChanges(*(int*)((byte*)dispatch + 4), (uint)(*(int*)((byte*)dispatch + 12)));
     }
 
     internal static unsafe void Dispatch(CmxuNotifyTarget.NotifyBeginChangesUIDispatch* dispatch)
     {
-        dri(*(int*)((byte*)dispatch + 4), (uint)(*(int*)((byte*)dispatch + 12)));
+        TargetBeginChanges(*(int*)((byte*)dispatch + 4), (uint)(*(int*)((byte*)dispatch + 12)));
     }
 
     /// <summary>
@@ -437,7 +437,7 @@ internal partial class Module1
         {
             if (copy != null)
             {
-                result = dtc(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12));
+                result = ConstructAddItemDispatch(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12));
             }
             constructed = true;
         }
@@ -466,7 +466,7 @@ internal partial class Module1
         {
             if (copy != null)
             {
-                result = dtj(copy, *(int*)((byte*)source + 12));
+                result = ConstructAddItemInterfaceDispatch(copy, *(int*)((byte*)source + 12));
             }
             constructed = true;
         }
@@ -495,7 +495,7 @@ internal partial class Module1
         {
             if (copy != null)
             {
-                result = dto(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12));
+                result = ConstructRemoveItemDispatch(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12));
             }
             constructed = true;
         }
@@ -524,7 +524,7 @@ internal partial class Module1
         {
             if (copy != null)
             {
-                result = dtv(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12));
+                result = ConstructRemovingItemDispatch(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12));
             }
             constructed = true;
         }
@@ -555,7 +555,7 @@ internal partial class Module1
             {
                 // The attribute count at offset 64 and the attribute array at offset 68 are passed
                 // through to the copy's constructor.
-                result = duc(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12), (uint)(*(int*)((byte*)source + 64)), *(int*)((byte*)source + 68));
+                result = ConstructItemAttributeChangeDispatch(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12), (uint)(*(int*)((byte*)source + 64)), *(int*)((byte*)source + 68));
             }
             constructed = true;
         }
@@ -573,7 +573,7 @@ internal partial class Module1
     {
         // The byte at offset 68 becomes the immediate-delay flag; any non-zero value counts as
         // true.
-        drk(*(int*)((byte*)dispatch + 4), (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)dispatch + 12), *(int*)((byte*)dispatch + 64), *((byte*)dispatch + 68) != 0);
+        TargetItemSelected(*(int*)((byte*)dispatch + 4), (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)dispatch + 12), *(int*)((byte*)dispatch + 64), *((byte*)dispatch + 68) != 0);
     }
 
     internal static unsafe CmxuNotifyTarget.BaseDispatch* Clone(CmxuNotifyTarget.NotifyItemSelectedDispatch* source)
@@ -585,7 +585,7 @@ internal partial class Module1
         {
             if (copy != null)
             {
-                result = duj(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12), *(int*)((byte*)source + 64), *((byte*)source + 68) != 0);
+                result = ConstructItemSelectedDispatch(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12), *(int*)((byte*)source + 64), *((byte*)source + 68) != 0);
             }
             constructed = true;
         }
@@ -611,7 +611,7 @@ internal partial class Module1
         // dispatch belong to the same thread; otherwise it is dropped.
         if (GetWindowThreadProcessId(*(int*)((byte*)targetWnd + 32), 0) == GetWindowThreadProcessId(*(int*)((byte*)dispatch + 64), 0))
         {
-            dsf((CmxuNotifyTarget.BaseDispatch*)dispatch, targetWnd);
+            DispatchWindow((CmxuNotifyTarget.BaseDispatch*)dispatch, targetWnd);
         }
     }
 
@@ -624,7 +624,7 @@ internal partial class Module1
         {
             if (copy != null)
             {
-                result = duo(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12), *(int*)((byte*)source + 64));
+                result = ConstructDelayedSelectedDispatch(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12), *(int*)((byte*)source + 64));
             }
             constructed = true;
         }
@@ -655,7 +655,7 @@ internal partial class Module1
             {
                 // The arguments are given in the order 64, 72, 68, not in offset order, to match
                 // the constructor's parameter order.
-                result = duu(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12), (uint)(*(int*)((byte*)source + 64)), *(int*)((byte*)source + 72), (uint)(*(int*)((byte*)source + 68)));
+                result = ConstructUpdateUIDispatch(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12), (uint)(*(int*)((byte*)source + 64)), *(int*)((byte*)source + 72), (uint)(*(int*)((byte*)source + 68)));
             }
             constructed = true;
         }
@@ -684,7 +684,7 @@ internal partial class Module1
         {
             if (copy != null)
             {
-                result = dva(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12), *(int*)((byte*)source + 64), *(int*)((byte*)source + 68), (uint)(*(int*)((byte*)source + 72)), (uint)(*(int*)((byte*)source + 76)), (uint)(*(int*)((byte*)source + 80)));
+                result = ConstructUpdateItemViewsDispatch(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12), *(int*)((byte*)source + 64), *(int*)((byte*)source + 68), (uint)(*(int*)((byte*)source + 72)), (uint)(*(int*)((byte*)source + 76)), (uint)(*(int*)((byte*)source + 80)));
             }
             constructed = true;
         }
@@ -713,7 +713,7 @@ internal partial class Module1
         {
             if (copy != null)
             {
-                result = dvf(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12), *(int*)((byte*)source + 64), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)(*(int*)((byte*)source + 68)), (std.bd*)((byte*)source + 72), (uint)(*(int*)((byte*)source + 96)));
+                result = ConstructSetActiveHelpDispatch(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12), *(int*)((byte*)source + 64), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)(*(int*)((byte*)source + 68)), (std.bd*)((byte*)source + 72), (uint)(*(int*)((byte*)source + 96)));
             }
             constructed = true;
         }
@@ -744,7 +744,7 @@ internal partial class Module1
             {
                 // The view id is copied by value from offset 64; the help path at offset 92 is
                 // passed by address so the constructor can copy it.
-                result = dvk(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12), *(_mxViewID*)((byte*)source + 64), *(int*)((byte*)source + 84), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)(*(int*)((byte*)source + 88)), (std.bd*)((byte*)source + 92), (uint)(*(int*)((byte*)source + 116)));
+                result = ConstructSetActiveViewHelpDispatch(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12), *(_mxViewID*)((byte*)source + 64), *(int*)((byte*)source + 84), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)(*(int*)((byte*)source + 88)), (std.bd*)((byte*)source + 92), (uint)(*(int*)((byte*)source + 116)));
             }
             constructed = true;
         }
@@ -805,7 +805,7 @@ internal partial class Module1
     {
         *(int*)tree = 0;
         *(int*)((byte*)tree + 4) = 0;
-        *(int*)tree = dyb((std.rd*)tree);
+        *(int*)tree = AllocateHeadNode((std.rd*)tree);
         return tree;
     }
 
@@ -813,7 +813,7 @@ internal partial class Module1
     {
         *(int*)tree = 0;
         *(int*)((byte*)tree + 4) = 0;
-        *(int*)tree = dye((std.rf*)tree);
+        *(int*)tree = AllocateHeadNode((std.rf*)tree);
         return tree;
     }
 
@@ -990,7 +990,7 @@ internal partial class Module1
 
     internal static unsafe AFX_MSGMAP* GetMessageMap(CmxuItemHelpBase* window)
     {
-        return dzx();
+        return HelpBaseMessageMap();
     }
 
     internal static unsafe int OnEraseBkgnd(CmxuItemHelpBase* window, CDC* pDC)
@@ -1006,21 +1006,21 @@ internal partial class Module1
         uint primaryView = (uint)(*(int*)((byte*)window + 132));
         if (primaryView != 0u)
         {
-            fcu(primaryView);
+            SendHelpNotify(primaryView);
         }
         else
         {
             uint secondaryView = (uint)(*(int*)((byte*)window + 136));
             if (secondaryView != 0u)
             {
-                fct(secondaryView);
+                SendSecondaryHelpNotify(secondaryView);
             }
         }
     }
 
     internal static unsafe void OnShowWindow(CmxuItemHelpBase* window, int bShow, uint nStatus)
     {
-        eza((CWnd*)window);
+        Default((CWnd*)window);
     }
 
     internal static unsafe void OnSetFocus(CmxuItemHelpBase* window, CWnd* pOldWnd)
@@ -1036,31 +1036,31 @@ internal partial class Module1
 
     internal static unsafe AFX_MSGMAP* GetMessageMap(CmxuItemHelpFloatingFrame* frame)
     {
-        return ean();
+        return HelpFrameMessageMap();
     }
 
     internal static unsafe void PostNcDestroy(CmxuItemHelpFloatingFrame* frame)
     {
-        eag((CmxuItemHelpBase*)frame);
+        PostNcDestroy((CmxuItemHelpBase*)frame);
     }
 
     internal static unsafe void OnActivateApp(CmxuItemHelpFloatingFrame* frame, int bActive, uint dwThreadID)
     {
-        eza((CWnd*)frame);
+        Default((CWnd*)frame);
     }
 
     internal static unsafe AFX_MSGMAP* GetMessageMap(CmxuItemHelpPane* pane)
     {
-        return eav();
+        return HelpPaneMessageMap();
     }
 
     internal static unsafe void OnHelpNotify(CmxuItemHelpPane* pane, tagNMHDR* header, int* result)
     {
-        ech(*(int*)((byte*)pane + 148), pane);
+        TogglePane(*(int*)((byte*)pane + 148), pane);
     }
 
     internal static unsafe AFX_MSGMAP* GetMessageMap(CmxuItemHelpWnd* window)
     {
-        return ebh();
+        return HelpWndMessageMap();
     }
 }

@@ -3,10 +3,10 @@ using System.Runtime.InteropServices;
 
 internal partial class Module1
 {
-  unsafe internal static CmxuHelpInfo* ebl(CmxuHelpInfo* d, CmxuHelpInfo* source)
+  unsafe internal static CmxuHelpInfo* AssignHelpInfo(CmxuHelpInfo* d, CmxuHelpInfo* source)
   {
     // The help info holds six text slots, each followed by an int context ID, and some followed by
-    // flag bytes. Each slot goes through ffw, while the plain fields are copied directly. Offsets
+    // flag bytes. Each slot goes through StringCopyAssign, while the plain fields are copied directly. Offsets
     // 24/28 go with slot 0, 56/60/61 with slot 32, 88/92 with slot 64, 120 with slot 96, 148 with
     // slot 124, and 176 with slot 152.
     StringCopyAssign((std.bd*)d, (std.bd*)source);
@@ -33,7 +33,7 @@ internal partial class Module1
   /// runs the refresh. Each true call must be matched by exactly one false call, or the refresh
   /// never runs.
   /// </summary>
-  unsafe internal static void ebn(CmxuItemHelpWnd* d, [MarshalAs(UnmanagedType.U1)] bool defer)
+  unsafe internal static void DeferHelpRefresh(CmxuItemHelpWnd* d, [MarshalAs(UnmanagedType.U1)] bool defer)
   {
     if (defer)
     {
@@ -45,29 +45,29 @@ internal partial class Module1
     // true calls, the count goes negative and later refreshes are skipped.
     if (*(int*)((IntPtr)d + 360) != 0)
       return;
-    // The refresh runs in the same order as in ejs (ecf, then ecg), and ebw follows.
-    ecf(d);
-    ecg(d);
-    ebw(d);
+    // The refresh runs in the same order as in FrameOnHelpDisplayChanged (UpdateFirstHelpPane, then UpdateSecondHelpPane), and HelpWndRecalcLayout follows.
+    UpdateFirstHelpPane(d);
+    UpdateSecondHelpPane(d);
+    HelpWndRecalcLayout(d);
   }
 
-  unsafe internal static void ebo(CmxuItemHelpWnd* d, gz* item)
+  unsafe internal static void HelpWndSetItem(CmxuItemHelpWnd* d, gz* item)
   {
-    // If czo matches the item's first int against the field at offset 164, the help info is left
+    // If IsSameItem matches the item's first int against the field at offset 164, the help info is left
     // as it is.
-    if (czo((gz*)((nint)d + 164), *(int*)item))
+    if (IsSameItem((gz*)((nint)d + 164), *(int*)item))
       return;
-    ect((CmxuHelpInfo*)((nint)d + 180));
+    ClearHelpInfo((CmxuHelpInfo*)((nint)d + 180));
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
-  unsafe internal static bool ebq(CmxuItemHelpWnd* d)
+  unsafe internal static bool HasBothHelpTexts(CmxuItemHelpWnd* d)
   {
     int bothPresent;
     CmxuItemHelpWnd* helpInfo = (CmxuItemHelpWnd*)((IntPtr)d + 180);
-    // The result is true only when both the current ecr slot and the current ecs slot have a
+    // The result is true only when both the current FirstHelpText slot and the current SecondHelpText slot have a
     // nonzero int at offset 16.
-    if (*(int*)((IntPtr)ecr((CmxuHelpInfo*)helpInfo) + 16) != 0 && *(int*)((IntPtr)ecs((CmxuHelpInfo*)helpInfo) + 16) != 0)
+    if (*(int*)((IntPtr)FirstHelpText((CmxuHelpInfo*)helpInfo) + 16) != 0 && *(int*)((IntPtr)SecondHelpText((CmxuHelpInfo*)helpInfo) + 16) != 0)
     {
       bothPresent = 1;
     }
@@ -79,11 +79,11 @@ internal partial class Module1
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
-  unsafe internal static bool ebr(CmxuItemHelpWnd* d)
+  unsafe internal static bool IsAnyPaneTabbed(CmxuItemHelpWnd* d)
   {
-    // When fcj() reports false, the method returns false whatever the tab flags at offsets 141 and
+    // When TabsAllowed() reports false, the method returns false whatever the tab flags at offsets 141 and
     // 157 hold.
-    if (!fcj())
+    if (!TabsAllowed())
     {
       return false;
     }
@@ -99,36 +99,36 @@ internal partial class Module1
     return (byte)anyTabbed != 0;
   }
 
-  unsafe internal static void ebx(CmxuItemHelpWnd* d, UInt32 nType, int cx, int cy)
+  unsafe internal static void HelpWndOnSize(CmxuItemHelpWnd* d, UInt32 nType, int cx, int cy)
   {
-    eza((CWnd*)d);
-    ebw(d);
+    Default((CWnd*)d);
+    HelpWndRecalcLayout(d);
   }
 
-  unsafe internal static int ecb(CmxuItemHelpWnd *d, CDC *pDC)
+  unsafe internal static int HelpWndOnEraseBkgnd(CmxuItemHelpWnd *d, CDC *pDC)
   {
     return 1;
   }
 
-  unsafe internal static void ece(CmxuItemHelpWnd* d, int bShow, uint nStatus)
+  unsafe internal static void HelpWndOnShowWindow(CmxuItemHelpWnd* d, int bShow, uint nStatus)
   {
-    eza((CWnd*)d);
+    Default((CWnd*)d);
   }
 
   /// <summary>
-  /// This method acts only when neither pane is tabbed (bytes 141 and 157 are zero) and ebq reports
+  /// This method acts only when neither pane is tabbed (bytes 141 and 157 are zero) and HasBothHelpTexts reports
   /// both help texts present.
   /// </summary>
-  unsafe internal static void ech(CmxuItemHelpWnd* d, CmxuItemHelpPane* pane)
+  unsafe internal static void TogglePane(CmxuItemHelpWnd* d, CmxuItemHelpPane* pane)
   {
-    if (*(byte*)((IntPtr)d + 141) == 0 && *(byte*)((IntPtr)d + 157) == 0 && (byte)(ebq(d) ? 1 : 0) != 0)
+    if (*(byte*)((IntPtr)d + 141) == 0 && *(byte*)((IntPtr)d + 157) == 0 && (byte)(HasBothHelpTexts(d) ? 1 : 0) != 0)
     {
       // When neither pane is expanded yet, the split ratio at offset 168 is read from the layout
       // before either flag changes. This keeps the ratio for restoring the side-by-side layout
       // later.
       if (*(byte*)((IntPtr)d + 156) == 0 && *(byte*)((IntPtr)d + 140) == 0)
       {
-        *(double*)((IntPtr)d + 168) = fcz(*(int*)((IntPtr)d + 160), 0);
+        *(double*)((IntPtr)d + 168) = GetPaneShare(*(int*)((IntPtr)d + 160), 0);
       }
       bool tabbed;
       HWND__* nextHandle;
@@ -155,11 +155,11 @@ internal partial class Module1
         if (toggled != 0)
           *(sbyte*)((IntPtr)d + 156) = 0;
       }
-      ebe(nextHelpWnd, *(byte*)((IntPtr)d + 156) != 0, true);
+      SetPaneToggle(nextHelpWnd, *(byte*)((IntPtr)d + 156) != 0, true);
       byte showNow = (byte)(*(byte*)((IntPtr)d + 140) != 0 ? 1 : 0);
       // These set the panes' toggle states: the pane at offset 132 gets flag 140, the pane at
       // offset 148 gets flag 156. The layout calls below show the panes.
-      ebe(*(int*)((IntPtr)d + 132), showNow != 0, true);
+      SetPaneToggle(*(int*)((IntPtr)d + 132), showNow != 0, true);
       byte useNow = *(byte*)((IntPtr)d + 140);
       if (useNow == 0 && *(byte*)((IntPtr)d + 156) == 0)
       {
@@ -170,8 +170,8 @@ internal partial class Module1
         anyTab = 1;
       }
       tabbed = (byte)anyTab != 0;
-      fdf(*(int*)((IntPtr)d + 160), 0, useNow != 0, tabbed, false);
-      fdf(*(int*)((IntPtr)d + 160), 1, *(byte*)((IntPtr)d + 156) != 0, tabbed, false);
+      SetPaneExpanded(*(int*)((IntPtr)d + 160), 0, useNow != 0, tabbed, false);
+      SetPaneExpanded(*(int*)((IntPtr)d + 160), 1, *(byte*)((IntPtr)d + 156) != 0, tabbed, false);
       // When neither flag is set, both panes are sized from the saved ratio, and the two shares
       // sum to 1. For example, a ratio of 0.3 gives the first pane 0.3 and the second 0.7.
       if (!tabbed)
@@ -186,7 +186,7 @@ internal partial class Module1
           // The window handle is read at offset 32 of the CWnd. A null pane passes a null handle.
           nowHandle = *(HWND__**)((IntPtr)nowWnd + 32);
         }
-        fcy(*(int*)((IntPtr)d + 160), nowHandle, 100d, *(double*)((IntPtr)d + 168), false);
+        SetPaneShare(*(int*)((IntPtr)d + 160), nowHandle, 100d, *(double*)((IntPtr)d + 168), false);
         nextWnd = *(CWnd**)((IntPtr)d + 148);
         if (nextWnd == null)
         {
@@ -196,7 +196,7 @@ internal partial class Module1
         {
           nextHandle = *(HWND__**)((IntPtr)nextWnd + 32);
         }
-        fcy(*(int*)((IntPtr)d + 160), nextHandle, 100d, 1d - *(double*)((IntPtr)d + 168), true);
+        SetPaneShare(*(int*)((IntPtr)d + 160), nextHandle, 100d, 1d - *(double*)((IntPtr)d + 168), true);
       }
       else
       {
@@ -211,7 +211,7 @@ internal partial class Module1
         }
         // When one pane is expanded, layout index 1 is selected if flag 156 is set, and index 0
         // otherwise.
-        fdc(*(int*)((IntPtr)d + 160), tabIndex, 27, true);
+        SelectPane(*(int*)((IntPtr)d + 160), tabIndex, 27, true);
       }
     }
   }
@@ -220,7 +220,7 @@ internal partial class Module1
   /// The flag is stored first, then the help window pointer at offset 4 and the two ints after it
   /// are zeroed. The int at offset 16 starts at 180.
   /// </summary>
-  unsafe internal static CmxuViewWithHelp* eci(CmxuViewWithHelp* d, [MarshalAs(UnmanagedType.U1)] bool showHelp)
+  unsafe internal static CmxuViewWithHelp* ConstructViewWithHelp(CmxuViewWithHelp* d, [MarshalAs(UnmanagedType.U1)] bool showHelp)
   {
     *(bool*)d = showHelp;
     *(int*)((IntPtr)d + 4) = 0;
@@ -230,15 +230,15 @@ internal partial class Module1
     return d;
   }
 
-  unsafe internal static void ecj(CmxuViewWithHelp* d)
+  unsafe internal static void DestroyViewWithHelp(CmxuViewWithHelp* d)
   {
   }
 
-  unsafe internal static void eck(CmxuViewWithHelp* d, CWnd* wnd)
+  unsafe internal static void CreateViewHelpWnd(CmxuViewWithHelp* d, CWnd* wnd)
   {
     CmxuItemHelpWnd* helpWnd;
-    // 368 bytes are allocated for the help window. If ebi throws, the finally block frees that
-    // memory through ceq, so a half-built window never leaks. If the allocation fails, ebv
+    // 368 bytes are allocated for the help window. If ConstructHelpWnd throws, the finally block frees that
+    // memory through DeleteBlock, so a half-built window never leaks. If the allocation fails, CreateHelpWnd
     // receives null.
     CmxuItemHelpWnd* memory = (CmxuItemHelpWnd*)@new(368u);
     bool constructed = false;
@@ -246,7 +246,7 @@ internal partial class Module1
     {
       if (memory != null)
       {
-        helpWnd = ebi(memory, d, 0, false);
+        helpWnd = ConstructHelpWnd(memory, d, 0, false);
       }
       else
       {
@@ -258,11 +258,11 @@ internal partial class Module1
     {
       if (!constructed)
       {
-        ___CxxCallUnwindDelDtor((delegate* <void*,void>)(&ceq), (void*)memory);
+        ___CxxCallUnwindDelDtor((delegate* <void*,void>)(&DeleteBlock), (void*)memory);
       }
     }
     *(CmxuItemHelpWnd**)((IntPtr)d + 4) = helpWnd;
-    ebv(helpWnd, wnd);
+    CreateHelpWnd(helpWnd, wnd);
   }
 
   /// <summary>
@@ -271,14 +271,14 @@ internal partial class Module1
   /// shown, and the shown context ID equals helpContextID. The write happens in every case.
   /// </summary>
   [return: MarshalAs(UnmanagedType.U1)]
-  unsafe internal static bool eco(CmxuHelpInfo* d,
+  unsafe internal static bool SetBaseHelp(CmxuHelpInfo* d,
       __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 helpType, std.bd* help, UInt32 helpContextID)
   {
     UInt32 current;
     bool changed = true;
     if (helpType == (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)1)
     {
-      if ((uint)*(int*)((IntPtr)help + 16) != 0 && (byte)(col(ecs(d), help) == 0 ? 1 : 0) != 0)
+      if ((uint)*(int*)((IntPtr)help + 16) != 0 && (byte)(StringCompare(SecondHelpText(d), help) == 0 ? 1 : 0) != 0)
       {
         // The shown context ID comes from the first nonempty slot, checked in this order: slot 124
         // (ID 148), slot 152 (ID 176), then slot 96 (ID 120).
@@ -304,7 +304,7 @@ internal partial class Module1
     }
     else
     {
-      if ((uint)(*(int*)((IntPtr)help + 16)) != 0 && (byte)(col(ecr(d), help) == 0 ? 1 : 0) != 0)
+      if ((uint)(*(int*)((IntPtr)help + 16)) != 0 && (byte)(StringCompare(FirstHelpText(d), help) == 0 ? 1 : 0) != 0)
       {
         // The same precedence applies on this side: slot 32 (ID 56), then slot 64 (ID 88), then
         // slot 0 (ID 24).
@@ -335,17 +335,17 @@ internal partial class Module1
   }
 
   /// <summary>
-  /// This has the same comparison as eco, but it writes slots 152/176 or 64/88/92. An empty text
+  /// This has the same comparison as SetBaseHelp, but it writes slots 152/176 or 64/88/92. An empty text
   /// string does not skip the comparison here.
   /// </summary>
   [return: MarshalAs(UnmanagedType.U1)]
-  unsafe internal static bool ecp(CmxuHelpInfo* d, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 helpType, std.bd* help, UInt32 helpContextID)
+  unsafe internal static bool SetViewHelp(CmxuHelpInfo* d, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 helpType, std.bd* help, UInt32 helpContextID)
   {
     UInt32 current;
     bool changed = true;
     if (helpType == (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)1)
     {
-      if ((byte)(col(ecs(d), help) == 0 ? 1 : 0) != 0)
+      if ((byte)(StringCompare(SecondHelpText(d), help) == 0 ? 1 : 0) != 0)
       {
         if (*(int*)((IntPtr)d + 140) != 0)
         {
@@ -369,7 +369,7 @@ internal partial class Module1
     }
     else
     {
-      if ((byte)(col(ecr(d), help) == 0 ? 1 : 0) != 0)
+      if ((byte)(StringCompare(FirstHelpText(d), help) == 0 ? 1 : 0) != 0)
       {
         if (*(int*)((IntPtr)d + 48) != 0)
         {
@@ -397,16 +397,16 @@ internal partial class Module1
   }
 
   /// <summary>
-  /// This has the same comparison as ecp, but it writes slots 124/148 or 32/56/60.
+  /// This has the same comparison as SetViewHelp, but it writes slots 124/148 or 32/56/60.
   /// </summary>
   [return: MarshalAs(UnmanagedType.U1)]
-  unsafe internal static bool ecq(CmxuHelpInfo* d, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 helpType, std.bd* help, UInt32 helpContextID)
+  unsafe internal static bool SetItemHelp(CmxuHelpInfo* d, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 helpType, std.bd* help, UInt32 helpContextID)
   {
     UInt32 current;
     bool changed = true;
     if (helpType == (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)1)
     {
-      if ((byte)(col(ecs(d), help) == 0 ? 1 : 0) != 0)
+      if ((byte)(StringCompare(SecondHelpText(d), help) == 0 ? 1 : 0) != 0)
       {
         if (*(int*)((IntPtr)d + 140) != 0)
         {
@@ -430,7 +430,7 @@ internal partial class Module1
     }
     else
     {
-      if ((byte)(col(ecr(d), help) == 0 ? 1 : 0) != 0)
+      if ((byte)(StringCompare(FirstHelpText(d), help) == 0 ? 1 : 0) != 0)
       {
         if (*(int*)((IntPtr)d + 48) != 0)
         {
@@ -461,7 +461,7 @@ internal partial class Module1
   /// Slot 32 wins when byte 61 is set or slot 32 is nonempty. Slot 64 comes next, and slot 0 is
   /// used last.
   /// </summary>
-  unsafe internal static std.bd* ecr(CmxuHelpInfo* d)
+  unsafe internal static std.bd* FirstHelpText(CmxuHelpInfo* d)
   {
     if (*(byte*)((IntPtr)d + 61) == 0 && *(int*)((IntPtr)d + 48) == 0)
     {
@@ -478,7 +478,7 @@ internal partial class Module1
   /// Byte 61 also forces slot 124. Otherwise slot 124 is used if nonempty, then slot 152, then slot
   /// 96.
   /// </summary>
-  unsafe internal static std.bd* ecs(CmxuHelpInfo* d)
+  unsafe internal static std.bd* SecondHelpText(CmxuHelpInfo* d)
   {
     if (*(byte*)((IntPtr)d + 61) == 0 && *(int*)((IntPtr)d + 140) == 0)
     {
@@ -491,12 +491,12 @@ internal partial class Module1
     return (std.bd*)((IntPtr)d + 124);
   }
 
-  unsafe internal static void ecu(CWnd* d, tagPOINT* lpPoint)
+  unsafe internal static void ScreenToClient(CWnd* d, tagPOINT* lpPoint)
   {
     ScreenToClient(*(int*)((IntPtr)d + 32), lpPoint);
   }
 
-  unsafe internal static UInt32 ecw(CniBStr* d)
+  unsafe internal static UInt32 BStrLength(CniBStr* d)
   {
     // A zero BSTR gives length 0 without calling SysStringLen.
     UInt32 bstr = (UInt32)(*(int*)d);
@@ -509,7 +509,7 @@ internal partial class Module1
   /// Both corners move by the same offset. For example, the rectangle (1,2,5,6) moved by (3,4)
   /// becomes (4,6,8,10).
   /// </summary>
-  unsafe internal static void ecx(CniRect* d, CniSize* offset)
+  unsafe internal static void RectOffset(CniRect* d, CniSize* offset)
   {
     int dx;
     int dy = *(int*)((IntPtr)offset + 4);
@@ -521,7 +521,7 @@ internal partial class Module1
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
-  unsafe internal static bool ecy(CniRect* d, CniRect* rhs)
+  unsafe internal static bool RectEquals(CniRect* d, CniRect* rhs)
   {
     if (*(int*)d != *(int*)rhs)
     {
@@ -547,31 +547,31 @@ internal partial class Module1
     return (byte)equal != 0;
   }
 
-  unsafe internal static void edj()
+  unsafe internal static void RegisterIconCleanup()
   {
-    _atexit_m((delegate* <void>)(&edk));
+    _atexit_m((delegate* <void>)(&ReleaseCachedIcon));
   }
 
-  unsafe internal static AFX_MSGMAP* eej(CmxuExplorerFrame* d)
+  unsafe internal static AFX_MSGMAP* FrameGetMessageMap(CmxuExplorerFrame* d)
   {
-    return eek();
+    return FrameMessageMap();
   }
 
-  unsafe internal static void efa()
+  unsafe internal static void RequestFrameUpdate()
   {
-    HWND__* frameWnd = efx();
+    HWND__* frameWnd = GetFrameWindow();
     if (frameWnd != null)
       PostMessageW(frameWnd, 1134U, 0U, 0);
   }
 
-  unsafe internal static void efk(ImxItemUI** activeItem)
+  unsafe internal static void GetActiveItem(ImxItemUI** activeItem)
   {
-    HWND__* frameWnd = efx();
+    HWND__* frameWnd = GetFrameWindow();
     if (frameWnd != null)
       SendMessageW(frameWnd, 1130u, 0U, activeItem);
   }
 
-  unsafe internal static void efr(CmxuExplorerFrame.ItemViewInfo* d)
+  unsafe internal static void DestroyItemViewInfo(CmxuExplorerFrame.ItemViewInfo* d)
   {
     NIIMCleanup((__MIDL___MIDL_itf_niim_0000_0000_0001*)d);
   }
@@ -580,34 +580,34 @@ internal partial class Module1
   /// Busy calls are counted with interlocked updates, so nested work keeps the cursor busy until
   /// every increment has its matching decrement. The decrement does not reset the cursor itself.
   /// </summary>
-  unsafe internal static void ega([MarshalAs(UnmanagedType.U1)] bool isBusy)
+  unsafe internal static void SetBusy([MarshalAs(UnmanagedType.U1)] bool isBusy)
   {
     if (isBusy)
     {
-      System.Threading.Interlocked.Increment(ref bwm);
+      System.Threading.Interlocked.Increment(ref BusyCount);
       SetCursor(LoadCursorW(0, 32514));
     }
     else
     {
-      System.Threading.Interlocked.Decrement(ref bwm);
+      System.Threading.Interlocked.Decrement(ref BusyCount);
     }
   }
 
-  unsafe internal static int egh(CmxuExplorerFrame* d, UInt32 wParam, int lParam)
+  unsafe internal static int FrameOnUpdateFrame(CmxuExplorerFrame* d, UInt32 wParam, int lParam)
   {
     return 0;
   }
 
-  unsafe internal static int egi(CmxuExplorerFrame* d, UInt32 wParam, int lParam)
+  unsafe internal static int FrameOnRegisteredMessage(CmxuExplorerFrame* d, UInt32 wParam, int lParam)
   {
     return 1;
   }
 
-  unsafe internal static void egj(CmxuExplorerFrame* d, object sender, EventArgs args)
+  unsafe internal static void FrameOnHandleCreated(CmxuExplorerFrame* d, object sender, EventArgs args)
   {
     HWND__* handle = *(HWND__**)((IntPtr)d + 32);
-    fdy((CWnd*)d);
-    fbd((CWnd*)d, handle);
+    Detach((CWnd*)d);
+    Attach((CWnd*)d, handle);
   }
 
   /// <summary>
@@ -615,35 +615,35 @@ internal partial class Module1
   /// posted, so this thread never blocks on the other one. The return value of 1 continues any
   /// enumeration that calls this.
   /// </summary>
-  unsafe internal static int egr(HWND__* wnd, int lParam)
+  unsafe internal static int SendRegisteredMessage(HWND__* wnd, int lParam)
   {
     if (GetWindowThreadProcessId(wnd, 0) == GetCurrentThreadId())
     {
-      SendMessageW(wnd, buk, (uint)lParam, 0);
+      SendMessageW(wnd, FrameRegisteredMessage, (uint)lParam, 0);
     }
     else
     {
-      PostMessageW(wnd, buk, (uint)lParam, 0);
+      PostMessageW(wnd, FrameRegisteredMessage, (uint)lParam, 0);
     }
     return 1;
   }
 
-  unsafe internal static int egt(CmxuExplorerFrame* d, CWnd* pDesktopWnd, UInt32 nHitTest, UInt32 message)
+  unsafe internal static int FrameOnMouseActivate(CmxuExplorerFrame* d, CWnd* pDesktopWnd, UInt32 nHitTest, UInt32 message)
   {
-    // The window handle is recorded in btx before default handling, and open menus are closed
+    // The window handle is recorded in MouseActivatedWindow before default handling, and open menus are closed
     // afterward.
-    btx = *(int*)((IntPtr)d + 32);
-    int result = eza((CWnd*)d);
-    egk(d).CloseMenus();
+    MouseActivatedWindow = *(int*)((IntPtr)d + 32);
+    int result = Default((CWnd*)d);
+    GetManagedFrame(d).CloseMenus();
     return result;
   }
 
-  unsafe internal static void egu(CmxuExplorerFrame* d, UInt32 nType, int cx, int cy)
+  unsafe internal static void FrameOnSize(CmxuExplorerFrame* d, UInt32 nType, int cx, int cy)
   {
-    eza((CWnd*)d);
+    Default((CWnd*)d);
   }
 
-  unsafe internal static HWND__* egv(CmxuExplorerFrame* d)
+  unsafe internal static HWND__* GetSiteWindow(CmxuExplorerFrame* d)
   {
     // When byte 352 is set, no handle is returned.
     if (*(byte*)((IntPtr)d + 352) != 0)
@@ -653,7 +653,7 @@ internal partial class Module1
     return *(HWND__**)((IntPtr)d - 96);
   }
 
-  unsafe internal static void egw(CmxuExplorerFrame* d)
+  unsafe internal static void ClearFrameFlags(CmxuExplorerFrame* d)
   {
     *(sbyte*)((IntPtr)d + 355) = 0;
     *(sbyte*)((IntPtr)d + 557) = 0;
@@ -663,9 +663,9 @@ internal partial class Module1
   /// The result is a failure HRESULT when there is no frame window. Otherwise it returns 1 when the
   /// message returns 0, and 0 when the message returns anything else.
   /// </summary>
-  unsafe internal static int ehi()
+  unsafe internal static int IsMenuClosed()
   {
-    HWND__* frameWnd = efx();
+    HWND__* frameWnd = GetFrameWindow();
     if (frameWnd == null)
       return unchecked((int)0x80004005);
     int result;
@@ -680,56 +680,56 @@ internal partial class Module1
     return result;
   }
 
-  unsafe internal static int ehj(CmxuExplorerFrame* d, UInt32 wParam, int lParam)
+  unsafe internal static int FrameOnIsMenuShown(CmxuExplorerFrame* d, UInt32 wParam, int lParam)
   {
-    return egk(d).IsMenuShown() ? 1 : 0;
+    return GetManagedFrame(d).IsMenuShown() ? 1 : 0;
   }
 
-  unsafe internal static int ehq(CmxuExplorerFrame* d, CDC* pDC)
+  unsafe internal static int FrameOnEraseBkgnd(CmxuExplorerFrame* d, CDC* pDC)
   {
     return 0;
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
-  unsafe internal static bool eii(CmxuExplorerFrame *d, tagMSG *msg, [MarshalAs(UnmanagedType.U1)] bool onlyThisThread)
+  unsafe internal static bool FrameAcceptsMessage(CmxuExplorerFrame *d, tagMSG *msg, [MarshalAs(UnmanagedType.U1)] bool onlyThisThread)
   {
-    if (egk(d) != null && egk(d).IsMenuShown())
+    if (GetManagedFrame(d) != null && GetManagedFrame(d).IsMenuShown())
       return false;
-    return eij(d, msg, onlyThisThread);
+    return IsFrameMessage(d, msg, onlyThisThread);
   }
 
-  unsafe internal static void eio(CmxuExplorerFrame *d, tagWINDOWPOS *lpwndpos)
+  unsafe internal static void FrameOnWindowPosChanging(CmxuExplorerFrame *d, tagWINDOWPOS *lpwndpos)
   {
     // Default handling runs first. Bit 0x100 of the flags field is cleared afterward, so only
     // later handlers see the changed flags.
-    eza((CWnd*)d);
+    Default((CWnd*)d);
     *(int*)((IntPtr)lpwndpos + 24) = (*(int*)((IntPtr)lpwndpos + 24) & unchecked((int)0xFFFFFEFF));
   }
 
-  unsafe internal static uint eis(CmxuExplorerFrame* d)
+  unsafe internal static uint FrameOnGetDlgCode(CmxuExplorerFrame* d)
   {
     return 4U;
   }
 
-  unsafe internal static int eit(CmxuExplorerFrame* d, CWnd* pWnd, UInt32 nHitTest, UInt32 message)
+  unsafe internal static int FrameOnSetCursor(CmxuExplorerFrame* d, CWnd* pWnd, UInt32 nHitTest, UInt32 message)
   {
-    // The busy cursor is kept while bwm is positive. It is also kept while buu is positive, unless
-    // this window's handle equals bwx.
-    if (bwm <= 0)
+    // The busy cursor is kept while BusyCount is positive. It is also kept while OtherBusyCount is positive, unless
+    // this window's handle equals BusyExemptWindow.
+    if (BusyCount <= 0)
     {
-      if (buu <= 0 || new IntPtr((int)(*(int*)((IntPtr)d + 32))) == bwx)
-        return eza((CWnd*)d);
+      if (OtherBusyCount <= 0 || new IntPtr((int)(*(int*)((IntPtr)d + 32))) == BusyExemptWindow)
+        return Default((CWnd*)d);
     }
     SetCursor(LoadCursorW(0, 32514));
     return 1;
   }
 
-  unsafe internal static int eiu(CmxuExplorerFrame* d, UInt32 wParam, int lParam)
+  unsafe internal static int FrameOnGetActiveItem(CmxuExplorerFrame* d, UInt32 wParam, int lParam)
   {
-    return cvb(*(int*)((IntPtr)d + 336), lParam) ? 1 : 0;
+    return CopyActiveItem(*(int*)((IntPtr)d + 336), lParam) ? 1 : 0;
   }
 
-  unsafe internal static int eix(CmxuExplorerFrame* d, UInt32 wParam, int lParam)
+  unsafe internal static int FrameOnGetUIThread(CmxuExplorerFrame* d, UInt32 wParam, int lParam)
   {
     void* process = GetCurrentProcess();
     // Duplicates the current thread pseudo-handle into a real handle, which is written to the
@@ -738,16 +738,16 @@ internal partial class Module1
     return 1;
   }
 
-  unsafe internal static int eiy(CmxuExplorerFrame* d)
+  unsafe internal static int FrameOnQueryEndSession(CmxuExplorerFrame* d)
   {
-    return ehn(d) ? 1 : 0;
+    return CanCloseFrame(d) ? 1 : 0;
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
-  unsafe internal static bool eiz()
+  unsafe internal static bool IsBusy()
   {
     int busy;
-    if (bwm <= 0 && buu <= 0)
+    if (BusyCount <= 0 && OtherBusyCount <= 0)
     {
       busy = 0;
     }
@@ -766,49 +766,49 @@ internal partial class Module1
   {
   }
 
-  unsafe internal static void ejf(CmxuExplorerFrame* d, object sender, EventArgs args)
+  unsafe internal static void FrameOnToolRun(CmxuExplorerFrame* d, object sender, EventArgs args)
   {
     NationalInstruments.SignalExpress.UI.ToolInfo toolInfo = (NationalInstruments.SignalExpress.UI.ToolInfo)sender;
-    ddg(*(int*)((IntPtr)d + 32), toolInfo);
+    RunTool(*(int*)((IntPtr)d + 32), toolInfo);
   }
 
-  unsafe internal static void ejg(CmxuExplorerFrame* d)
+  unsafe internal static void FrameOnIdleUpdateCmdUI(CmxuExplorerFrame* d)
   {
-    fed((CWnd*)d);
-    eka(d);
+    SendIdleUpdateCmdUI((CWnd*)d);
+    RefreshFrame(d);
   }
 
-  unsafe internal static void ejj(CmxuExplorerFrame *d, object sender, NationalInstruments.SignalExpress.UI.EventArgsWithView args)
+  unsafe internal static void FrameOnViewShown(CmxuExplorerFrame *d, object sender, NationalInstruments.SignalExpress.UI.EventArgsWithView args)
   {
-    ejm(d, (NationalInstruments.SignalExpress.UI.ViewInfo)args.View);
+    SetActiveView(d, (NationalInstruments.SignalExpress.UI.ViewInfo)args.View);
   }
 
-  unsafe internal static void ejp(CmxuExplorerFrame* d, object sender, EventArgs args)
+  unsafe internal static void FrameOnUpdateRequested(CmxuExplorerFrame* d, object sender, EventArgs args)
   {
-    eka(d);
+    RefreshFrame(d);
   }
 
-  unsafe internal static void ejq(CmxuExplorerFrame* d, object sender, NationalInstruments.SignalExpress.UI.EventArgsWithView args)
+  unsafe internal static void FrameOnViewClosed(CmxuExplorerFrame* d, object sender, NationalInstruments.SignalExpress.UI.EventArgsWithView args)
   {
-    ejr(d, (NationalInstruments.SignalExpress.UI.ViewInfo)args.View);
+    ClearActiveView(d, (NationalInstruments.SignalExpress.UI.ViewInfo)args.View);
   }
 
-  unsafe internal static void ejs(CmxuExplorerFrame* d, [MarshalAs(UnmanagedType.U1)] bool displayed)
+  unsafe internal static void FrameOnHelpDisplayChanged(CmxuExplorerFrame* d, [MarshalAs(UnmanagedType.U1)] bool displayed)
   {
     // Nothing happens unless the displayed state actually changes. Help is refreshed when the
     // state becomes displayed, or when it becomes hidden while a help pane is tabbed.
     if (*(byte*)((IntPtr)d + 308) != (displayed ? 1 : 0))
     {
       *(bool*)((IntPtr)d + 308) = displayed;
-      if (displayed || ebr(*(CmxuItemHelpWnd**)((IntPtr)d + 312)))
+      if (displayed || IsAnyPaneTabbed(*(CmxuItemHelpWnd**)((IntPtr)d + 312)))
       {
-        ecf(*(CmxuItemHelpWnd**)((IntPtr)d + 312));
-        ecg(*(CmxuItemHelpWnd**)((IntPtr)d + 312));
+        UpdateFirstHelpPane(*(CmxuItemHelpWnd**)((IntPtr)d + 312));
+        UpdateSecondHelpPane(*(CmxuItemHelpWnd**)((IntPtr)d + 312));
       }
     }
   }
 
-  unsafe internal static void eka(CmxuExplorerFrame* d)
+  unsafe internal static void RefreshFrame(CmxuExplorerFrame* d)
   {
     int hasProject;
     if (*(int*)((IntPtr)d + 476) == 0)
@@ -823,29 +823,29 @@ internal partial class Module1
     // updates are batched between BeginChanges and EndChanges of the same type.
     if ((byte)hasProject != 0 && *(byte*)((IntPtr)d + 687) != 0)
     {
-      egk(d).BeginChanges((NationalInstruments.SignalExpress.UI.BeginChangeType)2);
-      ekb(d);
-      ekc(d);
-      ejv(d);
-      egk(d).EndChanges((NationalInstruments.SignalExpress.UI.BeginChangeType)2);
+      GetManagedFrame(d).BeginChanges((NationalInstruments.SignalExpress.UI.BeginChangeType)2);
+      RefreshTools(d);
+      RefreshMenus(d);
+      RefreshViews(d);
+      GetManagedFrame(d).EndChanges((NationalInstruments.SignalExpress.UI.BeginChangeType)2);
     }
   }
 
-  internal static int ekj(int show, _mxViewID viewID)
+  internal static int ShowView(int show, _mxViewID viewID)
   {
     return unchecked((int)0x80004001);
   }
 
-  unsafe internal static int ekk(int canClose)
+  unsafe internal static int SetCanClosePanes(int canClose)
   {
     int result;
     CmxuExplorerFrame* d;
 
-    HWND__* frameWnd = efx();
+    HWND__* frameWnd = GetFrameWindow();
     // Only the frame's own thread may change pane closing. Other threads get a failure HRESULT.
     if (GetWindowThreadProcessId(frameWnd, 0) == GetCurrentThreadId())
     {
-      d = (CmxuExplorerFrame*)eyx(frameWnd);
+      d = (CmxuExplorerFrame*)FromHandle(frameWnd);
       if (d != null)
       {
         byte closable;
@@ -858,7 +858,7 @@ internal partial class Module1
           closable = 1;
         }
         byte canClosePanes = closable;
-        egk(d).CanClosePanes = (canClosePanes != 0);
+        GetManagedFrame(d).CanClosePanes = (canClosePanes != 0);
         result = 0;
       }
       else
@@ -873,48 +873,48 @@ internal partial class Module1
     return result;
   }
 
-  unsafe internal static int ekl(__MIDL___MIDL_itf_niim_0000_0000_0001* itemID, _mxViewID viewID)
+  unsafe internal static int HideView(__MIDL___MIDL_itf_niim_0000_0000_0001* itemID, _mxViewID viewID)
   {
     CmxuExplorerFrame* d;
     NationalInstruments.SignalExpress.UI.ViewInfo view;
 
-    d = efy();
+    d = GetFrame();
     if (d != null)
     {
       view = null;
-      if (egk(d).FindView(ToNETmxViewID(viewID), out view))
-        egk(d).HideView(view);
+      if (GetManagedFrame(d).FindView(ToNETmxViewID(viewID), out view))
+        GetManagedFrame(d).HideView(view);
     }
     return 0;
   }
 
-  unsafe internal static int ekm(__MIDL___MIDL_itf_niim_0000_0000_0001* itemID, _mxViewID viewID, int pin)
+  unsafe internal static int PinView(__MIDL___MIDL_itf_niim_0000_0000_0001* itemID, _mxViewID viewID, int pin)
   {
     CmxuExplorerFrame* d;
     NationalInstruments.SignalExpress.UI.ViewInfo view;
 
-    d = efy();
+    d = GetFrame();
     if (d != null)
     {
       view = null;
-      if (egk(d).FindView(ToNETmxViewID(viewID), out view))
+      if (GetManagedFrame(d).FindView(ToNETmxViewID(viewID), out view))
       {
         if (pin != 0)
         {
-          egk(d).PinView(view);
+          GetManagedFrame(d).PinView(view);
         }
         else
         {
-          egk(d).AutoHideView(view);
+          GetManagedFrame(d).AutoHideView(view);
         }
       }
     }
     return 0;
   }
 
-  unsafe internal static int eko(int show, int x, int y, char* title, char* text, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0031 type, HICON__* icon)
+  unsafe internal static int ShowToolTip(int show, int x, int y, char* title, char* text, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0031 type, HICON__* icon)
   {
-    CmxuExplorerFrame* d = efy();
+    CmxuExplorerFrame* d = GetFrame();
     if (d != null)
     {
       if (show != 0)
@@ -926,25 +926,25 @@ internal partial class Module1
         {
           IntPtr iconHandle = new IntPtr(icon);
           imageIndex = NationalInstruments.SignalExpress.Shared.SharedImageList.AddIcon(
-            egk(d).ImageList, iconHandle);
+            GetManagedFrame(d).ImageList, iconHandle);
         }
-        egk(d).ShowToolTip(x, y, ToNETString(title), ToNETString(text), ImageTypeConvert(type), imageIndex);
+        GetManagedFrame(d).ShowToolTip(x, y, ToNETString(title), ToNETString(text), ImageTypeConvert(type), imageIndex);
       }
       else
       {
-        egk(d).HideToolTip();
+        GetManagedFrame(d).HideToolTip();
       }
     }
     return 0;
   }
   
-  unsafe internal static int ekp(_mxViewID viewID, int canClose, int canFloat, int canPin)
+  unsafe internal static int SetViewOptions(_mxViewID viewID, int canClose, int canFloat, int canPin)
   {
     int result;
     CmxuExplorerFrame* d;
     NationalInstruments.SignalExpress.UI.ViewInfo view;
 
-    d = efy();
+    d = GetFrame();
     if (d != null)
     {
       byte closable, floatable, pinnable;
@@ -953,7 +953,7 @@ internal partial class Module1
       netViewID = ToNETmxViewID(viewID);
       view = null;
       // An unknown view ID fails before any option is changed.
-      if (!egk(d).FindView(netViewID, out view))
+      if (!GetManagedFrame(d).FindView(netViewID, out view))
         return unchecked((int)0x80004005);
       byte pinFlag;
       if (canPin == 0)
@@ -985,7 +985,7 @@ internal partial class Module1
         closeFlag = 1;
       }
       closable = closeFlag;
-      egk(d).UpdateViewOptions(view, closable != 0, floatable != 0, pinnable != 0);
+      GetManagedFrame(d).UpdateViewOptions(view, closable != 0, floatable != 0, pinnable != 0);
       result = 0;
     }
     else
@@ -995,48 +995,48 @@ internal partial class Module1
     return result;
   }
 
-  unsafe internal static void ekr(CmxuExplorerFrame.StatusBarTextInfo* d)
+  unsafe internal static void DestroyStatusBarTextInfo(CmxuExplorerFrame.StatusBarTextInfo* d)
   {
     NIIMCleanup((__MIDL___MIDL_itf_niim_0000_0000_0001*)d);
   }
 
-  unsafe internal static std.su* ekx(std.sw* d, std.su *result)
+  unsafe internal static std.su* ToConstIterator(std.sw* d, std.su *result)
   {
     *(int*)result = *(int*)d;
     return result;
   }
 
-  unsafe internal static std.sx* ela(std.sz* d, std.sx* result)
+  unsafe internal static std.sx* ToConstIterator(std.sz* d, std.sx* result)
   {
     *(int*)result = *(int*)d;
     return result;
   }
 
-  unsafe internal static std.ta* eld(std.tc* d, std.ta* result)
+  unsafe internal static std.ta* ToConstIterator(std.tc* d, std.ta* result)
   {
     *(int*)result = *(int*)d;
     return result;
   }
 
-  unsafe internal static std.td* elg(std.tf* d, std.td* result)
+  unsafe internal static std.td* ToConstIterator(std.tf* d, std.td* result)
   {
     *(int*)result = *(int*)d;
     return result;
   }
 
-  unsafe internal static std.th* eli(std.tj* d, std.th* result)
+  unsafe internal static std.th* ToConstIterator(std.tj* d, std.th* result)
   {
     *(int*)result = *(int*)d;
     return result;
   }
 
-  unsafe internal static std.tk* ell(std.tl* d, std.tk* result)
+  unsafe internal static std.tk* ToConstIterator(std.tl* d, std.tk* result)
   {
     *(int*)result = *(int*)d;
     return result;
   }
 
-  unsafe internal static void eln(std.tm* d)
+  unsafe internal static void AdvanceIterator(std.tm* d)
   {
     *(int*)((IntPtr)d + 16) = *(int*)((IntPtr)d + 16) + -1;
     if (*(int*)((IntPtr)d + 16) == 0)
@@ -1049,14 +1049,14 @@ internal partial class Module1
     }
   }
 
-  unsafe internal static std.tn* els(std.sg* d, std.tn* result)
+  unsafe internal static std.tn* ToConstIterator(std.sg* d, std.tn* result)
   {
     *(int*)result = *(int*)d;
     return result;
   }
 
   [System.Security.SecuritySafeCritical]
-  unsafe internal static byte[] elu(tp* d)
+  unsafe internal static byte[] GetGcRoot(tp* d)
   {
     IntPtr handle = new IntPtr(*(int*)d);
     GCHandle gcHandle = GCHandle.FromIntPtr(handle);
@@ -1065,7 +1065,7 @@ internal partial class Module1
 
   [System.Diagnostics.DebuggerStepThrough]
   [System.Security.SecurityCritical]
-  unsafe internal static tp* elv(tp* d, byte[] t)
+  unsafe internal static tp* SetGcRoot(tp* d, byte[] t)
   {
     IntPtr handle = new IntPtr(*(int*)d);
     GCHandle gcHandle = GCHandle.FromIntPtr(handle);
@@ -1075,7 +1075,7 @@ internal partial class Module1
 
   [System.Diagnostics.DebuggerStepThrough]
   [System.Security.SecurityCritical]
-  unsafe internal static void elw(tp* d)
+  unsafe internal static void DestroyGcRoot(tp* d)
   {
     IntPtr handle = new IntPtr(*(int*)d);
     GCHandle gcHandle = GCHandle.FromIntPtr(handle);
@@ -1087,102 +1087,102 @@ internal partial class Module1
 
   [System.Diagnostics.DebuggerStepThrough]
   [System.Security.SecuritySafeCritical]
-  unsafe internal static tp* elx(tp* d)
+  unsafe internal static tp* ConstructGcRoot(tp* d)
   {
-    // The handle is allocated with no target, which elv sets later. It is stored as a 32-bit int,
+    // The handle is allocated with no target, which SetGcRoot sets later. It is stored as a 32-bit int,
     // so it assumes a 32-bit process.
     IntPtr handle = GCHandle.ToIntPtr(GCHandle.Alloc(null));
     *(int*)d = handle.ToInt32();
     return d;
   }
 
-  unsafe internal static std.sf* elz(std.tq* d, std.sf* result)
+  unsafe internal static std.sf* ToConstIterator(std.tq* d, std.sf* result)
   {
     *(int*)result = *(int*)d;
     return result;
   }
 
-  unsafe internal static std.sl* emb(std.sl* d)
+  unsafe internal static std.sl* InitializeTree(std.sl* d)
   {
     *(int*)d = 0;
     *(int*)((IntPtr)d + 4) = 0;
-    *(int*)d = eqd((std.uv*)d);
+    *(int*)d = AllocateHeadNode((std.uv*)d);
     return d;
   }
 
-  unsafe internal static std.sm* emc(std.sm* d)
+  unsafe internal static std.sm* InitializeTree(std.sm* d)
   {
     *(int*)d = 0;
     *(int*)((IntPtr)d + 4) = 0;
-    *(int*)d = eqb((std.ut*)d);
+    *(int*)d = AllocateHeadNode((std.ut*)d);
     return d;
   }
 
-  unsafe internal static std.rv* eme(std.sq* d, std.rv* result)
+  unsafe internal static std.rv* VectorEnd(std.sq* d, std.rv* result)
   {
     *(int*)result = *(int*)((IntPtr)d + 4);
     return result;
   }
 
-  unsafe internal static std.rv* emf(std.sq* d, std.rv* result)
+  unsafe internal static std.rv* VectorBegin(std.sq* d, std.rv* result)
   {
     *(int*)result = *(int*)d;
     return result;
   }
 
-  unsafe internal static void emh(std.sq* d)
+  unsafe internal static void DestroyVector(std.sq* d)
   {
-    ens(d);
+    TidyVector(d);
   }
 
-  unsafe internal static CmxuExplorerFrame.delegate_proxy_type emi(msclr.delegate_map.@internal.hs* d, CmxuExplorerFrame* pNativeTarget)
+  unsafe internal static CmxuExplorerFrame.delegate_proxy_type GetDelegateProxy(msclr.delegate_map.@internal.hs* d, CmxuExplorerFrame* pNativeTarget)
   {
     msclr.delegate_map.@internal.hs* proxyHolder = (msclr.delegate_map.@internal.hs*)((IntPtr)d + 4);
     // The proxy is created once, on first request, and the same one is returned from then on.
-    if (enx((ic*)proxyHolder) == null)
-      eny((ic*)proxyHolder, new CmxuExplorerFrame.delegate_proxy_type(pNativeTarget));
-    return enx((ic*)proxyHolder);
+    if (GetGcRoot((ic*)proxyHolder) == null)
+      SetGcRoot((ic*)proxyHolder, new CmxuExplorerFrame.delegate_proxy_type(pNativeTarget));
+    return GetGcRoot((ic*)proxyHolder);
   }
 
-  unsafe internal static void eml(std.tr* d)
+  unsafe internal static void DestroyEmpty(std.tr* d)
   {
   }
 
-  unsafe internal static void emn(std.ue* d)
-  {
-    DeallocateElements((void*)*(int*)d, 1U, 24U);
-  }
-
-  unsafe internal static void emq(std.uf* d)
+  unsafe internal static void FreeHeadNode(std.ue* d)
   {
     DeallocateElements((void*)*(int*)d, 1U, 24U);
   }
 
-  unsafe internal static void emr(std.uh* d)
+  unsafe internal static void FreeHeadNode(std.uf* d)
   {
     DeallocateElements((void*)*(int*)d, 1U, 24U);
   }
 
-  unsafe internal static void emu(std.uj* d)
+  unsafe internal static void FreeHeadNode(std.uh* d)
   {
     DeallocateElements((void*)*(int*)d, 1U, 24U);
   }
 
-  unsafe internal static void emx(std.uk* d)
+  unsafe internal static void FreeHeadNode(std.uj* d)
+  {
+    DeallocateElements((void*)*(int*)d, 1U, 24U);
+  }
+
+  unsafe internal static void DestroyEmpty(std.uk* d)
   {
   }
 
-  unsafe internal static void emy(std.um* d)
+  unsafe internal static void FreeHeadNode(std.um* d)
   {
     DeallocateElements((void*)*(int*)d, 1U, 20U);
   }
 
-  unsafe internal static void ena(std.uo* d)
+  unsafe internal static void FreeHeadNode(std.uo* d)
   {
     DeallocateElements((void*)*(int*)d, 1U, 24U);
   }
 
-  unsafe internal static void ene(std.uq* d)
+  unsafe internal static void FreeHeadNode(std.uq* d)
   {
     DeallocateElements((void*)*(int*)d, 1U, 28U);
   }

@@ -5,7 +5,7 @@ internal partial class Module1
 {
     // Strings: std.wstring and std.bd are one layout (chars inline while the capacity at +20 is
     // below 8, else a heap pointer at +0; size at +16).
-    internal unsafe static void cfi(std.bd* d, bool built, uint newSize)
+    internal unsafe static void StringTidy(std.bd* d, bool built, uint newSize)
     {
         // Frees a heap buffer when built, then the string is inline again with the given size.
         if (built && 8U <= (uint)(*(int*)((long)d + 20)))
@@ -13,11 +13,11 @@ internal partial class Module1
         *(int*)((long)d + 20) = 7;
         SetStringLength((std.wstring*)d, newSize);
     }
-    internal unsafe static void cfi(std.wstring* d, bool built, uint newSize)
+    internal unsafe static void StringTidy(std.wstring* d, bool built, uint newSize)
     {
-        cfi((std.bd*)d, built, newSize);
+        StringTidy((std.bd*)d, built, newSize);
     }
-    internal unsafe static std.bd* cfj(std.bd* d, char* _Ptr, uint _Count)
+    internal unsafe static std.bd* StringAssign(std.bd* d, char* _Ptr, uint _Count)
     {
         uint capacity = (uint)(*(int*)((long)d + 20));
         if (_Count <= capacity)
@@ -30,18 +30,18 @@ internal partial class Module1
             uint newCapacity = _Count | 7U;
             void* buffer = AllocateElements(newCapacity + 1U, 2U, true);
             memmove(buffer, _Ptr, _Count * 2U);
-            cfi(d, true, 0U);
+            StringTidy(d, true, 0U);
             *(int*)d = (int)buffer;
             *(int*)((long)d + 20) = (int)newCapacity;
         }
         SetStringLength((std.wstring*)d, _Count);
         return d;
     }
-    internal unsafe static std.wstring* cfj(std.wstring* d, char* _Ptr, uint _Count)
+    internal unsafe static std.wstring* StringAssign(std.wstring* d, char* _Ptr, uint _Count)
     {
-        return (std.wstring*)cfj((std.bd*)d, _Ptr, _Count);
+        return (std.wstring*)StringAssign((std.bd*)d, _Ptr, _Count);
     }
-    internal unsafe static std.bd* cfj(std.bd* d, std.bd* _Right, uint _Roff, uint _Count)
+    internal unsafe static std.bd* StringAssign(std.bd* d, std.bd* _Right, uint _Roff, uint _Count)
     {
         uint size = (uint)(*(int*)((long)_Right + 16));
         if (_Roff > size)
@@ -49,13 +49,13 @@ internal partial class Module1
         if (_Count > size - _Roff)
             _Count = size - _Roff;
         char* chars = 8U <= (uint)(*(int*)((long)_Right + 20)) ? (char*)*(int*)_Right : (char*)_Right;
-        return cfj(d, chars + _Roff, _Count);
+        return StringAssign(d, chars + _Roff, _Count);
     }
-    internal unsafe static void cok(std.bd* d, std.bd* _Right)
+    internal unsafe static void MoveString(std.bd* d, std.bd* _Right)
     {
         MoveString((std.wstring*)d, (std.wstring*)_Right);
     }
-    internal unsafe static int col(std.bd* d, std.bd* _Right)
+    internal unsafe static int StringCompare(std.bd* d, std.bd* _Right)
     {
         uint left = (uint)(*(int*)((long)d + 16));
         uint right = (uint)(*(int*)((long)_Right + 16));
@@ -67,7 +67,7 @@ internal partial class Module1
         return left < right ? -1 : left > right ? 1 : 0;
     }
     /// <summary>The PageInfo title, a heap string pointer, is assigned a copy of the other.</summary>
-    internal unsafe static void clt(PageInfoTitle* d, PageInfoTitle* source)
+    internal unsafe static void AssignPageTitle(PageInfoTitle* d, PageInfoTitle* source)
     {
         if (d == source)
             return;
@@ -76,7 +76,7 @@ internal partial class Module1
         *(char**)d = _wcsdup(text);
     }
     /// <summary>memcpy_s: 0, 22 for a null pointer, 34 when count exceeds the destination (zeroed).</summary>
-    internal unsafe static int com(void* dest, uint destBytes, void* src, uint count)
+    internal unsafe static int memcpy_s(void* dest, uint destBytes, void* src, uint count)
     {
         if (count == 0U)
             return 0;
@@ -91,9 +91,9 @@ internal partial class Module1
         memmove(dest, src, count);
         return 0;
     }
-    internal unsafe static int cis(int dest, uint destBytes, void* src, uint count)
+    internal unsafe static int memcpy_s(int dest, uint destBytes, void* src, uint count)
     {
-        return com((void*)dest, destBytes, src, count);
+        return memcpy_s((void*)dest, destBytes, src, count);
     }
 
     // Containers.
@@ -108,19 +108,19 @@ internal partial class Module1
             *(int*)((long)vector + 8) = 0;
         }
     }
-    internal unsafe static void cln(std.ChannelIdVector* d)
+    internal unsafe static void TidyVector(std.ChannelIdVector* d)
     {
         TidyElements(d, 4U);
     }
-    internal unsafe static void cxj(std.ki* d)
+    internal unsafe static void TidyVector(std.ki* d)
     {
         TidyElements(d, 4U);
     }
-    internal unsafe static void dgh(std.nx* d)
+    internal unsafe static void TidyVector(std.nx* d)
     {
         TidyElements(d, 4U);
     }
-    internal unsafe static void ens(std.sq* d)
+    internal unsafe static void TidyVector(std.sq* d)
     {
         TidyElements(d, 4U);
     }
@@ -133,49 +133,49 @@ internal partial class Module1
         *(byte*)((long)node + 13) = 1;
         return (int)node;
     }
-    internal unsafe static void* cyf(std.lb* d)
+    internal unsafe static void* AllocateHeadNode(std.lb* d)
     {
         return (void*)HeadNode(20U);
     }
-    internal unsafe static int dyb(std.rd* d)
+    internal unsafe static int AllocateHeadNode(std.rd* d)
     {
         return HeadNode(72U);
     }
-    internal unsafe static int dye(std.rf* d)
+    internal unsafe static int AllocateHeadNode(std.rf* d)
     {
         return HeadNode(76U);
     }
-    internal unsafe static int eqb(std.ut* d)
+    internal unsafe static int AllocateHeadNode(std.ut* d)
     {
         return HeadNode(24U);
     }
-    internal unsafe static int eqd(std.uv* d)
+    internal unsafe static int AllocateHeadNode(std.uv* d)
     {
         return HeadNode(24U);
     }
     /// <summary>A GUID tree value: the GUID, then the TreeItemVector at +16.</summary>
-    internal unsafe static void cie(std.GuidTreeValue* d, uint flags)
+    internal unsafe static void DestroyGuidTreeValue(std.GuidTreeValue* d, uint flags)
     {
         TidyTreeItemVector((std.TreeItemVector*)((long)d + 16));
     }
     /// <summary>A key, then a vector of 4-byte elements at +4.</summary>
-    internal unsafe static void dak(std.lg* d, uint flags)
+    internal unsafe static void DestroyKeyVectorPair(std.lg* d, uint flags)
     {
         TidyElements((void*)((long)d + 4), 4U);
     }
     /// <summary>An item command: its command ID (20 bytes), then three strings.</summary>
-    internal unsafe static void dcu(CmxuItemCommand* d)
+    internal unsafe static void DestroyItemCommand(CmxuItemCommand* d)
     {
         for (int offset = 20; offset < 92; offset += 24)
-            cfi((std.bd*)((long)d + offset), true, 0U);
+            StringTidy((std.bd*)((long)d + offset), true, 0U);
     }
     /// <summary>HelpInfo: three strings, then the help context ID at +72 (76 bytes).</summary>
-    internal unsafe static void cvh(CmxuViewCache.HelpInfo* d)
+    internal unsafe static void DestroyCachedHelpInfo(CmxuViewCache.HelpInfo* d)
     {
         for (int offset = 0; offset < 72; offset += 24)
-            cfi((std.bd*)((long)d + offset), true, 0U);
+            StringTidy((std.bd*)((long)d + offset), true, 0U);
     }
-    internal unsafe static void cvg(CmxuViewCache.HelpInfo* d, CmxuViewCache.HelpInfo* source)
+    internal unsafe static void CopyCachedHelpInfo(CmxuViewCache.HelpInfo* d, CmxuViewCache.HelpInfo* source)
     {
         for (int offset = 0; offset < 72; offset += 24)
         {
@@ -186,7 +186,7 @@ internal partial class Module1
         *(int*)((long)d + 72) = *(int*)((long)source + 72);
     }
     /// <summary>Grows the HelpInfo vector to hold count more; the elements move as bytes.</summary>
-    internal unsafe static void cxd(std.kt* d, uint count)
+    internal unsafe static void GrowCachedHelpInfos(std.kt* d, uint count)
     {
         uint first = (uint)(*(int*)d);
         uint size = (uint)(*(int*)((long)d + 4) - (int)first) / 76U;
@@ -206,12 +206,12 @@ internal partial class Module1
     }
 
     // App and COM bits.
-    internal unsafe static void ceq(void* p)
+    internal unsafe static void DeleteBlock(void* p)
     {
         delete(p);
     }
     /// <summary>The observer's Release: the reference count is at +4; the last one frees it.</summary>
-    internal unsafe static uint djh(CmxuMaxObserver* d)
+    internal unsafe static uint ObserverRelease(CmxuMaxObserver* d)
     {
         int count = System.Threading.Interlocked.Decrement(ref *(int*)((long)d + 4));
         if (count == 0)
@@ -219,7 +219,7 @@ internal partial class Module1
         return (uint)count;
     }
     /// <summary>_bstr_t's data Release: the reference count is at +8; the last one frees the strings.</summary>
-    internal unsafe static void dip(uint data)
+    internal unsafe static void BstrDataRelease(uint data)
     {
         if (System.Threading.Interlocked.Decrement(ref *(int*)(data + 8)) == 0)
         {
@@ -227,48 +227,48 @@ internal partial class Module1
             delete((void*)data, 12U);
         }
     }
-    internal unsafe static void dip(int data)
+    internal unsafe static void BstrDataRelease(int data)
     {
-        dip((uint)data);
+        BstrDataRelease((uint)data);
     }
     /// <summary>Frees each key and value of the replacement map, then empties it.</summary>
-    internal unsafe static int cpr(ATL.CExpansionVector* d)
+    internal unsafe static int ClearExpansionVector(ATL.CExpansionVector* d)
     {
         int count = *(int*)((long)d + 8);
         for (int i = 0; i < count; i++)
         {
-            eyo((*(int**)d)[i]);
-            eyo((*(int**)((long)d + 4))[i]);
+            DeleteArray((*(int**)d)[i]);
+            DeleteArray((*(int**)((long)d + 4))[i]);
         }
         SimpleMapRemoveAll((ATL.bj*)d);
         return 0;
     }
     /// <summary>The registry script is a "REGISTRY" resource of this DLL; a failed lookup gives its error as an HRESULT.</summary>
-    internal unsafe static int cqu(ATL.CAtlModule* d, char* lpszRes, int bRegister, ATL._ATL_REGMAP_ENTRY* pMapEntries)
+    internal unsafe static int UpdateRegistryFromResourceS(ATL.CAtlModule* d, char* lpszRes, int bRegister, ATL._ATL_REGMAP_ENTRY* pMapEntries)
     {
         fixed (char* type = "REGISTRY")
             return FindResourceW(AfxGetResourceHandle(), lpszRes, type) == null ? LastErrorToHResult() : 0;
     }
-    internal unsafe static int cqu(ATL.CAtlModule* d, uint nResID, int bRegister, ATL._ATL_REGMAP_ENTRY* pMapEntries)
+    internal unsafe static int UpdateRegistryFromResourceS(ATL.CAtlModule* d, uint nResID, int bRegister, ATL._ATL_REGMAP_ENTRY* pMapEntries)
     {
-        return cqu(d, (char*)nResID, bRegister, pMapEntries);
+        return UpdateRegistryFromResourceS(d, (char*)nResID, bRegister, pMapEntries);
     }
     /// <summary>CDC's destructor: deletes the DC only when this object created it (flag at +9).</summary>
-    internal unsafe static void cjb(CniDC* d)
+    internal unsafe static void DestroyDC(CniDC* d)
     {
         if (*(byte*)((long)d + 9) != 0 && *(int*)((long)d + 4) != 0)
             DeleteDC((uint)(*(int*)((long)d + 4)));
         *(int*)((long)d + 4) = 0;
     }
     /// <summary>A window DC's destructor: releases an owned DC (+4) to its window (+12).</summary>
-    internal unsafe static void cjg(CniWindowDC* d)
+    internal unsafe static void DestroyWindowDC(CniWindowDC* d)
     {
         if (*(byte*)((long)d + 9) != 0 && *(int*)((long)d + 4) != 0)
             ReleaseDC(*(int*)((long)d + 12), *(int*)((long)d + 4));
         *(int*)((long)d + 4) = 0;
     }
     /// <summary>At exit: nothing is left to release; MFC unregisters the window classes it registered.</summary>
-    internal static void ceu()
+    internal static void CleanupAtExit()
     {
     }
 }

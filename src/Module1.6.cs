@@ -21,7 +21,7 @@ internal partial class Module1
     // Vtables (GetMessageMap, DoDataExchange, OnInitDialog, PostNcDestroy, PreCreateWindow) and the COM vtables of
     // the wizard's site (IUnknown, then the Site* methods) and page wrapper (IUnknown, then PageWrapper*).
     internal unsafe static readonly void** WizardVtable = AfxMakeVtable((nint)(delegate*<CmxuCreateNewWizard*, AFX_MSGMAP*>)&GetWizardMessageMap, (nint)(delegate*<CmxuCreateNewWizard*, CDataExchange*, void>)&WizardDoDataExchange, (nint)(delegate*<CmxuCreateNewWizard*, int>)&WizardOnInitDialog, 0);
-    internal unsafe static readonly void** StartPageVtable = AfxMakeVtable((nint)(delegate*<CmxuCreateNewStartPage*, AFX_MSGMAP*>)&GetStartPageMessageMap, (nint)(delegate*<CmxuCreateNewStartPage*, CDataExchange*, void>)&StartPageDoDataExchange, (nint)(delegate*<CDialog*, int>)&eyw, 0);
+    internal unsafe static readonly void** StartPageVtable = AfxMakeVtable((nint)(delegate*<CmxuCreateNewStartPage*, AFX_MSGMAP*>)&GetStartPageMessageMap, (nint)(delegate*<CmxuCreateNewStartPage*, CDataExchange*, void>)&StartPageDoDataExchange, (nint)(delegate*<CDialog*, int>)&OnInitDialog, 0);
     internal unsafe static readonly void** RenameDialogVtable = AfxMakeVtable(0, (nint)(delegate*<CmxuRenameItemDlg*, CDataExchange*, void>)&RenameDialogDoDataExchange, (nint)(delegate*<CmxuRenameItemDlg*, int>)&RenameDialogOnInitDialog, 0);
     internal unsafe static readonly void** SizeBoxVtable = AfxMakeVtable((nint)(delegate*<CmxuSizeBox*, AFX_MSGMAP*>)&GetSizeBoxMessageMap, 0, 0, 0);
     internal unsafe static readonly void** WndVtable = AfxMakeVtable((nint)(delegate*<CmxuWnd*, AFX_MSGMAP*>)&WndGetMessageMap, 0, 0, 0, (nint)(delegate*<CmxuWnd*, tagCREATESTRUCTW*, int>)&WndPreCreateWindow);
@@ -38,7 +38,7 @@ internal partial class Module1
         RegisterExitHandler();
         InitializeTiming(Timing);
         RegisterTimingCleanup();
-        edj();
+        RegisterIconCleanup();
         ConstructWinApp((CWinApp*)TheApp);
         _atexit_m(&DestroyTheApp);
     }
@@ -92,12 +92,12 @@ internal partial class Module1
 
     // Message maps: (message, notify code, signature, handler).
     unsafe static AFX_MSGMAP* startPageMap, wizardMap, wndMap, viewCacheMap, sizeBoxMap;
-    internal unsafe static AFX_MSGMAP* cgb()
+    internal unsafe static AFX_MSGMAP* StartPageMessageMap()
     {
         return startPageMap != null ? startPageMap : startPageMap = AfxMakeMessageMap(null,
             5, 0, Sig_vwii, (nint)(delegate*<CmxuCreateNewStartPage*, uint, int, int, void>)&StartPageOnSize);
     }
-    internal unsafe static AFX_MSGMAP* cjt()
+    internal unsafe static AFX_MSGMAP* WizardMessageMap()
     {
         return wizardMap != null ? wizardMap : wizardMap = AfxMakeMessageMap(null,
             1, 0, Sig_is, (nint)(delegate*<CmxuCreateNewWizard*, tagCREATESTRUCTW*, int>)&WizardOnCreate,
@@ -105,21 +105,21 @@ internal partial class Module1
             5, 0, Sig_vwii, (nint)(delegate*<CmxuCreateNewWizard*, uint, int, int, void>)&WizardOnSize,
             32, 0, Sig_bWww, (nint)(delegate*<CmxuCreateNewWizard*, CWnd*, uint, uint, int>)&WizardOnSetCursor,
             16, 0, Sig_vv, (nint)(delegate*<CmxuCreateNewWizard*, void>)&WizardClose,
-            273, 11010, Sig_vv, (nint)(delegate*<int, void>)&ckk,
-            273, 11016, Sig_vv, (nint)(delegate*<int, void>)&cki,
+            273, 11010, Sig_vv, (nint)(delegate*<int, void>)&WizardGoNext,
+            273, 11016, Sig_vv, (nint)(delegate*<int, void>)&WizardGoBack,
             273, 11015, Sig_vv, (nint)(delegate*<int, void>)&WizardOnFinish,
             273, 2, Sig_vv, (nint)(delegate*<int, void>)&WizardOnCancel,
             273, 11017, Sig_vv, (nint)(delegate*<int, void>)&WizardOnHelp);
     }
-    internal unsafe static AFX_MSGMAP* ctf()
+    internal unsafe static AFX_MSGMAP* WndMessageMap()
     {
         return wndMap != null ? wndMap : wndMap = AfxMakeMessageMap(null);
     }
-    internal unsafe static AFX_MSGMAP* cuc()
+    internal unsafe static AFX_MSGMAP* ViewCacheMessageMap()
     {
         return viewCacheMap != null ? viewCacheMap : viewCacheMap = AfxMakeMessageMap(null);
     }
-    internal unsafe static AFX_MSGMAP* cnp()
+    internal unsafe static AFX_MSGMAP* SizeBoxMessageMap()
     {
         return sizeBoxMap != null ? sizeBoxMap : sizeBoxMap = AfxMakeMessageMap(null,
             32, 0, Sig_bWww, (nint)(delegate*<CmxuSizeBox*, CWnd*, uint, uint, int>)&SizeBoxOnSetCursor);
@@ -140,7 +140,7 @@ internal partial class Module1
             child = GetWindow(child, 2U); // GW_HWNDNEXT
         return child;
     }
-    internal unsafe static int cka(int d, ImxCreateNewPage* page)
+    internal unsafe static int WizardAddPage(int d, ImxCreateNewPage* page)
     {
         CmxuCreateNewWizard.PageInfo* current = (CmxuCreateNewWizard.PageInfo*)(d + 312);
         if (*(int*)(d + 316) != 0)
@@ -178,21 +178,21 @@ internal partial class Module1
         GetWindowTextW(*(int*)(d + 320), *(char**)current, length + 1);
         int hr = PageCall((int)page, 4);
         ShowWindow(*(int*)(d + 320), 1);
-        ckh((CmxuCreateNewWizard*)d);
+        WizardRecalcLayout((CmxuCreateNewWizard*)d);
         UpdateWizardButtons((CmxuCreateNewWizard*)d);
         return hr;
     }
-    internal unsafe static int cka(CmxuCreateNewWizardSite* site, ImxCreateNewPage* page)
+    internal unsafe static int WizardAddPage(CmxuCreateNewWizardSite* site, ImxCreateNewPage* page)
     {
-        return cka(*(int*)((long)site + 12), page);
+        return WizardAddPage(*(int*)((long)site + 12), page);
     }
-    internal unsafe static void ckk(int d)
+    internal unsafe static void WizardGoNext(int d)
     {
         if (*(int*)(d + 316) != 0)
             PageCall(*(int*)(d + 316), 7);
     }
     /// <summary>Back: when the current page agrees, the last page of the history becomes current again.</summary>
-    internal unsafe static void cki(int d)
+    internal unsafe static void WizardGoBack(int d)
     {
         if (*(int*)(d + 316) == 0 || *(int*)(d + 292) == *(int*)(d + 288) || PageCall(*(int*)(d + 316), 6) != 0)
             return;
@@ -205,7 +205,7 @@ internal partial class Module1
         *(int*)(d + 292) -= 12;
         ShowWindow(*(int*)(d + 320), 1);
         PageCall(*(int*)(d + 316), 4);
-        ckh((CmxuCreateNewWizard*)d);
+        WizardRecalcLayout((CmxuCreateNewWizard*)d);
         UpdateWizardButtons((CmxuCreateNewWizard*)d);
     }
     /// <summary>Drops the history and the current page (each deactivated first).</summary>
@@ -226,22 +226,22 @@ internal partial class Module1
         *(int*)(d + 292) = *(int*)(d + 288);
     }
     /// <summary>Close: the pages are dropped and the dialog ends.</summary>
-    internal unsafe static void ckj(int d, bool endDialog)
+    internal unsafe static void WizardEnd(int d, bool endDialog)
     {
         ClearPages(d);
         if (endDialog)
             DestroyWindow(*(int*)(d + 32));
     }
-    internal unsafe static void ckj(CmxuCreateNewWizard* d, bool endDialog)
+    internal unsafe static void WizardEnd(CmxuCreateNewWizard* d, bool endDialog)
     {
-        ckj((int)d, endDialog);
+        WizardEnd((int)d, endDialog);
     }
     /// <summary>Finish, Cancel and Help go to the current page (slots 8, 9, 10); when it answers
     /// S_OK to Finish or Cancel, the dialog ends.</summary>
     unsafe static void PageButton(int d, int slot, bool end)
     {
         if ((*(int*)(d + 316) == 0 || PageCall(*(int*)(d + 316), slot) == 0) && end)
-            ckj(d, true);
+            WizardEnd(d, true);
     }
     internal unsafe static void WizardOnFinish(int d)
     {
@@ -256,7 +256,7 @@ internal partial class Module1
         PageButton(d, 10, false);
     }
     /// <summary>Hands over to another provider, which adds its pages through the site (slot 3).</summary>
-    internal unsafe static void ckq(int d, ImxCreateNewWizard2* provider, _GUID* type, _mxCreateCookie* cookie)
+    internal unsafe static void WizardSwitchProvider(int d, ImxCreateNewWizard2* provider, _GUID* type, _mxCreateCookie* cookie)
     {
         ClearPages(d);
         *(int*)(d + 300) = (int)provider;
@@ -265,7 +265,7 @@ internal partial class Module1
         UpdateWizardButtons((CmxuCreateNewWizard*)d);
     }
     /// <summary>The current page fills the client area above the buttons.</summary>
-    internal unsafe static void ckh(CmxuCreateNewWizard* d)
+    internal unsafe static void WizardRecalcLayout(CmxuCreateNewWizard* d)
     {
         int* client = stackalloc int[4];
         int* button = stackalloc int[4];
@@ -283,16 +283,16 @@ internal partial class Module1
         MoveWindow(*(int*)((long)d + 320), 0, 0, client[2], top);
     }
     /// <summary>The start page's OnActivate shows its window; finishing and cancelling need nothing more.</summary>
-    internal unsafe static int cgj(int d)
+    internal unsafe static int StartPageOnActivate(int d)
     {
         ShowWindow(*(int*)(d + 32), 1);
         return 0;
     }
-    internal unsafe static int cgn(int d)
+    internal unsafe static int StartPageOnFinish(int d)
     {
         return 0;
     }
-    internal unsafe static int cgo(int d)
+    internal unsafe static int StartPageOnCancel(int d)
     {
         return 0;
     }

@@ -14,7 +14,7 @@ internal partial class Module1
     internal unsafe static readonly void** DispatchWndVtable = AfxMakeVtable((nint)(delegate*<CmxuDispatchWnd*, AFX_MSGMAP*>)&GetMessageMap, 0, 0, (nint)(delegate*<CmxuDispatchWnd*, void>)&PostNcDestroy);
 
     unsafe static AFX_MSGMAP* helpBaseMap, helpFrameMap, helpPaneMap, helpWndMap;
-    internal unsafe static AFX_MSGMAP* dzx()
+    internal unsafe static AFX_MSGMAP* HelpBaseMessageMap()
     {
         return helpBaseMap != null ? helpBaseMap : helpBaseMap = AfxMakeMessageMap(null,
             20, 0, Sig_bD, (nint)(delegate*<CmxuItemHelpBase*, CDC*, int>)&OnEraseBkgnd,
@@ -22,30 +22,30 @@ internal partial class Module1
             24, 0, Sig_vbh, (nint)(delegate*<CmxuItemHelpBase*, int, uint, void>)&OnShowWindow,
             7, 0, Sig_vW, (nint)(delegate*<CmxuItemHelpBase*, CWnd*, void>)&OnSetFocus);
     }
-    internal unsafe static AFX_MSGMAP* ean()
+    internal unsafe static AFX_MSGMAP* HelpFrameMessageMap()
     {
-        return helpFrameMap != null ? helpFrameMap : helpFrameMap = AfxMakeMessageMap(dzx(),
+        return helpFrameMap != null ? helpFrameMap : helpFrameMap = AfxMakeMessageMap(HelpBaseMessageMap(),
             28, 0, Sig_vbh, (nint)(delegate*<CmxuItemHelpFloatingFrame*, int, uint, void>)&OnActivateApp);
     }
-    internal unsafe static AFX_MSGMAP* eav()
+    internal unsafe static AFX_MSGMAP* HelpPaneMessageMap()
     {
-        return helpPaneMap != null ? helpPaneMap : helpPaneMap = AfxMakeMessageMap(dzx(),
+        return helpPaneMap != null ? helpPaneMap : helpPaneMap = AfxMakeMessageMap(HelpBaseMessageMap(),
             78, (nint)HelpNotifyCode, Sig_vNMHDRpl, (nint)(delegate*<CmxuItemHelpPane*, tagNMHDR*, int*, void>)&OnHelpNotify);
     }
-    internal unsafe static AFX_MSGMAP* ebh()
+    internal unsafe static AFX_MSGMAP* HelpWndMessageMap()
     {
         return helpWndMap != null ? helpWndMap : helpWndMap = AfxMakeMessageMap(null,
-            5, 0, Sig_vwii, (nint)(delegate*<CmxuItemHelpWnd*, uint, int, int, void>)&ebx,
-            20, 0, Sig_bD, (nint)(delegate*<CmxuItemHelpWnd*, CDC*, int>)&ecb,
-            24, 0, Sig_vbh, (nint)(delegate*<CmxuItemHelpWnd*, int, uint, void>)&ece);
+            5, 0, Sig_vwii, (nint)(delegate*<CmxuItemHelpWnd*, uint, int, int, void>)&HelpWndOnSize,
+            20, 0, Sig_bD, (nint)(delegate*<CmxuItemHelpWnd*, CDC*, int>)&HelpWndOnEraseBkgnd,
+            24, 0, Sig_vbh, (nint)(delegate*<CmxuItemHelpWnd*, int, uint, void>)&HelpWndOnShowWindow);
     }
     // The help info's text slots; each slot's context ID follows it at +24.
     static readonly int[] HelpSlots = { 0, 32, 64, 96, 124, 152 };
-    internal unsafe static void ech(int d, CmxuItemHelpPane* pane)
+    internal unsafe static void TogglePane(int d, CmxuItemHelpPane* pane)
     {
-        ech((CmxuItemHelpWnd*)d, pane);
+        TogglePane((CmxuItemHelpWnd*)d, pane);
     }
-    internal unsafe static CmxuItemHelpWnd* ebi(CmxuItemHelpWnd* d, CmxuViewWithHelp* owner, int style, bool floating)
+    internal unsafe static CmxuItemHelpWnd* ConstructHelpWnd(CmxuItemHelpWnd* d, CmxuViewWithHelp* owner, int style, bool floating)
     {
         for (int i = 0; i < 92; i++)
             ((int*)d)[i] = 0;
@@ -56,7 +56,7 @@ internal partial class Module1
         return d;
     }
     /// <summary>Creates the help window under the parent, and its two panes.</summary>
-    internal unsafe static void ebv(CmxuItemHelpWnd* d, CWnd* parent)
+    internal unsafe static void CreateHelpWnd(CmxuItemHelpWnd* d, CWnd* parent)
     {
         AfxCreateWindow((CWnd*)d, 0x50000000U, parent == null ? null : *(HWND__**)((long)parent + 32), 0);
         *(int*)((long)d + 160) = *(int*)((long)d + 32);
@@ -68,10 +68,10 @@ internal partial class Module1
             AfxCreateWindow((CWnd*)pane, 0x50000000U, *(HWND__**)((long)d + 32), 0);
             *(int*)((long)d + offset) = (int)pane;
         }
-        ebw(d);
+        HelpWndRecalcLayout(d);
     }
     /// <summary>Layout: an expanded pane fills the window; otherwise they split it by the layout's shares.</summary>
-    internal unsafe static void ebw(CmxuItemHelpWnd* d)
+    internal unsafe static void HelpWndRecalcLayout(CmxuItemHelpWnd* d)
     {
         CWnd* first = *(CWnd**)((long)d + 132);
         CWnd* second = *(CWnd**)((long)d + 148);
@@ -80,33 +80,33 @@ internal partial class Module1
             return;
         if (*(byte*)((long)d + 140) != 0 || *(byte*)((long)d + 156) != 0)
         {
-            eyy(*(byte*)((long)d + 140) != 0 ? first : second, 0, 0, rect[2], rect[3], 1);
+            MoveWindow(*(byte*)((long)d + 140) != 0 ? first : second, 0, 0, rect[2], rect[3], 1);
             return;
         }
-        int height = (int)(rect[3] * fcz(*(int*)((long)d + 160), 0));
-        eyy(first, 0, 0, rect[2], height, 1);
-        eyy(second, 0, height, rect[2], rect[3] - height, 1);
+        int height = (int)(rect[3] * GetPaneShare(*(int*)((long)d + 160), 0));
+        MoveWindow(first, 0, 0, rect[2], height, 1);
+        MoveWindow(second, 0, height, rect[2], rect[3] - height, 1);
     }
-    /// <summary>The first pane shows the text ecr chooses, the second the one ecs chooses.</summary>
-    internal unsafe static void ecf(CmxuItemHelpWnd* d)
+    /// <summary>The first pane shows the text FirstHelpText chooses, the second the one SecondHelpText chooses.</summary>
+    internal unsafe static void UpdateFirstHelpPane(CmxuItemHelpWnd* d)
     {
-        ShowHelpText(*(CWnd**)((long)d + 132), ecr((CmxuHelpInfo*)((long)d + 180)));
+        ShowHelpText(*(CWnd**)((long)d + 132), FirstHelpText((CmxuHelpInfo*)((long)d + 180)));
     }
-    internal unsafe static void ecg(CmxuItemHelpWnd* d)
+    internal unsafe static void UpdateSecondHelpPane(CmxuItemHelpWnd* d)
     {
-        ShowHelpText(*(CWnd**)((long)d + 148), ecs((CmxuHelpInfo*)((long)d + 180)));
+        ShowHelpText(*(CWnd**)((long)d + 148), SecondHelpText((CmxuHelpInfo*)((long)d + 180)));
     }
     unsafe static void ShowHelpText(CWnd* pane, std.bd* text)
     {
         if (pane != null)
-            fac(pane, 8U <= (uint)(*(int*)((long)text + 20)) ? (char*)*(int*)text : (char*)text);
+            SetWindowTextW(pane, 8U <= (uint)(*(int*)((long)text + 20)) ? (char*)*(int*)text : (char*)text);
     }
     /// <summary>Clears the help info: every text empty, every ID and flag zero.</summary>
-    internal unsafe static void ect(CmxuHelpInfo* d)
+    internal unsafe static void ClearHelpInfo(CmxuHelpInfo* d)
     {
         foreach (int offset in HelpSlots)
         {
-            cfi((std.bd*)((long)d + offset), true, 0U);
+            StringTidy((std.bd*)((long)d + offset), true, 0U);
             *(int*)((long)d + offset + 24) = 0;
         }
         *(byte*)((long)d + 28) = 0;
@@ -115,7 +115,7 @@ internal partial class Module1
     }
     /// <summary>Sets a pane's toggle (expand button) state, kept at +144 of the pane, and redraws the
     /// pane when asked. Which pane shows is the layout's work.</summary>
-    internal unsafe static void ebe(uint pane, bool show, bool redraw)
+    internal unsafe static void SetPaneToggle(uint pane, bool show, bool redraw)
     {
         if (pane == 0)
             return;
@@ -123,17 +123,17 @@ internal partial class Module1
         if (redraw)
             InvalidateRect(*(int*)(pane + 32), null, 1);
     }
-    internal unsafe static void ebe(int pane, bool show, bool redraw)
+    internal unsafe static void SetPaneToggle(int pane, bool show, bool redraw)
     {
-        ebe((uint)pane, show, redraw);
+        SetPaneToggle((uint)pane, show, redraw);
     }
-    internal unsafe static bool czo(gz* d, int item)
+    internal unsafe static bool IsSameItem(gz* d, int item)
     {
         return *(int*)d == item;
     }
     /// <summary>The help base's PostNcDestroy: the window is gone, so the object is deleted.</summary>
-    internal unsafe static void eag(CmxuItemHelpBase* d)
+    internal unsafe static void PostNcDestroy(CmxuItemHelpBase* d)
     {
-        ceq(d);
+        DeleteBlock(d);
     }
 }

@@ -9,7 +9,7 @@ internal partial class Module1
     internal const uint WM_NOTIFYDISPATCH = 0x8001;
     unsafe static void** DispatchVtable(nint dispatch, nint clone, nint dispatchWindow)
     {
-        return AfxMakeVtable(dispatch, clone, dispatchWindow != 0 ? dispatchWindow : (nint)(delegate*<CmxuNotifyTarget.BaseDispatch*, CmxuDispatchWnd*, void>)&dsf);
+        return AfxMakeVtable(dispatch, clone, dispatchWindow != 0 ? dispatchWindow : (nint)(delegate*<CmxuNotifyTarget.BaseDispatch*, CmxuDispatchWnd*, void>)&DispatchWindow);
     }
     internal unsafe static readonly void** AddItemDispatchVtable = DispatchVtable((nint)(delegate*<CmxuNotifyTarget.NotifyAddItemDispatch*, void>)&Dispatch, (nint)(delegate*<CmxuNotifyTarget.NotifyAddItemDispatch*, CmxuNotifyTarget.BaseDispatch*>)&Clone, 0);
     internal unsafe static readonly void** AddItemInterfaceDispatchVtable = DispatchVtable((nint)(delegate*<CmxuNotifyTarget.NotifyAddItemInterfaceDispatch*, void>)&Dispatch, (nint)(delegate*<CmxuNotifyTarget.NotifyAddItemInterfaceDispatch*, CmxuNotifyTarget.BaseDispatch*>)&Clone, 0);
@@ -57,11 +57,11 @@ internal partial class Module1
         SetStringLength((std.wstring*)d, 0U);
         StringCopyAssign((std.bd*)d, helpPath);
     }
-    internal unsafe static CmxuNotifyTarget.NotifyAddItemDispatch* dtc(CmxuNotifyTarget.NotifyAddItemDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id)
+    internal unsafe static CmxuNotifyTarget.NotifyAddItemDispatch* ConstructAddItemDispatch(CmxuNotifyTarget.NotifyAddItemDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id)
     {
         return InitDispatch(d, AddItemDispatchVtable, id);
     }
-    internal unsafe static CmxuNotifyTarget.NotifyAddItemInterfaceDispatch* dtj(CmxuNotifyTarget.NotifyAddItemInterfaceDispatch* d, int item)
+    internal unsafe static CmxuNotifyTarget.NotifyAddItemInterfaceDispatch* ConstructAddItemInterfaceDispatch(CmxuNotifyTarget.NotifyAddItemInterfaceDispatch* d, int item)
     {
         *(void***)d = AddItemInterfaceDispatchVtable;
         *(int*)((long)d + 4) = 0;
@@ -69,35 +69,35 @@ internal partial class Module1
         *(int*)((long)d + 12) = item;
         return d;
     }
-    internal unsafe static CmxuNotifyTarget.NotifyRemoveItemDispatch* dto(CmxuNotifyTarget.NotifyRemoveItemDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id)
+    internal unsafe static CmxuNotifyTarget.NotifyRemoveItemDispatch* ConstructRemoveItemDispatch(CmxuNotifyTarget.NotifyRemoveItemDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id)
     {
         return InitDispatch(d, RemoveItemDispatchVtable, id);
     }
-    internal unsafe static CmxuNotifyTarget.NotifyRemovingItemDispatch* dtv(CmxuNotifyTarget.NotifyRemovingItemDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id)
+    internal unsafe static CmxuNotifyTarget.NotifyRemovingItemDispatch* ConstructRemovingItemDispatch(CmxuNotifyTarget.NotifyRemovingItemDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id)
     {
         return InitDispatch(d, RemovingItemDispatchVtable, id);
     }
-    internal unsafe static CmxuNotifyTarget.NotifyItemAttributeChangeDispatch* duc(CmxuNotifyTarget.NotifyItemAttributeChangeDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id, uint count, int attributes)
+    internal unsafe static CmxuNotifyTarget.NotifyItemAttributeChangeDispatch* ConstructItemAttributeChangeDispatch(CmxuNotifyTarget.NotifyItemAttributeChangeDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id, uint count, int attributes)
     {
         InitDispatch(d, ItemAttributeChangeDispatchVtable, id);
         *(uint*)((long)d + 64) = count;
         *(int*)((long)d + 68) = attributes;
         return d;
     }
-    internal unsafe static CmxuNotifyTarget.NotifyItemSelectedDispatch* duj(CmxuNotifyTarget.NotifyItemSelectedDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id, int context, bool immediateDelay)
+    internal unsafe static CmxuNotifyTarget.NotifyItemSelectedDispatch* ConstructItemSelectedDispatch(CmxuNotifyTarget.NotifyItemSelectedDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id, int context, bool immediateDelay)
     {
         InitDispatch(d, ItemSelectedDispatchVtable, id);
         *(int*)((long)d + 64) = context;
         *(byte*)((long)d + 68) = (byte)(immediateDelay ? 1 : 0);
         return d;
     }
-    internal unsafe static CmxuNotifyTarget.NotifyDelayedSelectedDispatch* duo(CmxuNotifyTarget.NotifyDelayedSelectedDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id, int context)
+    internal unsafe static CmxuNotifyTarget.NotifyDelayedSelectedDispatch* ConstructDelayedSelectedDispatch(CmxuNotifyTarget.NotifyDelayedSelectedDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id, int context)
     {
         InitDispatch(d, DelayedSelectedDispatchVtable, id);
         *(int*)((long)d + 64) = context;
         return d;
     }
-    internal unsafe static CmxuNotifyTarget.NotifyUpdateUIDispatch* duu(CmxuNotifyTarget.NotifyUpdateUIDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id, uint action, int extraData, uint data)
+    internal unsafe static CmxuNotifyTarget.NotifyUpdateUIDispatch* ConstructUpdateUIDispatch(CmxuNotifyTarget.NotifyUpdateUIDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id, uint action, int extraData, uint data)
     {
         InitDispatch(d, UpdateUIDispatchVtable, id);
         *(uint*)((long)d + 64) = action;
@@ -105,7 +105,7 @@ internal partial class Module1
         *(int*)((long)d + 72) = extraData;
         return d;
     }
-    internal unsafe static CmxuNotifyTarget.NotifyUpdateItemViewsDispatch* dva(CmxuNotifyTarget.NotifyUpdateItemViewsDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id, int context, int sibling, uint msg, uint param1, uint param2)
+    internal unsafe static CmxuNotifyTarget.NotifyUpdateItemViewsDispatch* ConstructUpdateItemViewsDispatch(CmxuNotifyTarget.NotifyUpdateItemViewsDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id, int context, int sibling, uint msg, uint param1, uint param2)
     {
         InitDispatch(d, UpdateItemViewsDispatchVtable, id);
         *(int*)((long)d + 64) = context;
@@ -115,7 +115,7 @@ internal partial class Module1
         *(uint*)((long)d + 80) = param2;
         return d;
     }
-    internal unsafe static CmxuNotifyTarget.NotifySetActiveHelpDispatch* dvf(CmxuNotifyTarget.NotifySetActiveHelpDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id, int context, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 type, std.bd* helpPath, uint helpContextID)
+    internal unsafe static CmxuNotifyTarget.NotifySetActiveHelpDispatch* ConstructSetActiveHelpDispatch(CmxuNotifyTarget.NotifySetActiveHelpDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id, int context, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 type, std.bd* helpPath, uint helpContextID)
     {
         InitDispatch(d, SetActiveHelpDispatchVtable, id);
         *(int*)((long)d + 64) = context;
@@ -124,7 +124,7 @@ internal partial class Module1
         *(uint*)((long)d + 96) = helpContextID;
         return d;
     }
-    internal unsafe static CmxuNotifyTarget.NotifySetActiveViewHelpDispatch* dvk(CmxuNotifyTarget.NotifySetActiveViewHelpDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id, _mxViewID viewID, int context, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 type, std.bd* helpPath, uint helpContextID)
+    internal unsafe static CmxuNotifyTarget.NotifySetActiveViewHelpDispatch* ConstructSetActiveViewHelpDispatch(CmxuNotifyTarget.NotifySetActiveViewHelpDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id, _mxViewID viewID, int context, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 type, std.bd* helpPath, uint helpContextID)
     {
         InitDispatch(d, SetActiveViewHelpDispatchVtable, id);
         *(_mxViewID*)((long)d + 64) = viewID;
@@ -135,16 +135,16 @@ internal partial class Module1
         return d;
     }
     /// <summary>BeginChanges: a nonzero kind begins a batch on the target, zero ends it.</summary>
-    internal unsafe static void dri(int target, uint begin)
+    internal unsafe static void TargetBeginChanges(int target, uint begin)
     {
         ((delegate*<int, void>)(*(void***)target)[begin != 0 ? 0 : 1])(target);
     }
-    internal unsafe static void drk(int target, __MIDL___MIDL_itf_niim_0000_0000_0001* currentItem, int context, bool immediateDelay)
+    internal unsafe static void TargetItemSelected(int target, __MIDL___MIDL_itf_niim_0000_0000_0001* currentItem, int context, bool immediateDelay)
     {
         ((delegate*<int, __MIDL___MIDL_itf_niim_0000_0000_0001*, int, bool, void>)(*(void***)target)[8])(target, currentItem, context, immediateDelay);
     }
     /// <summary>Posts a copy of the dispatch to the dispatch window, whose thread dispatches it.</summary>
-    internal unsafe static void dsf(CmxuNotifyTarget.BaseDispatch* dispatch, CmxuDispatchWnd* wnd)
+    internal unsafe static void DispatchWindow(CmxuNotifyTarget.BaseDispatch* dispatch, CmxuDispatchWnd* wnd)
     {
         void* clone = (*(void***)dispatch)[1];
         CmxuNotifyTarget.BaseDispatch* copy = clone == null ? dispatch : ((delegate*<CmxuNotifyTarget.BaseDispatch*, CmxuNotifyTarget.BaseDispatch*>)clone)(dispatch);
@@ -164,7 +164,7 @@ internal partial class Module1
         return 0;
     }
     unsafe static AFX_MSGMAP* dispatchWndMap;
-    internal unsafe static AFX_MSGMAP* dql()
+    internal unsafe static AFX_MSGMAP* DispatchWndMessageMap()
     {
         return dispatchWndMap != null ? dispatchWndMap : dispatchWndMap = AfxMakeMessageMap(null,
             (nint)WM_NOTIFYDISPATCH, 0, Sig_lwl, (nint)(delegate*<CmxuDispatchWnd*, uint, int, int>)&DispatchWndOnDispatch);
@@ -172,15 +172,15 @@ internal partial class Module1
 
     // Item bars (20 bytes): +4 the toolbar, +8 the dialog-mode byte, +12 the context window, +16
     // the tool strip's handle.
-    internal unsafe static CmxuItemToolBar* dgq()
+    internal unsafe static CmxuItemToolBar* AllocItemToolBar()
     {
         return (CmxuItemToolBar*)calloc(1U, 20U);
     }
-    internal unsafe static CmxuItemMenuBar* dgs()
+    internal unsafe static CmxuItemMenuBar* AllocItemMenuBar()
     {
         return (CmxuItemMenuBar*)calloc(1U, 20U);
     }
-    internal unsafe static CmxuItemPopupMenuBar* dgu()
+    internal unsafe static CmxuItemPopupMenuBar* AllocItemPopupMenuBar()
     {
         return (CmxuItemPopupMenuBar*)calloc(1U, 20U);
     }
@@ -193,15 +193,15 @@ internal partial class Module1
         strip.DialogMode = dlgMode;
         strip.Context = (IntPtr)context;
     }
-    internal unsafe static void dez(CmxuItemToolBar* bar, nr* toolbar, bool dlgMode, HWND__* context, mswToolStrip strip)
+    internal unsafe static void ConstructItemToolBar(CmxuItemToolBar* bar, nr* toolbar, bool dlgMode, HWND__* context, mswToolStrip strip)
     {
         SetUpBar(bar, toolbar, dlgMode, context, strip);
     }
-    internal unsafe static void dfm(CmxuItemMenuBar* bar, ns* toolbar, bool dlgMode, HWND__* context, mswToolStrip strip)
+    internal unsafe static void ConstructItemMenuBar(CmxuItemMenuBar* bar, ns* toolbar, bool dlgMode, HWND__* context, mswToolStrip strip)
     {
         SetUpBar(bar, toolbar, dlgMode, context, strip);
     }
-    internal unsafe static void dfs(CmxuItemPopupMenuBar* bar, ImxPopupMenu* toolbar, bool dlgMode, HWND__* context, mswToolStrip strip)
+    internal unsafe static void ConstructItemPopupMenuBar(CmxuItemPopupMenuBar* bar, ImxPopupMenu* toolbar, bool dlgMode, HWND__* context, mswToolStrip strip)
     {
         SetUpBar(bar, toolbar, dlgMode, context, strip);
     }

@@ -11,97 +11,97 @@ internal partial class Module1
     // Context (20 bytes): +0 the command line, +4 the flags, +8 the host app, +12 the frame, +16
     // its thread's handle.
     internal const uint WM_GETACTIVEITEM = 1130, WM_UPDATEFRAME = 1134, WM_ISMENUSHOWN = 1141, WM_GETUITHREAD = 1142;
-    internal unsafe static HICON__* bed;
-    internal static int btx;
-    internal static uint buk = 0xC101;
-    internal static int buu;
-    internal static int bwm;
-    internal static IntPtr bwx;
+    internal unsafe static HICON__* CachedIcon;
+    internal static int MouseActivatedWindow;
+    internal static uint FrameRegisteredMessage = 0xC101;
+    internal static int OtherBusyCount;
+    internal static int BusyCount;
+    internal static IntPtr BusyExemptWindow;
     static int explorerFrame;
 
-    internal unsafe static readonly void** FrameVtable = AfxMakeVtable((nint)(delegate*<CmxuExplorerFrame*, AFX_MSGMAP*>)&eej, 0, 0, 0);
+    internal unsafe static readonly void** FrameVtable = AfxMakeVtable((nint)(delegate*<CmxuExplorerFrame*, AFX_MSGMAP*>)&FrameGetMessageMap, 0, 0, 0);
     unsafe static AFX_MSGMAP* frameMap;
-    internal unsafe static AFX_MSGMAP* eek()
+    internal unsafe static AFX_MSGMAP* FrameMessageMap()
     {
         return frameMap != null ? frameMap : frameMap = AfxMakeMessageMap(null,
-            33, 0, Sig_bWww, (nint)(delegate*<CmxuExplorerFrame*, CWnd*, uint, uint, int>)&egt,
-            5, 0, Sig_vwii, (nint)(delegate*<CmxuExplorerFrame*, uint, int, int, void>)&egu,
-            20, 0, Sig_bD, (nint)(delegate*<CmxuExplorerFrame*, CDC*, int>)&ehq,
-            70, 0, Sig_vPOS, (nint)(delegate*<CmxuExplorerFrame*, tagWINDOWPOS*, void>)&eio,
-            135, 0, Sig_wv, (nint)(delegate*<CmxuExplorerFrame*, uint>)&eis,
-            32, 0, Sig_bWww, (nint)(delegate*<CmxuExplorerFrame*, CWnd*, uint, uint, int>)&eit,
-            17, 0, Sig_bv, (nint)(delegate*<CmxuExplorerFrame*, int>)&eiy,
-            867, 0, Sig_vv, (nint)(delegate*<CmxuExplorerFrame*, void>)&ejg,
-            (nint)WM_GETACTIVEITEM, 0, Sig_lwl, (nint)(delegate*<CmxuExplorerFrame*, uint, int, int>)&eiu,
-            (nint)WM_UPDATEFRAME, 0, Sig_lwl, (nint)(delegate*<CmxuExplorerFrame*, uint, int, int>)&egh,
-            (nint)WM_ISMENUSHOWN, 0, Sig_lwl, (nint)(delegate*<CmxuExplorerFrame*, uint, int, int>)&ehj,
-            (nint)WM_GETUITHREAD, 0, Sig_lwl, (nint)(delegate*<CmxuExplorerFrame*, uint, int, int>)&eix,
-            (nint)buk, 0, Sig_lwl, (nint)(delegate*<CmxuExplorerFrame*, uint, int, int>)&egi);
+            33, 0, Sig_bWww, (nint)(delegate*<CmxuExplorerFrame*, CWnd*, uint, uint, int>)&FrameOnMouseActivate,
+            5, 0, Sig_vwii, (nint)(delegate*<CmxuExplorerFrame*, uint, int, int, void>)&FrameOnSize,
+            20, 0, Sig_bD, (nint)(delegate*<CmxuExplorerFrame*, CDC*, int>)&FrameOnEraseBkgnd,
+            70, 0, Sig_vPOS, (nint)(delegate*<CmxuExplorerFrame*, tagWINDOWPOS*, void>)&FrameOnWindowPosChanging,
+            135, 0, Sig_wv, (nint)(delegate*<CmxuExplorerFrame*, uint>)&FrameOnGetDlgCode,
+            32, 0, Sig_bWww, (nint)(delegate*<CmxuExplorerFrame*, CWnd*, uint, uint, int>)&FrameOnSetCursor,
+            17, 0, Sig_bv, (nint)(delegate*<CmxuExplorerFrame*, int>)&FrameOnQueryEndSession,
+            867, 0, Sig_vv, (nint)(delegate*<CmxuExplorerFrame*, void>)&FrameOnIdleUpdateCmdUI,
+            (nint)WM_GETACTIVEITEM, 0, Sig_lwl, (nint)(delegate*<CmxuExplorerFrame*, uint, int, int>)&FrameOnGetActiveItem,
+            (nint)WM_UPDATEFRAME, 0, Sig_lwl, (nint)(delegate*<CmxuExplorerFrame*, uint, int, int>)&FrameOnUpdateFrame,
+            (nint)WM_ISMENUSHOWN, 0, Sig_lwl, (nint)(delegate*<CmxuExplorerFrame*, uint, int, int>)&FrameOnIsMenuShown,
+            (nint)WM_GETUITHREAD, 0, Sig_lwl, (nint)(delegate*<CmxuExplorerFrame*, uint, int, int>)&FrameOnGetUIThread,
+            (nint)FrameRegisteredMessage, 0, Sig_lwl, (nint)(delegate*<CmxuExplorerFrame*, uint, int, int>)&FrameOnRegisteredMessage);
     }
-    internal unsafe static HWND__* efx()
+    internal unsafe static HWND__* GetFrameWindow()
     {
-        CmxuExplorerFrame* d = efy();
+        CmxuExplorerFrame* d = GetFrame();
         return d == null ? null : *(HWND__**)((long)d + 32);
     }
-    internal unsafe static CmxuExplorerFrame* efy()
+    internal unsafe static CmxuExplorerFrame* GetFrame()
     {
         return (CmxuExplorerFrame*)Volatile.Read(ref explorerFrame);
     }
-    internal unsafe static mswExplorerFrame egk(CmxuExplorerFrame* d)
+    internal unsafe static mswExplorerFrame GetManagedFrame(CmxuExplorerFrame* d)
     {
         int slot = *(int*)((long)d + 700);
         return slot == 0 ? null : (mswExplorerFrame)GCHandle.FromIntPtr(new IntPtr(slot)).Target;
     }
     /// <summary>The frame may close while nothing keeps it busy.</summary>
-    internal unsafe static bool ehn(CmxuExplorerFrame* d)
+    internal unsafe static bool CanCloseFrame(CmxuExplorerFrame* d)
     {
-        return !eiz();
+        return !IsBusy();
     }
     /// <summary>Whether the message is for the frame's window or one inside it (on this thread, if asked).</summary>
-    internal unsafe static bool eij(CmxuExplorerFrame* d, tagMSG* msg, bool onlyThisThread)
+    internal unsafe static bool IsFrameMessage(CmxuExplorerFrame* d, tagMSG* msg, bool onlyThisThread)
     {
         int hWnd = *(int*)msg;
         if (onlyThisThread && GetWindowThreadProcessId(hWnd, 0) != GetCurrentThreadId())
             return false;
         return hWnd == *(int*)((long)d + 32) || IsChild(*(int*)((long)d + 32), hWnd) != 0;
     }
-    internal unsafe static void ejm(CmxuExplorerFrame* d, ViewInfo view)
+    internal unsafe static void SetActiveView(CmxuExplorerFrame* d, ViewInfo view)
     {
         SetViewInfoTarget((ht*)((long)d + 712), view);
     }
-    internal unsafe static void ejr(CmxuExplorerFrame* d, ViewInfo view)
+    internal unsafe static void ClearActiveView(CmxuExplorerFrame* d, ViewInfo view)
     {
         if (GetViewInfoTarget((ht*)((long)d + 712)) == view)
             SetViewInfoTarget((ht*)((long)d + 712), null);
     }
-    internal unsafe static void ejv(CmxuExplorerFrame* d)
+    internal unsafe static void RefreshViews(CmxuExplorerFrame* d)
     {
-        egk(d).Refresh("views");
+        GetManagedFrame(d).Refresh("views");
     }
-    internal unsafe static void ekb(CmxuExplorerFrame* d)
+    internal unsafe static void RefreshTools(CmxuExplorerFrame* d)
     {
-        egk(d).Refresh("tools");
+        GetManagedFrame(d).Refresh("tools");
     }
-    internal unsafe static void ekc(CmxuExplorerFrame* d)
+    internal unsafe static void RefreshMenus(CmxuExplorerFrame* d)
     {
-        egk(d).Refresh("menus");
+        GetManagedFrame(d).Refresh("menus");
     }
     /// <summary>Hands out the active item: false when there is none.</summary>
-    internal unsafe static bool cvb(int activeItem, int result)
+    internal unsafe static bool CopyActiveItem(int activeItem, int result)
     {
         *(int*)result = activeItem;
         return activeItem != 0;
     }
-    internal unsafe static void ddg(int context, ToolInfo tool)
+    internal unsafe static void RunTool(int context, ToolInfo tool)
     {
         tool.Run?.Invoke((IntPtr)context);
     }
-    internal unsafe static CmxuExplorerFrame.delegate_proxy_type enx(ic* d)
+    internal unsafe static CmxuExplorerFrame.delegate_proxy_type GetGcRoot(ic* d)
     {
         int slot = *(int*)d;
         return slot == 0 ? null : (CmxuExplorerFrame.delegate_proxy_type)GCHandle.FromIntPtr(new IntPtr(slot)).Target;
     }
-    internal unsafe static void eny(ic* d, CmxuExplorerFrame.delegate_proxy_type proxy)
+    internal unsafe static void SetGcRoot(ic* d, CmxuExplorerFrame.delegate_proxy_type proxy)
     {
         if (*(int*)d == 0)
             *(int*)d = GCHandle.ToIntPtr(GCHandle.Alloc(proxy)).ToInt32();
@@ -127,7 +127,7 @@ internal partial class Module1
         return context;
     }
     /// <summary>The context's run: creates the frame, runs this thread's messages until WM_QUIT, destroys the frame.</summary>
-    internal unsafe static void ctd(CmxuContext* context)
+    internal unsafe static void RunContext(CmxuContext* context)
     {
         CmxuExplorerFrame* d = (CmxuExplorerFrame*)calloc(1U, 720U);
         *(void***)d = FrameVtable;
@@ -135,18 +135,18 @@ internal partial class Module1
         *(int*)((long)d + 700) = GCHandle.ToIntPtr(GCHandle.Alloc(frame)).ToInt32();
         AllocViewInfoRoot((ht*)((long)d + 712));
         AfxCreateWindow((CWnd*)d, 0x10CF0000U, null, 0);
-        CmxuItemHelpWnd* help = ebi((CmxuItemHelpWnd*)@new(368U), null, 0, false);
-        ebv(help, (CWnd*)d);
+        CmxuItemHelpWnd* help = ConstructHelpWnd((CmxuItemHelpWnd*)@new(368U), null, 0, false);
+        CreateHelpWnd(help, (CWnd*)d);
         *(int*)((long)d + 312) = (int)help;
         *(int*)((long)d + 476) = *(int*)((long)context + 8);
         *(byte*)((long)d + 687) = 1;
-        CmxuExplorerFrame.delegate_proxy_type proxy = emi((msclr.delegate_map.@internal.hs*)((long)d + 704), d);
-        frame.HandleCreated += proxy.egj;
-        frame.ToolRun += proxy.ejf;
-        frame.UpdateRequested += proxy.ejp;
-        frame.ViewShown += proxy.ejj;
-        frame.ViewClosed += proxy.ejq;
-        frame.HelpDisplayChanged += proxy.ejs;
+        CmxuExplorerFrame.delegate_proxy_type proxy = GetDelegateProxy((msclr.delegate_map.@internal.hs*)((long)d + 704), d);
+        frame.HandleCreated += proxy.FrameOnHandleCreated;
+        frame.ToolRun += proxy.FrameOnToolRun;
+        frame.UpdateRequested += proxy.FrameOnUpdateRequested;
+        frame.ViewShown += proxy.FrameOnViewShown;
+        frame.ViewClosed += proxy.FrameOnViewClosed;
+        frame.HelpDisplayChanged += proxy.FrameOnHelpDisplayChanged;
         *(int*)((long)context + 12) = (int)d;
         Volatile.Write(ref explorerFrame, (int)d);
 
@@ -165,8 +165,8 @@ internal partial class Module1
         free(d);
     }
     /// <summary>At exit: the frame's cached icon is let go.</summary>
-    internal unsafe static void edk()
+    internal unsafe static void ReleaseCachedIcon()
     {
-        bed = null;
+        CachedIcon = null;
     }
 }

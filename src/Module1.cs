@@ -17,7 +17,7 @@ internal partial class Module1
         int result = 0;
         // On failure the last Win32 error is converted to an HRESULT in the same way as
         // ErrorToHResult.
-        if (eye((_RTL_CRITICAL_SECTION*)d, 0U, 0U) == 0)
+        if (InitializeCriticalSectionEx((_RTL_CRITICAL_SECTION*)d, 0U, 0U) == 0)
         {
             uint error = GetLastError();
             uint hr;
@@ -42,11 +42,11 @@ internal partial class Module1
     }
     internal unsafe static void RegisterExitHandler()
     {
-        _atexit_m((delegate*<void>)&ceu);
+        _atexit_m((delegate*<void>)&CleanupAtExit);
     }
     internal unsafe static int CreateDialogFromTemplate(CDialog* d, uint nIDTemplate, CWnd* pParentWnd)
     {
-        return cev(d, (ushort)nIDTemplate, pParentWnd);
+        return Create(d, (ushort)nIDTemplate, pParentWnd);
     }
     internal unsafe static void* AllocateElements(uint _Count, uint _Sz, bool _Try_aligned_allocation)
     {
@@ -57,7 +57,7 @@ internal partial class Module1
         // Reject counts whose byte size would overflow 32 bits before multiplying; _Sz must be
         // nonzero here or the division faults.
         if (uint.MaxValue / _Sz < _Count)
-            eyl();
+            _Throw_bad_array_new_length();
 
         void* block;
         uint size = _Count * _Sz;
@@ -69,7 +69,7 @@ internal partial class Module1
             // If the addition wraps past uint.MaxValue, the padded size ends up no larger than the
             // original size.
             if (paddedSize <= size)
-                eyl();
+                _Throw_bad_array_new_length();
             void* raw = @new(paddedSize);
             if (raw == null)
                 _invalid_parameter_noinfo_noreturn();
@@ -251,7 +251,7 @@ internal partial class Module1
     }
     internal unsafe static AFX_MSGMAP* GetStartPageMessageMap(CmxuCreateNewStartPage* d)
     {
-        return cgb();
+        return StartPageMessageMap();
     }
     internal unsafe static void StartPageDoDataExchange(CmxuCreateNewStartPage* d, CDataExchange* pDX)
     {
@@ -259,8 +259,8 @@ internal partial class Module1
     }
     internal unsafe static HWND__* CreateStartPage(CmxuCreateNewStartPage* d, HWND__* parent)
     {
-        CWnd* parentWnd = eyx(parent);
-        cev((CDialog*)d, 10106, parentWnd);
+        CWnd* parentWnd = FromHandle(parent);
+        Create((CDialog*)d, 10106, parentWnd);
         return (HWND__*)*(int*)((long)d + 32);
     }
     internal unsafe static int StartPageSetCookie(CmxuCreateNewStartPage* d, _mxCreateCookie* cookie)
@@ -285,11 +285,11 @@ internal partial class Module1
     }
     internal unsafe static void StartPageOnSize(CmxuCreateNewStartPage* d, uint nType, int cx, int cy)
     {
-        eza((CWnd*)d);
+        Default((CWnd*)d);
         CWnd* control = (CWnd*)((long)d + 216);
         // The child is resized to fill the whole client area only once its window handle exists.
         if (control != null && *(int*)((long)control + 32) != 0)
-            eyy(control, 0, 0, cx, cy, 1);
+            MoveWindow(control, 0, 0, cx, cy, 1);
     }
     internal unsafe static std.TreeItemIterator* TreeItemVectorEnd(std.TreeItemVector* d, std.TreeItemIterator* h)
     {
@@ -343,7 +343,7 @@ internal partial class Module1
             } while (*(short*)end != 0);
             length = (uint)(int)((long)end - (long)_Ptr >> 1);
         }
-        return cfj(d, _Ptr, length);
+        return StringAssign(d, _Ptr, length);
     }
     internal unsafe static void EraseGuidTreeNodes(std.GuidTree* d, std.GuidTreeNode* _Rootnode)
     {
@@ -358,7 +358,7 @@ internal partial class Module1
                 EraseGuidTreeNodes(d, (std.GuidTreeNode*)*(int*)((long)node + 8));
                 node = (std.GuidTreeNode*)*(int*)node;
                 // Destroy the stored value before the 44-byte node itself is released.
-                cie((std.GuidTreeValue*)((long)_Rootnode + 16), 0U);
+                DestroyGuidTreeValue((std.GuidTreeValue*)((long)_Rootnode + 16), 0U);
                 DeallocateElements((void*)_Rootnode, 1U, 44U);
                 _Rootnode = node;
             } while (*(sbyte*)((long)node + 13) == 0);
@@ -399,15 +399,15 @@ internal partial class Module1
     }
     internal unsafe static void DestroyScreenDc(CniScreenDC* d)
     {
-        cjg((CniWindowDC*)d);
+        DestroyWindowDC((CniWindowDC*)d);
     }
     internal unsafe static void DestroyMemoryDc(CniMemoryDC* d)
     {
-        cjb((CniDC*)d);
+        DestroyDC((CniDC*)d);
     }
     internal unsafe static void DestroyBitmap(CniBitmap* d)
     {
-        ezv((CniGDIObj*)d);
+        DestroyGdiObject((CniGDIObj*)d);
     }
     internal unsafe static void BitmapCreateCompatible(CniBitmap* d, HDC__* dc, CniSize* size)
     {
@@ -417,7 +417,7 @@ internal partial class Module1
     }
     internal unsafe static AFX_MSGMAP* GetWizardMessageMap(CmxuCreateNewWizard* d)
     {
-        return cjt();
+        return WizardMessageMap();
     }
     internal unsafe static void WizardDoDataExchange(CmxuCreateNewWizard* d, CDataExchange* pDX)
     {
@@ -427,29 +427,29 @@ internal partial class Module1
         DDX_Control(pDX, 11010, (CWnd*)((long)d + 752));
         DDX_Control(pDX, 11015, (CWnd*)((long)d + 880));
         // 67108864 is WS_CLIPSIBLINGS, which is added to each navigation control.
-        ezy((CWnd*)((long)d + 368), 0, 67108864, 0);
-        ezy((CWnd*)((long)d + 496), 0, 67108864, 0);
-        ezy((CWnd*)((long)d + 624), 0, 67108864, 0);
-        ezy((CWnd*)((long)d + 752), 0, 67108864, 0);
-        ezy((CWnd*)((long)d + 880), 0, 67108864, 0);
+        ModifyStyle((CWnd*)((long)d + 368), 0, 67108864, 0);
+        ModifyStyle((CWnd*)((long)d + 496), 0, 67108864, 0);
+        ModifyStyle((CWnd*)((long)d + 624), 0, 67108864, 0);
+        ModifyStyle((CWnd*)((long)d + 752), 0, 67108864, 0);
+        ModifyStyle((CWnd*)((long)d + 880), 0, 67108864, 0);
     }
     internal unsafe static void UpdateWizardButtons(CmxuCreateNewWizard* d)
     {
-        fae((CWnd*)((long)d + 752), *(int*)((long)d + 340) & 4);
+        EnableWindow((CWnd*)((long)d + 752), *(int*)((long)d + 340) & 4);
         // Each PageInfo is 12 bytes, so this is the number of pages in the history; any nonzero
         // count enables the button.
-        fae((CWnd*)((long)d + 496), (*(int*)((long)d + 288 + 4) - *(int*)((long)d + 288)) / 12);
+        EnableWindow((CWnd*)((long)d + 496), (*(int*)((long)d + 288 + 4) - *(int*)((long)d + 288)) / 12);
         int enable = 0;
         // This button is enabled only when the flag 16 is set and the field at offset 316 is
         // nonzero.
         if ((*(int*)((long)d + 340) & 16) != 0 && *(int*)((long)d + 316) != 0)
             enable = 1;
-        fae((CWnd*)((long)d + 880), enable);
+        EnableWindow((CWnd*)((long)d + 880), enable);
     }
     internal unsafe static int WizardOnCreate(CmxuCreateNewWizard* d, tagCREATESTRUCTW* cs)
     {
         int result;
-        if (fab((CWnd*)d, cs) != 0)
+        if (PreCreateWindow((CWnd*)d, cs) != 0)
             result = 1;
         else
             result = -1;
@@ -457,12 +457,12 @@ internal partial class Module1
     }
     internal unsafe static int WizardOnInitDialog(CmxuCreateNewWizard* d)
     {
-        eyw((CDialog*)d);
+        OnInitDialog((CDialog*)d);
         return 0;
     }
     internal unsafe static void WizardClose(CmxuCreateNewWizard* d)
     {
-        ckj(d, true);
+        WizardEnd(d, true);
     }
     internal unsafe static int WizardOnEraseBackground(CmxuCreateNewWizard* d, CDC* pDC)
     {
@@ -470,12 +470,12 @@ internal partial class Module1
     }
     internal unsafe static void WizardOnSize(CmxuCreateNewWizard* d, uint nType, int cx, int cy)
     {
-        eza((CWnd*)d);
-        ckh(d);
+        Default((CWnd*)d);
+        WizardRecalcLayout(d);
     }
     internal unsafe static int SiteAddPage(CmxuCreateNewWizardSite* d, ImxCreateNewPage* page)
     {
-        return cka(*(int*)((long)d + 12), page);
+        return WizardAddPage(*(int*)((long)d + 12), page);
     }
     internal unsafe static int SiteSetButtons(CmxuCreateNewWizardSite* d, uint buttons)
     {
@@ -486,22 +486,22 @@ internal partial class Module1
     }
     internal unsafe static int SiteClose(CmxuCreateNewWizardSite* d)
     {
-        ckj(*(int*)((long)d + 12), true);
+        WizardEnd(*(int*)((long)d + 12), true);
         return 0;
     }
     internal unsafe static int SiteGoNext(CmxuCreateNewWizardSite* d)
     {
-        ckk(*(int*)((long)d + 12));
+        WizardGoNext(*(int*)((long)d + 12));
         return 0;
     }
     internal unsafe static int SiteGoBack(CmxuCreateNewWizardSite* d)
     {
-        cki(*(int*)((long)d + 12));
+        WizardGoBack(*(int*)((long)d + 12));
         return 0;
     }
     internal unsafe static void SiteSwitchProvider(CmxuCreateNewWizardSite* d, ImxCreateNewWizard2* provider, _GUID* type, _mxCreateCookie* cookie)
     {
-        ckq(*(int*)((long)d + 12), provider, type, cookie);
+        WizardSwitchProvider(*(int*)((long)d + 12), provider, type, cookie);
     }
     internal unsafe static int WizardOnSetCursor(CmxuCreateNewWizard* d, CWnd* pWnd, uint nHitTest, uint message)
     {
@@ -512,7 +512,7 @@ internal partial class Module1
             SetCursor(LoadCursorW(0, 32512));
             return 1;
         }
-        return eza((CWnd*)d);
+        return Default((CWnd*)d);
     }
     internal unsafe static std.UIntPairIterator* UIntPairVectorBegin(std.UIntPairVector* d, std.UIntPairIterator* h)
     {
@@ -531,7 +531,7 @@ internal partial class Module1
     }
     internal unsafe static void DestroyChannelIdVector(std.ChannelIdVector* d)
     {
-        cln(d);
+        TidyVector(d);
     }
     internal unsafe static void FreeStringBuffer(ATL.CString* d)
     {
@@ -568,7 +568,7 @@ internal partial class Module1
             AllocateStringBuffer((char**)d, length, (char*)((long)d + 4), 128);
             int buffer = *(int*)d;
             uint byteLength = (uint)(length * 2);
-            switch (cis(buffer, byteLength, (void*)psz, byteLength))
+            switch (memcpy_s(buffer, byteLength, (void*)psz, byteLength))
             {
                 // The return code from the copy routine is mapped to exceptions. Zero and 80
                 // return normally; 12 raises a memory exception; every other code raises an
@@ -602,7 +602,7 @@ internal partial class Module1
     }
     internal unsafe static int PageWrapperOnActivate(CmxuCreateNewPageWrapper* d)
     {
-        return cgj(*(int*)((long)d + 20));
+        return StartPageOnActivate(*(int*)((long)d + 20));
     }
     internal unsafe static int PageWrapperOnDeactivate(CmxuCreateNewPageWrapper* d)
     {
@@ -618,11 +618,11 @@ internal partial class Module1
     }
     internal unsafe static int PageWrapperOnFinish(CmxuCreateNewPageWrapper* d)
     {
-        return cgn(*(int*)((long)d + 20));
+        return StartPageOnFinish(*(int*)((long)d + 20));
     }
     internal unsafe static int PageWrapperOnCancel(CmxuCreateNewPageWrapper* d)
     {
-        return cgo(*(int*)((long)d + 20));
+        return StartPageOnCancel(*(int*)((long)d + 20));
     }
     internal unsafe static int PageWrapperOnHelp(CmxuCreateNewPageWrapper* d)
     {
@@ -639,8 +639,8 @@ internal partial class Module1
             int offset = (int)((long)_First - (long)_Dest);
             do
             {
-                // The title is assigned through clt rather than copied as raw bytes.
-                clt((PageInfoTitle*)dest, (PageInfoTitle*)source);
+                // The title is assigned through AssignPageTitle rather than copied as raw bytes.
+                AssignPageTitle((PageInfoTitle*)dest, (PageInfoTitle*)source);
                 *(int*)((long)dest + 4) = *(int*)((long)dest + offset + 4);
                 *(int*)((long)dest + 8) = *(int*)((long)source + 8);
                 dest = (CmxuCreateNewWizard.PageInfo*)((long)dest + 12);
@@ -704,7 +704,7 @@ internal partial class Module1
     }
     internal unsafe static AFX_MSGMAP* GetSizeBoxMessageMap(CmxuSizeBox* d)
     {
-        return cnp();
+        return SizeBoxMessageMap();
     }
     internal unsafe static int SizeBoxOnSetCursor(CmxuSizeBox* d, CWnd* pWnd, uint nHitTest, uint message)
     {
@@ -772,7 +772,7 @@ internal partial class Module1
             } while (*(short*)end != 0);
             length = (uint)(int)((long)end - (long)_Ptr >> 1);
         }
-        return cfj(d, _Ptr, length);
+        return StringAssign(d, _Ptr, length);
     }
     internal unsafe static void MoveString(std.wstring* d, std.wstring* _Right)
     {
@@ -794,7 +794,7 @@ internal partial class Module1
         *(int*)((long)d + 16) = *(int*)((long)_Right + 16);
         *(int*)((long)d + 20) = *(int*)((long)_Right + 20);
         // The source is reset to empty so that it no longer refers to the moved buffer.
-        cfi(_Right, false, 0U);
+        StringTidy(_Right, false, 0U);
     }
     internal unsafe static void* AllocTaskMem(uint nCount, uint nSize)
     {
@@ -838,7 +838,7 @@ internal partial class Module1
         }
         // The source is copied with its terminator; maxSize counts characters and is converted to
         // bytes.
-        return 0 == com((void*)dest, maxSize << 1, (void*)src, (uint)(length * 2 + 2));
+        return 0 == memcpy_s((void*)dest, maxSize << 1, (void*)src, (uint)(length * 2 + 2));
     }
     internal static void ThrowLastError()
     {
@@ -920,11 +920,11 @@ internal partial class Module1
     }
     internal unsafe static int UpdateRegistryFromResource(ATL.CComModule* d, char* lpszRes, int bRegister, ATL._ATL_REGMAP_ENTRY* pMapEntries)
     {
-        return cqu((ATL.CAtlModule*)d, lpszRes, bRegister, pMapEntries);
+        return UpdateRegistryFromResourceS((ATL.CAtlModule*)d, lpszRes, bRegister, pMapEntries);
     }
     internal unsafe static int UpdateRegistryFromResource(ATL.CComModule* d, uint nResID, int bRegister, ATL._ATL_REGMAP_ENTRY* pMapEntries)
     {
-        return cqu((ATL.CAtlModule*)d, nResID, bRegister, pMapEntries);
+        return UpdateRegistryFromResourceS((ATL.CAtlModule*)d, nResID, bRegister, pMapEntries);
     }
     internal unsafe static void CloseRegKey(ATL.CRegKey* d)
     {

@@ -246,12 +246,12 @@ internal unsafe struct CmxuExplorerFrame
     {
         readonly CmxuExplorerFrame* target;
         internal delegate_proxy_type(CmxuExplorerFrame* target) { this.target = target; }
-        internal void egj(object sender, System.EventArgs args) { Module1.egj(target, sender, args); }
-        internal void ejf(object sender, System.EventArgs args) { Module1.ejf(target, sender, args); }
-        internal void ejp(object sender, System.EventArgs args) { Module1.ejp(target, sender, args); }
-        internal void ejj(object sender, NationalInstruments.SignalExpress.UI.EventArgsWithView args) { Module1.ejj(target, sender, args); }
-        internal void ejq(object sender, NationalInstruments.SignalExpress.UI.EventArgsWithView args) { Module1.ejq(target, sender, args); }
-        internal void ejs(bool displayed) { Module1.ejs(target, displayed); }
+        internal void FrameOnHandleCreated(object sender, System.EventArgs args) { Module1.FrameOnHandleCreated(target, sender, args); }
+        internal void FrameOnToolRun(object sender, System.EventArgs args) { Module1.FrameOnToolRun(target, sender, args); }
+        internal void FrameOnUpdateRequested(object sender, System.EventArgs args) { Module1.FrameOnUpdateRequested(target, sender, args); }
+        internal void FrameOnViewShown(object sender, NationalInstruments.SignalExpress.UI.EventArgsWithView args) { Module1.FrameOnViewShown(target, sender, args); }
+        internal void FrameOnViewClosed(object sender, NationalInstruments.SignalExpress.UI.EventArgsWithView args) { Module1.FrameOnViewClosed(target, sender, args); }
+        internal void FrameOnHelpDisplayChanged(bool displayed) { Module1.FrameOnHelpDisplayChanged(target, displayed); }
     }
 }
 namespace msclr.delegate_map.@internal

@@ -50,11 +50,11 @@ internal unsafe partial class Module1
         delete(p);
     }
     /// <summary>operator delete[]</summary>
-    internal static void eyo(uint p)
+    internal static void DeleteArray(uint p)
     {
         free((void*)p);
     }
-    internal static void eyo(int p)
+    internal static void DeleteArray(int p)
     {
         free((void*)p);
     }
@@ -74,8 +74,8 @@ internal unsafe partial class Module1
     {
         throw new ArgumentException("invalid parameter");
     }
-    /// <summary>std::_Xbad_array_new_length: an allocation size that does not fit.</summary>
-    internal static void eyl()
+    /// <summary>std::_Throw_bad_array_new_length: an allocation size that does not fit.</summary>
+    internal static void _Throw_bad_array_new_length()
     {
         throw new OutOfMemoryException("bad array new length");
     }
@@ -110,7 +110,7 @@ internal unsafe partial class Module1
         return *(uint*)(bstr - 4) / 2;
     }
     /// <summary>_com_util::ConvertStringToBSTR: the text is in the ANSI code page.</summary>
-    internal static int fch(sbyte* text)
+    internal static int ConvertStringToBSTR(sbyte* text)
     {
         if (text == null)
             return 0;

@@ -11,10 +11,10 @@ internal unsafe partial class Module1
     static readonly Dictionary<int, object> criticalSections = new Dictionary<int, object>();
     internal static int InitializeCriticalSectionAndSpinCount(_RTL_CRITICAL_SECTION* section, uint spinCount)
     {
-        return eye(section, spinCount, 0u);
+        return InitializeCriticalSectionEx(section, spinCount, 0u);
     }
     /// <summary>InitializeCriticalSectionEx: only CRITICAL_SECTION_NO_DEBUG_INFO is a valid flag.</summary>
-    internal static int eye(_RTL_CRITICAL_SECTION* section, uint spinCount, uint flags)
+    internal static int InitializeCriticalSectionEx(_RTL_CRITICAL_SECTION* section, uint spinCount, uint flags)
     {
         if ((flags & ~0x01000000u) != 0)
         {
@@ -163,7 +163,7 @@ internal unsafe partial class Module1
         return DeleteGdi(handle, 2);
     }
     /// <summary>CGdiObject's destructor: deletes the object it holds at +4.</summary>
-    internal static void ezv(CniGDIObj* obj)
+    internal static void DestroyGdiObject(CniGDIObj* obj)
     {
         if (*(int*)((byte*)obj + 4) != 0)
             DeleteObject(*(int*)((byte*)obj + 4));

@@ -41,7 +41,7 @@ internal unsafe partial class Module1
     }
 
     /// <summary>CmxApp::HandleContext: the app takes the context as its current one (+4).</summary>
-    internal static int fbw(CmxApp* app, uint contextID)
+    internal static int HandleContext(CmxApp* app, uint contextID)
     {
         if (contextID == 0)
             return -2147024809; // E_INVALIDARG
@@ -49,7 +49,7 @@ internal unsafe partial class Module1
         return 0;
     }
     /// <summary>CmxApp's destructor: the app has no context.</summary>
-    internal static void fcg(CmxApp* app)
+    internal static void DestroyCmxApp(CmxApp* app)
     {
         *(uint*)((byte*)app + 4) = 0;
     }
@@ -100,12 +100,12 @@ internal unsafe partial class Module1
         }
     }
     /// <summary>Whether layouts may show panes as tabs.</summary>
-    internal static bool fcj()
+    internal static bool TabsAllowed()
     {
         return TabbedLayouts;
     }
     /// <summary>Sizes a pane to a share of the total.</summary>
-    internal static void fcy(int layout, HWND__* pane, double total, double share, bool redraw)
+    internal static void SetPaneShare(int layout, HWND__* pane, double total, double share, bool redraw)
     {
         int index = LayoutPanes(layout).IndexOf((int)pane);
         if (index >= 0)
@@ -114,19 +114,19 @@ internal unsafe partial class Module1
             ApplyLayout(layout);
     }
     /// <summary>The share of a pane.</summary>
-    internal static double fcz(int layout, int index)
+    internal static double GetPaneShare(int layout, int index)
     {
         return LayoutOf(layout).Share[index];
     }
     /// <summary>Selects a pane.</summary>
-    internal static void fdc(int layout, int index, int flags, bool redraw)
+    internal static void SelectPane(int layout, int index, int flags, bool redraw)
     {
         LayoutOf(layout).Selected = index;
         if (redraw)
             ApplyLayout(layout);
     }
     /// <summary>Sets a pane's expanded state and whether the layout shows tabs.</summary>
-    internal static void fdf(int layout, int index, bool expanded, bool tabbed, bool redraw)
+    internal static void SetPaneExpanded(int layout, int index, bool expanded, bool tabbed, bool redraw)
     {
         Layout l = LayoutOf(layout);
         l.Expanded[index] = expanded;
@@ -136,7 +136,7 @@ internal unsafe partial class Module1
     }
     internal const uint HelpNotifyCode = 2000;
     /// <summary>The views' help notification: WM_NOTIFY with the help code to the view's window.</summary>
-    internal static void fcu(uint view)
+    internal static void SendHelpNotify(uint view)
     {
         int hWnd = *(int*)(view + 32);
         int* header = stackalloc int[3];
@@ -144,8 +144,8 @@ internal unsafe partial class Module1
         header[2] = (int)HelpNotifyCode;
         SendMessageW(hWnd, 78u, 0u, (int)header);
     }
-    internal static void fct(uint view)
+    internal static void SendSecondaryHelpNotify(uint view)
     {
-        fcu(view);
+        SendHelpNotify(view);
     }
 }

@@ -74,10 +74,10 @@ internal unsafe partial class Module1
         switch (sig)
         {
             case Sig_vwii: ((delegate*<void*, uint, int, int, void>)pfn)(wnd, wParam, lParam & 0xFFFF, lParam >> 16 & 0xFFFF); break;
-            case Sig_bWww: return ((delegate*<void*, CWnd*, uint, uint, int>)pfn)(wnd, eyx((HWND__*)wParam), (uint)lParam & 0xFFFF, (uint)lParam >> 16);
+            case Sig_bWww: return ((delegate*<void*, CWnd*, uint, uint, int>)pfn)(wnd, FromHandle((HWND__*)wParam), (uint)lParam & 0xFFFF, (uint)lParam >> 16);
             case Sig_bD: dc[1] = (int)wParam; return ((delegate*<void*, CDC*, int>)pfn)(wnd, (CDC*)dc);
             case Sig_vbh: ((delegate*<void*, int, uint, void>)pfn)(wnd, (int)wParam, (uint)lParam); break;
-            case Sig_vW: ((delegate*<void*, CWnd*, void>)pfn)(wnd, eyx((HWND__*)wParam)); break;
+            case Sig_vW: ((delegate*<void*, CWnd*, void>)pfn)(wnd, FromHandle((HWND__*)wParam)); break;
             case Sig_is: return ((delegate*<void*, tagCREATESTRUCTW*, int>)pfn)(wnd, (tagCREATESTRUCTW*)lParam);
             case Sig_vPOS: ((delegate*<void*, tagWINDOWPOS*, void>)pfn)(wnd, (tagWINDOWPOS*)lParam); break;
             case Sig_wv: return (int)((delegate*<void*, uint>)pfn)(wnd);
@@ -89,23 +89,23 @@ internal unsafe partial class Module1
         return result;
     }
     /// <summary>CWnd::Default: the default procedure for the message being handled.</summary>
-    internal static int eza(CWnd* wnd)
+    internal static int Default(CWnd* wnd)
     {
         int[] m = currentMessage;
         return m == null ? 0 : DefWindowProcW(m[0], (uint)m[1], (uint)m[2], m[3]);
     }
     /// <summary>CWnd::FromHandle: the CWnd attached to the window, else a new one attached to it.</summary>
-    internal static CWnd* eyx(HWND__* hWnd)
+    internal static CWnd* FromHandle(HWND__* hWnd)
     {
         Win win = FindWindow((int)hWnd);
         if (win == null)
             return null;
         if (win.Owner == 0)
-            fbd((CWnd*)calloc(1u, 128u), hWnd);
+            Attach((CWnd*)calloc(1u, 128u), hWnd);
         return (CWnd*)win.Owner;
     }
     /// <summary>CWnd::Attach</summary>
-    internal static int fbd(CWnd* wnd, HWND__* hWnd)
+    internal static int Attach(CWnd* wnd, HWND__* hWnd)
     {
         Win win = FindWindow((int)hWnd);
         if (win == null)
@@ -115,7 +115,7 @@ internal unsafe partial class Module1
         return 1;
     }
     /// <summary>CWnd::Detach</summary>
-    internal static HWND__* fdy(CWnd* wnd)
+    internal static HWND__* Detach(CWnd* wnd)
     {
         int hWnd = *(int*)((byte*)wnd + 32);
         Win win = FindWindow(hWnd);
@@ -132,7 +132,7 @@ internal unsafe partial class Module1
         cs[3] = (int)parent;
         cs[8] = (int)style;
         void* preCreate = VtableSlot(wnd, 4);
-        if ((preCreate == null ? fab(wnd, (tagCREATESTRUCTW*)cs) : ((delegate*<void*, tagCREATESTRUCTW*, int>)preCreate)(wnd, (tagCREATESTRUCTW*)cs)) == 0)
+        if ((preCreate == null ? PreCreateWindow(wnd, (tagCREATESTRUCTW*)cs) : ((delegate*<void*, tagCREATESTRUCTW*, int>)preCreate)(wnd, (tagCREATESTRUCTW*)cs)) == 0)
             return 0;
         int hWnd = CreateWindowRow((int)wnd, cs[3], id, cs[8], null);
         FindWindow(hWnd).Class = cs[10] == 0 ? null : ToNETString((char*)cs[10]);
@@ -146,7 +146,7 @@ internal unsafe partial class Module1
     }
     /// <summary>CDialog::Create: the dialog at its template's size (WM_CREATE), the controls at their
     /// rectangles, then OnInitDialog.</summary>
-    internal static int cev(CDialog* dialog, ushort templateId, CWnd* parent)
+    internal static int Create(CDialog* dialog, ushort templateId, CWnd* parent)
     {
         if (!DialogTemplates.TryGetValue(templateId, out int[] t))
         {
@@ -181,7 +181,7 @@ internal unsafe partial class Module1
         return 1;
     }
     /// <summary>CDialog::OnInitDialog: UpdateData(FALSE), that is DoDataExchange in the load direction.</summary>
-    internal static int eyw(CDialog* dialog)
+    internal static int OnInitDialog(CDialog* dialog)
     {
         int* dx = stackalloc int[2];
         dx[1] = (int)dialog;
@@ -209,7 +209,7 @@ internal unsafe partial class Module1
     internal static void DDX_Control(CDataExchange* dx, int id, CWnd* control)
     {
         if (*(int*)((byte*)control + 32) == 0)
-            fbd(control, (HWND__*)DdxItem(dx, id));
+            Attach(control, (HWND__*)DdxItem(dx, id));
     }
     /// <summary>Moves a control's text to (save) or from (load) the CString, a heap string pointer at +0.</summary>
     internal static void DDX_Text(CDataExchange* dx, int id, ATL.ba* value)
@@ -233,13 +233,13 @@ internal unsafe partial class Module1
     }
     static readonly char* emptyText = (char*)calloc(1u, 2u);
     /// <summary>CString's operator LPCWSTR</summary>
-    internal static char* ezi(ATL.bl* value)
+    internal static char* GetString(ATL.bl* value)
     {
         char* p = *(char**)value;
         return p == null ? emptyText : p;
     }
     /// <summary>CWnd::ModifyStyle</summary>
-    internal static int ezy(CWnd* wnd, int remove, int add, uint flags)
+    internal static int ModifyStyle(CWnd* wnd, int remove, int add, uint flags)
     {
         Win win = FindWindow(*(int*)((byte*)wnd + 32));
         int style = win.Style & ~remove | add;
@@ -249,18 +249,18 @@ internal unsafe partial class Module1
         return 1;
     }
     /// <summary>CWnd::PreCreateWindow: fails for a parent that is not a window.</summary>
-    internal static int fab(CWnd* wnd, tagCREATESTRUCTW* cs)
+    internal static int PreCreateWindow(CWnd* wnd, tagCREATESTRUCTW* cs)
     {
         int parent = *(int*)((byte*)cs + 12);
         return parent == 0 || IsWindow(parent) ? 1 : 0;
     }
     /// <summary>CWnd::SetWindowTextW</summary>
-    internal static void fac(CWnd* wnd, char* text)
+    internal static void SetWindowTextW(CWnd* wnd, char* text)
     {
         SendMessageW(*(int*)((byte*)wnd + 32), 12u, 0u, (int)text);
     }
     /// <summary>CWnd::EnableWindow: returns whether it was disabled before.</summary>
-    internal static int fae(CWnd* wnd, int enable)
+    internal static int EnableWindow(CWnd* wnd, int enable)
     {
         Win win = FindWindow(*(int*)((byte*)wnd + 32));
         bool was = win.Enabled;
@@ -268,12 +268,12 @@ internal unsafe partial class Module1
         return was ? 0 : 1;
     }
     /// <summary>CWnd::MoveWindow</summary>
-    internal static void eyy(CWnd* wnd, int x, int y, int cx, int cy, int repaint)
+    internal static void MoveWindow(CWnd* wnd, int x, int y, int cx, int cy, int repaint)
     {
         MoveWindow(*(int*)((byte*)wnd + 32), x, y, cx, cy);
     }
     /// <summary>CWnd::SendMessageToDescendants(WM_IDLEUPDATECMDUI): the idle update of the child windows.</summary>
-    internal static void fed(CWnd* wnd)
+    internal static void SendIdleUpdateCmdUI(CWnd* wnd)
     {
         List<int> children = new List<int>();
         lock (Windows)
@@ -321,13 +321,13 @@ internal unsafe partial class Module1
         *(int*)((byte*)moduleState + 4) = (int)app;
     }
     /// <summary>CWinApp's destructor: the module no longer has this app.</summary>
-    internal static void fbs(CWinApp* app)
+    internal static void DestroyWinApp(CWinApp* app)
     {
         if (*(int*)((byte*)moduleState + 4) == (int)app)
             *(int*)((byte*)moduleState + 4) = 0;
     }
     /// <summary>CSingleLock's destructor: unlocks the critical section it holds (+0 object, +8 acquired).</summary>
-    internal static void fby(CSingleLock* singleLock)
+    internal static void DestroySingleLock(CSingleLock* singleLock)
     {
         if (*(int*)((byte*)singleLock + 8) != 0)
         {

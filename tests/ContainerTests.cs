@@ -8,7 +8,7 @@ public unsafe class ContainerTests
     {
         byte* info = Block<byte>(76);
         for (int i = 0; i < 3; i++)
-            Module1.cfi((std.bd*)(info + 24 * i), false, 0);
+            Module1.StringTidy((std.bd*)(info + 24 * i), false, 0);
         Module1.StringAssign((std.bd*)info, W(a));
         *(int*)(info + 72) = id;
         return (CmxuViewCache.HelpInfo*)info;
@@ -118,8 +118,8 @@ public unsafe class ContainerTests
         Module1.FreeNode((std.ql*)other, (std.rc*)single);
         Module1.FreeHeadNode((std.rd*)other);
         Module1.FreeHeadNode((std.rf*)tree);
-        Module1.emn((std.ue*)Module1.emb(Block<std.sl>(8)));
-        Module1.emn((std.ue*)Module1.emc(Block<std.sm>(8)));
+        Module1.FreeHeadNode((std.ue*)Module1.InitializeTree(Block<std.sl>(8)));
+        Module1.FreeHeadNode((std.ue*)Module1.InitializeTree(Block<std.sm>(8)));
     }
 
     [Fact]
@@ -132,7 +132,7 @@ public unsafe class ContainerTests
         Assert.Equal(new[] { 0, 0 }, new[] { deque[3], deque[4] });
         deque[3] = 4; deque[4] = 2;
         Module1.AdvanceIterator((std.qi*)deque);
-        Module1.eln((std.tm*)deque);
+        Module1.AdvanceIterator((std.tm*)deque);
         Assert.Equal(new[] { 0, 0 }, new[] { deque[3], deque[4] });
         deque[3] = 4; deque[4] = 2;
         Module1.ConsumeIteratorCount((std.qi*)deque);
@@ -155,15 +155,15 @@ public unsafe class ContainerTests
         Assert.Same(toolStrip, Module1.GetToolStrip(strip));
         Assert.Same(toolStrip, Module1.ReadToolStrip(strip));
         Module1.FreeToolStripHandle(strip);
-        tp* bytes = Module1.elx(Block<tp>(4));
+        tp* bytes = Module1.ConstructGcRoot(Block<tp>(4));
         byte[] data = { 1, 2 };
-        Module1.elv(bytes, data);
-        Assert.Same(data, Module1.elu(bytes));
-        Module1.elw(bytes);
+        Module1.SetGcRoot(bytes, data);
+        Assert.Same(data, Module1.GetGcRoot(bytes));
+        Module1.DestroyGcRoot(bytes);
         Assert.Equal(0, *(int*)bytes);
         var map = Block<msclr.delegate_map.@internal.hs>(8);
         var frame = Block<CmxuExplorerFrame>(720);
-        var proxy = Module1.emi(map, frame);
-        Assert.Same(proxy, Module1.emi(map, frame));
+        var proxy = Module1.GetDelegateProxy(map, frame);
+        Assert.Same(proxy, Module1.GetDelegateProxy(map, frame));
     }
 }

@@ -10,10 +10,10 @@ public unsafe class FrameTests
     static byte* Start()
     {
         Module1.MaxCreateThread2(A("-project demo"), Block<ImxApp>(16));
-        for (int i = 0; i < 500 && Module1.efx() == null; i++)
+        for (int i = 0; i < 500 && Module1.GetFrameWindow() == null; i++)
             Thread.Sleep(10);
-        Assert.True(Module1.efx() != null);
-        return (byte*)Module1.efy();
+        Assert.True(Module1.GetFrameWindow() != null);
+        return (byte*)Module1.GetFrame();
     }
     /// <summary>Posts WM_QUIT and waits for the frame's thread to end.</summary>
     static void Stop(byte* frame)
@@ -25,7 +25,7 @@ public unsafe class FrameTests
             Thread.Sleep(10);
         Module1.PostMessageW(hWnd, Module1.WM_QUIT, 0, 0);
         Assert.Equal(0u, Module1.WaitForSingleObject(*thread, 5000));
-        Assert.True(Module1.efx() == null);
+        Assert.True(Module1.GetFrameWindow() == null);
         Assert.False(Module1.IsWindow(hWnd));
     }
     static _mxViewID* ViewId(int index)
@@ -40,41 +40,41 @@ public unsafe class FrameTests
     public void FrameCallsReachTheFrame()
     {
         byte* frame = Start();
-        var managed = Module1.egk((CmxuExplorerFrame*)frame);
+        var managed = Module1.GetManagedFrame((CmxuExplorerFrame*)frame);
         Assert.Equal(*(int*)(frame + 32), Module1.FindWindow(*(int*)(*(int*)(frame + 312) + 32)).Parent);
         _mxViewID* id = ViewId(1);
         ViewInfo view = managed.ShowView(Module1.ToNETmxViewID(*id));
         Assert.Same(view, Module1.GetViewInfoTarget((ht*)(frame + 712)));
-        Assert.Equal(0, Module1.ekm(null, *id, 0));
+        Assert.Equal(0, Module1.PinView(null, *id, 0));
         Assert.False(view.Pinned);
-        Module1.ekm(null, *id, 1);
+        Module1.PinView(null, *id, 1);
         Assert.True(view.Pinned);
-        Assert.Equal(unchecked((int)0x80004005), Module1.ekp(*ViewId(2), 0, 0, 0));
-        Assert.Equal(0, Module1.ekp(*id, 0, 1, 0));
+        Assert.Equal(unchecked((int)0x80004005), Module1.SetViewOptions(*ViewId(2), 0, 0, 0));
+        Assert.Equal(0, Module1.SetViewOptions(*id, 0, 1, 0));
         Assert.Equal(new[] { false, true, false }, new[] { view.CanClose, view.CanFloat, view.CanPin });
-        Module1.ekl(null, *id);
+        Module1.HideView(null, *id);
         Assert.False(view.Visible);
         Assert.Null(Module1.GetViewInfoTarget((ht*)(frame + 712)));
-        Module1.eko(1, 10, 20, W("title"), W("text"), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0031)4, (HICON__*)99);
+        Module1.ShowToolTip(1, 10, 20, W("title"), W("text"), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0031)4, (HICON__*)99);
         Assert.Equal(new object[] { 10, 20, "title", "text", 1, 0 }, managed.ToolTip);
-        Module1.eko(1, 10, 20, W("title"), W("text"), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0031)2, (HICON__*)98);
+        Module1.ShowToolTip(1, 10, 20, W("title"), W("text"), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0031)2, (HICON__*)98);
         Assert.Equal(new object[] { 4, -1 }, new[] { managed.ToolTip[4], managed.ToolTip[5] });
         Assert.Single(managed.ImageList);
-        Module1.eko(0, 0, 0, null, null, 0, null);
+        Module1.ShowToolTip(0, 0, 0, null, null, 0, null);
         Assert.Null(managed.ToolTip);
-        Assert.Equal(unchecked((int)0x80004005), Module1.ekk(0));
+        Assert.Equal(unchecked((int)0x80004005), Module1.SetCanClosePanes(0));
         Assert.True(managed.CanClosePanes);
-        Assert.Equal(unchecked((int)0x80004001), Module1.ekj(1, *id));
+        Assert.Equal(unchecked((int)0x80004001), Module1.ShowView(1, *id));
         *(int*)(frame + 336) = 1234;
         int item = 0;
-        Module1.efk((ImxItemUI**)&item);
+        Module1.GetActiveItem((ImxItemUI**)&item);
         Assert.Equal(1234, item);
-        Assert.Equal(1, Module1.ehi());
+        Assert.Equal(1, Module1.IsMenuClosed());
         managed.MenuShown = true;
-        Assert.Equal(0, Module1.ehi());
-        Module1.efa();
+        Assert.Equal(0, Module1.IsMenuClosed());
+        Module1.RequestFrameUpdate();
         Stop(frame);
-        Assert.Equal(unchecked((int)0x80004005), Module1.ehi());
+        Assert.Equal(unchecked((int)0x80004005), Module1.IsMenuClosed());
     }
 
     [Fact]
@@ -82,40 +82,40 @@ public unsafe class FrameTests
     {
         byte* frame = Start();
         int hWnd = *(int*)(frame + 32);
-        var managed = Module1.egk((CmxuExplorerFrame*)frame);
-        Module1.ega(true);
-        Module1.ega(true);
-        Module1.ega(false);
-        Assert.True(Module1.eiz());
-        Assert.False(Module1.ehn((CmxuExplorerFrame*)frame));
+        var managed = Module1.GetManagedFrame((CmxuExplorerFrame*)frame);
+        Module1.SetBusy(true);
+        Module1.SetBusy(true);
+        Module1.SetBusy(false);
+        Assert.True(Module1.IsBusy());
+        Assert.False(Module1.CanCloseFrame((CmxuExplorerFrame*)frame));
         Module1.SetCursor(null);
         Assert.Equal(1, Module1.SendMessageW(hWnd, 32, (uint)hWnd, 1));
         Assert.Equal(0x10000 + 32514, (int)Module1.GetCursor());
-        Module1.ega(false);
+        Module1.SetBusy(false);
         Assert.Equal(0, Module1.SendMessageW(hWnd, 32, (uint)hWnd, 1));
         Assert.Equal(1, Module1.SendMessageW(hWnd, 17, 0, 0));
 
         managed.MenuShown = true;
         int* msg = stackalloc int[7];
         msg[0] = hWnd;
-        Assert.False(Module1.eii((CmxuExplorerFrame*)frame, (tagMSG*)msg, false));
+        Assert.False(Module1.FrameAcceptsMessage((CmxuExplorerFrame*)frame, (tagMSG*)msg, false));
         Assert.Equal(1, Module1.SendMessageW(hWnd, 33, 0, 0));
-        Assert.Equal(hWnd, Module1.btx);
+        Assert.Equal(hWnd, Module1.MouseActivatedWindow);
         Assert.False(managed.MenuShown);
-        Assert.True(Module1.eii((CmxuExplorerFrame*)frame, (tagMSG*)msg, false));
-        Assert.False(Module1.eii((CmxuExplorerFrame*)frame, (tagMSG*)msg, true));
+        Assert.True(Module1.FrameAcceptsMessage((CmxuExplorerFrame*)frame, (tagMSG*)msg, false));
+        Assert.False(Module1.FrameAcceptsMessage((CmxuExplorerFrame*)frame, (tagMSG*)msg, true));
         int* pos = stackalloc int[7];
         pos[6] = 0x104;
         Module1.SendMessageW(hWnd, 70, 0, (int)pos);
         Assert.Equal(4, pos[6]);
         Assert.Equal(4, Module1.SendMessageW(hWnd, 135, 0, 0));
         Assert.Equal(0, Module1.SendMessageW(hWnd, 20, 0, 0));
-        Assert.Equal(1, Module1.SendMessageW(hWnd, (uint)Module1.buk, 0, 0));
-        Assert.Equal(1, Module1.egr((HWND__*)hWnd, 5));
+        Assert.Equal(1, Module1.SendMessageW(hWnd, (uint)Module1.FrameRegisteredMessage, 0, 0));
+        Assert.Equal(1, Module1.SendRegisteredMessage((HWND__*)hWnd, 5));
         frame[355] = frame[557] = 1;
-        Module1.egw((CmxuExplorerFrame*)frame);
+        Module1.ClearFrameFlags((CmxuExplorerFrame*)frame);
         Assert.Equal(0, frame[355] + frame[557]);
-        Assert.Equal(hWnd, (int)Module1.egv((CmxuExplorerFrame*)(frame + 128)));
+        Assert.Equal(hWnd, (int)Module1.GetSiteWindow((CmxuExplorerFrame*)(frame + 128)));
         Stop(frame);
     }
 
@@ -124,14 +124,14 @@ public unsafe class FrameTests
     {
         byte* frame = Start();
         int hWnd = *(int*)(frame + 32);
-        var managed = Module1.egk((CmxuExplorerFrame*)frame);
+        var managed = Module1.GetManagedFrame((CmxuExplorerFrame*)frame);
         managed.RecreateHandle();
         Assert.Equal((int)frame, Module1.FindWindow(hWnd).Owner);
         IntPtr context = IntPtr.Zero;
         managed.RunTool(new ToolInfo { Run = c => context = c });
         Assert.Equal(hWnd, (int)context);
         byte* help = *(byte**)(frame + 312);
-        Module1.eco((CmxuHelpInfo*)(help + 180), 0, Str("shown help"), 1);
+        Module1.SetBaseHelp((CmxuHelpInfo*)(help + 180), 0, Str("shown help"), 1);
         managed.SetHelpDisplayed(true);
         Assert.Equal("shown help", Module1.FindWindow(*(int*)(*(int*)(help + 132) + 32)).Text);
         managed.RequestUpdate();
@@ -145,7 +145,7 @@ public unsafe class FrameTests
     static int frameThreadResult;
     static int OnTest(void* wnd, uint wParam, int lParam)
     {
-        frameThreadResult = Module1.ekk(0);
+        frameThreadResult = Module1.SetCanClosePanes(0);
         Module1.PostMessageW(*(int*)((byte*)wnd + 32), Module1.WM_QUIT, 0, 0);
         return 0;
     }
@@ -169,7 +169,7 @@ public unsafe class FrameTests
     [Fact]
     public void IconAndBarsAreKept()
     {
-        Module1.bed = null;
+        Module1.CachedIcon = null;
         int icons = Module1.Icons.Count;
         Assert.Equal(1, Module1.EnsureIconLoaded());
         Module1.EnsureIconLoaded();

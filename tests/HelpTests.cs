@@ -11,8 +11,8 @@ public unsafe class HelpTests
     {
         byte* parent = Block<byte>(128);
         Module1.AfxCreateWindow((CWnd*)parent, 0, null, 0);
-        CmxuViewWithHelp* view = Module1.eci(Block<CmxuViewWithHelp>(20), true);
-        Module1.eck(view, (CWnd*)parent);
+        CmxuViewWithHelp* view = Module1.ConstructViewWithHelp(Block<CmxuViewWithHelp>(20), true);
+        Module1.CreateViewHelpWnd(view, (CWnd*)parent);
         return *(byte**)((byte*)view + 4);
     }
 
@@ -23,44 +23,44 @@ public unsafe class HelpTests
         var info = Info(help);
         var none = (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)0;
         var type1 = (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)1;
-        Assert.True(Module1.eco(info, none, Str("base"), 5));
-        Assert.False(Module1.eco(info, none, Str("base"), 5));
-        Assert.True(Module1.eco(info, none, Str("base"), 6));
-        Assert.Equal("base", Text(Module1.ecr(info)));
-        Module1.ecp(info, none, Str("view"), 7);
-        Assert.Equal("view", Text(Module1.ecr(info)));
-        Module1.ecq(info, none, Str("item"), 8);
-        Assert.Equal("item", Text(Module1.ecr(info)));
-        Assert.False(Module1.ebq((CmxuItemHelpWnd*)help));
-        Module1.eco(info, type1, Str("more"), 1);
-        Assert.Equal("more", Text(Module1.ecs(info)));
-        Module1.ecp(info, type1, Str("more view"), 2);
-        Assert.Equal("more view", Text(Module1.ecs(info)));
-        Assert.False(Module1.ecq(info, type1, Str("more view"), 2));
-        Assert.True(Module1.ebq((CmxuItemHelpWnd*)help));
+        Assert.True(Module1.SetBaseHelp(info, none, Str("base"), 5));
+        Assert.False(Module1.SetBaseHelp(info, none, Str("base"), 5));
+        Assert.True(Module1.SetBaseHelp(info, none, Str("base"), 6));
+        Assert.Equal("base", Text(Module1.FirstHelpText(info)));
+        Module1.SetViewHelp(info, none, Str("view"), 7);
+        Assert.Equal("view", Text(Module1.FirstHelpText(info)));
+        Module1.SetItemHelp(info, none, Str("item"), 8);
+        Assert.Equal("item", Text(Module1.FirstHelpText(info)));
+        Assert.False(Module1.HasBothHelpTexts((CmxuItemHelpWnd*)help));
+        Module1.SetBaseHelp(info, type1, Str("more"), 1);
+        Assert.Equal("more", Text(Module1.SecondHelpText(info)));
+        Module1.SetViewHelp(info, type1, Str("more view"), 2);
+        Assert.Equal("more view", Text(Module1.SecondHelpText(info)));
+        Assert.False(Module1.SetItemHelp(info, type1, Str("more view"), 2));
+        Assert.True(Module1.HasBothHelpTexts((CmxuItemHelpWnd*)help));
 
         byte* copy = Block<byte>(180);
         foreach (int slot in new[] { 0, 32, 64, 96, 124, 152 })
             *(int*)(copy + slot + 20) = 7;
-        Module1.ebl((CmxuHelpInfo*)copy, info);
-        Assert.Equal(new[] { "item", "more view" }, new[] { Text(Module1.ecr((CmxuHelpInfo*)copy)), Text(Module1.ecs((CmxuHelpInfo*)copy)) });
+        Module1.AssignHelpInfo((CmxuHelpInfo*)copy, info);
+        Assert.Equal(new[] { "item", "more view" }, new[] { Text(Module1.FirstHelpText((CmxuHelpInfo*)copy)), Text(Module1.SecondHelpText((CmxuHelpInfo*)copy)) });
         Assert.Equal(8, *(int*)(copy + 56));
 
         Module1.MoveWindow(*(int*)(help + 32), 0, 0, 200, 100);
-        Module1.ebn((CmxuItemHelpWnd*)help, true);
-        Module1.ebn((CmxuItemHelpWnd*)help, true);
-        Module1.ebn((CmxuItemHelpWnd*)help, false);
+        Module1.DeferHelpRefresh((CmxuItemHelpWnd*)help, true);
+        Module1.DeferHelpRefresh((CmxuItemHelpWnd*)help, true);
+        Module1.DeferHelpRefresh((CmxuItemHelpWnd*)help, false);
         Assert.Equal("", PaneText(help, 132));
-        Module1.ebn((CmxuItemHelpWnd*)help, false);
+        Module1.DeferHelpRefresh((CmxuItemHelpWnd*)help, false);
         Assert.Equal(new[] { "item", "more view" }, new[] { PaneText(help, 132), PaneText(help, 148) });
         Assert.Equal(new[] { 50, 50 }, new[] { Pane(help, 132).Height, Pane(help, 148).Y });
 
         int* item = stackalloc int[] { 0 };
-        Module1.ebo((CmxuItemHelpWnd*)help, (gz*)item);
-        Assert.Equal("item", Text(Module1.ecr(info)));
+        Module1.HelpWndSetItem((CmxuItemHelpWnd*)help, (gz*)item);
+        Assert.Equal("item", Text(Module1.FirstHelpText(info)));
         item[0] = 3;
-        Module1.ebo((CmxuItemHelpWnd*)help, (gz*)item);
-        Assert.Equal(new[] { "", "" }, new[] { Text(Module1.ecr(info)), Text(Module1.ecs(info)) });
+        Module1.HelpWndSetItem((CmxuItemHelpWnd*)help, (gz*)item);
+        Assert.Equal(new[] { "", "" }, new[] { Text(Module1.FirstHelpText(info)), Text(Module1.SecondHelpText(info)) });
         Assert.Equal(0, *(int*)((byte*)info + 56));
     }
 
@@ -75,12 +75,12 @@ public unsafe class HelpTests
     public void PaneToggleExpandsAndRestoresTheSplit()
     {
         byte* help = NewHelpWindow();
-        Module1.fcy(*(int*)(help + 160), (HWND__*)Pane(help, 132).Handle, 100, 0.3, false);
+        Module1.SetPaneShare(*(int*)(help + 160), (HWND__*)Pane(help, 132).Handle, 100, 0.3, false);
         Module1.MoveWindow(*(int*)(help + 32), 0, 0, 200, 100);
         Toggle(help, 148);
         Assert.Equal(0, help[156]);
-        Module1.eco(Info(help), 0, Str("a"), 1);
-        Module1.eco(Info(help), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)1, Str("b"), 2);
+        Module1.SetBaseHelp(Info(help), 0, Str("a"), 1);
+        Module1.SetBaseHelp(Info(help), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)1, Str("b"), 2);
         help[141] = 1;
         Toggle(help, 148);
         Assert.Equal(0, help[156]);

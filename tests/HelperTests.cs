@@ -115,7 +115,7 @@ public unsafe class HelperTests
 
         _bstr_t* bstr = Block<_bstr_t>(4);
         Module1.ConstructBstr(bstr, A("hello"));
-        Assert.Equal(5u, Module1.ecw((CniBStr*)*(int**)bstr));
+        Assert.Equal(5u, Module1.BStrLength((CniBStr*)*(int**)bstr));
         Assert.Equal("hello", Marshal.PtrToStringBSTR((IntPtr)(**(int**)bstr)));
         Module1.DestroyBstr(bstr);
         Assert.Equal(0, *(int*)bstr);
@@ -123,7 +123,7 @@ public unsafe class HelperTests
             Module1.ConstructBstr(bstr, (sbyte*)ansi);
         Assert.Equal("M\u00fcl\u20ac", Marshal.PtrToStringBSTR((IntPtr)(**(int**)bstr)));
         CniBStr* plain = Block<CniBStr>(4);
-        Assert.Equal(0u, Module1.ecw(plain));
+        Assert.Equal(0u, Module1.BStrLength(plain));
         *(IntPtr*)plain = Marshal.StringToBSTR("ab");
         Module1.FreeBStr(plain);
     }
@@ -152,15 +152,15 @@ public unsafe class HelperTests
         Assert.False(Module1.NiimEquals(id1, id2));
         Assert.Equal(new[] { 5, 4, 3, 1, 2 }, Array.ConvertAll(new[] { 1, 2, 3, 4, 9 }, t => Module1.ImageTypeConvert((__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0031)t)));
         int* rect = stackalloc int[] { 1, 2, 5, 6 }, other = stackalloc int[] { 4, 6, 8, 10 }, size = stackalloc int[] { 3, 4 };
-        Assert.False(Module1.ecy((CniRect*)rect, (CniRect*)other));
-        Module1.ecx((CniRect*)rect, (CniSize*)size);
-        Assert.True(Module1.ecy((CniRect*)rect, (CniRect*)other));
+        Assert.False(Module1.RectEquals((CniRect*)rect, (CniRect*)other));
+        Module1.RectOffset((CniRect*)rect, (CniSize*)size);
+        Assert.True(Module1.RectEquals((CniRect*)rect, (CniRect*)other));
         CWnd* wnd = Block<CWnd>(128);
         int hWnd = Module1.CreateWindowRow(0, 0, 0, 0, null);
         Module1.MoveWindow(hWnd, 10, 20, 5, 5);
         *(int*)((byte*)wnd + 32) = hWnd;
         int* point = stackalloc int[] { 15, 25 };
-        Module1.ecu(wnd, (tagPOINT*)point);
+        Module1.ScreenToClient(wnd, (tagPOINT*)point);
         Assert.Equal(new[] { 5, 5 }, new[] { point[0], point[1] });
     }
 

@@ -53,16 +53,16 @@ public unsafe class NotifyTests
         ((int*)view)[4] = 3;
         var kinds = new (int size, int dispatch, int[] fields)[]
         {
-            (64, (int)Module1.dtc(Block<CmxuNotifyTarget.NotifyAddItemDispatch>(64), id), new int[0]),
-            (64, (int)Module1.dto(Block<CmxuNotifyTarget.NotifyRemoveItemDispatch>(64), id), new int[0]),
-            (64, (int)Module1.dtv(Block<CmxuNotifyTarget.NotifyRemovingItemDispatch>(64), id), new int[0]),
-            (72, (int)Module1.duc(Block<CmxuNotifyTarget.NotifyItemAttributeChangeDispatch>(72), id, 2, 500), new[] { 2, 500 }),
-            (72, (int)Module1.duj(Block<CmxuNotifyTarget.NotifyItemSelectedDispatch>(72), id, 300, true), new[] { 300 }),
-            (68, (int)Module1.duo(Block<CmxuNotifyTarget.NotifyDelayedSelectedDispatch>(68), id, 301), new[] { 301 }),
-            (76, (int)Module1.duu(Block<CmxuNotifyTarget.NotifyUpdateUIDispatch>(76), id, 5, 600, 7), new[] { 5, 7, 600 }),
-            (84, (int)Module1.dva(Block<CmxuNotifyTarget.NotifyUpdateItemViewsDispatch>(84), id, 302, 303, 8, 9, 10), new[] { 302, 303, 8, 9, 10 }),
-            (100, (int)Module1.dvf(Block<CmxuNotifyTarget.NotifySetActiveHelpDispatch>(100), id, 304, (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)1, path, 11), new[] { 304, 1 }),
-            (120, (int)Module1.dvk(Block<CmxuNotifyTarget.NotifySetActiveViewHelpDispatch>(120), id, *view, 305, (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)2, path, 12), new[] { 0, 0, 0, 0, 3, 305, 2 }),
+            (64, (int)Module1.ConstructAddItemDispatch(Block<CmxuNotifyTarget.NotifyAddItemDispatch>(64), id), new int[0]),
+            (64, (int)Module1.ConstructRemoveItemDispatch(Block<CmxuNotifyTarget.NotifyRemoveItemDispatch>(64), id), new int[0]),
+            (64, (int)Module1.ConstructRemovingItemDispatch(Block<CmxuNotifyTarget.NotifyRemovingItemDispatch>(64), id), new int[0]),
+            (72, (int)Module1.ConstructItemAttributeChangeDispatch(Block<CmxuNotifyTarget.NotifyItemAttributeChangeDispatch>(72), id, 2, 500), new[] { 2, 500 }),
+            (72, (int)Module1.ConstructItemSelectedDispatch(Block<CmxuNotifyTarget.NotifyItemSelectedDispatch>(72), id, 300, true), new[] { 300 }),
+            (68, (int)Module1.ConstructDelayedSelectedDispatch(Block<CmxuNotifyTarget.NotifyDelayedSelectedDispatch>(68), id, 301), new[] { 301 }),
+            (76, (int)Module1.ConstructUpdateUIDispatch(Block<CmxuNotifyTarget.NotifyUpdateUIDispatch>(76), id, 5, 600, 7), new[] { 5, 7, 600 }),
+            (84, (int)Module1.ConstructUpdateItemViewsDispatch(Block<CmxuNotifyTarget.NotifyUpdateItemViewsDispatch>(84), id, 302, 303, 8, 9, 10), new[] { 302, 303, 8, 9, 10 }),
+            (100, (int)Module1.ConstructSetActiveHelpDispatch(Block<CmxuNotifyTarget.NotifySetActiveHelpDispatch>(100), id, 304, (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)1, path, 11), new[] { 304, 1 }),
+            (120, (int)Module1.ConstructSetActiveViewHelpDispatch(Block<CmxuNotifyTarget.NotifySetActiveViewHelpDispatch>(120), id, *view, 305, (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)2, path, 12), new[] { 0, 0, 0, 0, 3, 305, 2 }),
         };
         foreach (var (size, address, fields) in kinds)
         {
@@ -117,17 +117,17 @@ public unsafe class NotifyTests
         {
             ((int)mxs, "begin"),
             ((int)ui, "end"),
-            ((int)Module1.dtc(Block<CmxuNotifyTarget.NotifyAddItemDispatch>(64), id), "add 6"),
-            ((int)Module1.dtj(Block<CmxuNotifyTarget.NotifyAddItemInterfaceDispatch>(16), 77), "add item 77"),
-            ((int)Module1.dto(Block<CmxuNotifyTarget.NotifyRemoveItemDispatch>(64), id), "remove 6"),
-            ((int)Module1.dtv(Block<CmxuNotifyTarget.NotifyRemovingItemDispatch>(64), id), "removing 6"),
-            ((int)Module1.duc(Block<CmxuNotifyTarget.NotifyItemAttributeChangeDispatch>(72), id, 2, 500), "attributes 6 2 500"),
-            ((int)Module1.duj(Block<CmxuNotifyTarget.NotifyItemSelectedDispatch>(72), id, 33, true), "selected 6 33 True"),
-            ((int)Module1.duo(Block<CmxuNotifyTarget.NotifyDelayedSelectedDispatch>(68), id, hWnd), "delayed 6 " + hWnd),
-            ((int)Module1.duu(Block<CmxuNotifyTarget.NotifyUpdateUIDispatch>(76), id, 5, 600, 7), "update ui 6 5 600 7"),
-            ((int)Module1.dva(Block<CmxuNotifyTarget.NotifyUpdateItemViewsDispatch>(84), id, 302, 303, 8, 9, 10), "update views 6 302 303 8 9 10"),
-            ((int)Module1.dvf(Block<CmxuNotifyTarget.NotifySetActiveHelpDispatch>(100), id, 304, (HelpType)1, path, 11), "help 6 304 1 a.chm 11"),
-            ((int)Module1.dvk(Block<CmxuNotifyTarget.NotifySetActiveViewHelpDispatch>(120), id, *view, 305, (HelpType)2, path, 12), "view help 6 3 305 2 a.chm 12"),
+            ((int)Module1.ConstructAddItemDispatch(Block<CmxuNotifyTarget.NotifyAddItemDispatch>(64), id), "add 6"),
+            ((int)Module1.ConstructAddItemInterfaceDispatch(Block<CmxuNotifyTarget.NotifyAddItemInterfaceDispatch>(16), 77), "add item 77"),
+            ((int)Module1.ConstructRemoveItemDispatch(Block<CmxuNotifyTarget.NotifyRemoveItemDispatch>(64), id), "remove 6"),
+            ((int)Module1.ConstructRemovingItemDispatch(Block<CmxuNotifyTarget.NotifyRemovingItemDispatch>(64), id), "removing 6"),
+            ((int)Module1.ConstructItemAttributeChangeDispatch(Block<CmxuNotifyTarget.NotifyItemAttributeChangeDispatch>(72), id, 2, 500), "attributes 6 2 500"),
+            ((int)Module1.ConstructItemSelectedDispatch(Block<CmxuNotifyTarget.NotifyItemSelectedDispatch>(72), id, 33, true), "selected 6 33 True"),
+            ((int)Module1.ConstructDelayedSelectedDispatch(Block<CmxuNotifyTarget.NotifyDelayedSelectedDispatch>(68), id, hWnd), "delayed 6 " + hWnd),
+            ((int)Module1.ConstructUpdateUIDispatch(Block<CmxuNotifyTarget.NotifyUpdateUIDispatch>(76), id, 5, 600, 7), "update ui 6 5 600 7"),
+            ((int)Module1.ConstructUpdateItemViewsDispatch(Block<CmxuNotifyTarget.NotifyUpdateItemViewsDispatch>(84), id, 302, 303, 8, 9, 10), "update views 6 302 303 8 9 10"),
+            ((int)Module1.ConstructSetActiveHelpDispatch(Block<CmxuNotifyTarget.NotifySetActiveHelpDispatch>(100), id, 304, (HelpType)1, path, 11), "help 6 304 1 a.chm 11"),
+            ((int)Module1.ConstructSetActiveViewHelpDispatch(Block<CmxuNotifyTarget.NotifySetActiveViewHelpDispatch>(120), id, *view, 305, (HelpType)2, path, 12), "view help 6 3 305 2 a.chm 12"),
         };
         foreach (var (dispatch, call) in kinds)
             foreach (bool fromOtherThread in new[] { false, true })
@@ -151,7 +151,7 @@ public unsafe class NotifyTests
         var maker = new Thread(() => otherWindow = Module1.CreateWindowRow(0, 0, 0, 0, null));
         maker.Start();
         maker.Join();
-        Module1.DispatchWindow(Module1.duo(Block<CmxuNotifyTarget.NotifyDelayedSelectedDispatch>(68), id, otherWindow), (CmxuDispatchWnd*)wnd);
+        Module1.DispatchWindow(Module1.ConstructDelayedSelectedDispatch(Block<CmxuNotifyTarget.NotifyDelayedSelectedDispatch>(68), id, otherWindow), (CmxuDispatchWnd*)wnd);
         Assert.Equal(blocks, Module1.HeapBlocks);
     }
 

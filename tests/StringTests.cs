@@ -64,8 +64,8 @@ public unsafe class StringTests
         Assert.Equal(-1, Module1.CompareChars(W("ab"), W("b"), 1));
         Assert.Equal(1, Module1.CompareChars(W("\u00e9"), W("a"), 1));
         Assert.Equal(0, Module1.CompareChars(W("ab"), W("ac"), 1));
-        Assert.Equal(0, Module1.col(Str("same"), Str("same")));
-        Assert.Equal(-1, Module1.col(Str("abc"), Str("abcd")));
-        Assert.Equal(1, Module1.col(Str("abd"), Str("abc")));
+        Assert.Equal(0, Module1.StringCompare(Str("same"), Str("same")));
+        Assert.Equal(-1, Module1.StringCompare(Str("abc"), Str("abcd")));
+        Assert.Equal(1, Module1.StringCompare(Str("abd"), Str("abc")));
     }
 }

@@ -33,7 +33,7 @@ public unsafe class WizardTests
         page[1] = number;
         var wnd = (CWnd*)Module1.ConstructWnd(Block<CmxuWnd>(128));
         Module1.AfxCreateWindow(wnd, 0x40000000, (HWND__*)wizardWnd, 0);
-        Module1.fac(wnd, W("page " + number));
+        Module1.SetWindowTextW(wnd, W("page " + number));
         return (ImxCreateNewPage*)page;
     }
     static Win Control(byte* wizard, int offset) => Module1.FindWindow(*(int*)(wizard + offset + 32));
