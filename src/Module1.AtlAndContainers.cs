@@ -116,7 +116,7 @@ internal partial class Module1 {
     internal static unsafe void* MaxCreateThread2(sbyte* _commandLine, ImxApp* theApp) {
         return MaxCreateThread3(_commandLine, 0, theApp);
     }
-    internal static unsafe std.bd* StringMoveAssign(std.bd* str, std.bd* _Right) {
+    internal static unsafe std.wstring* StringMoveAssign(std.wstring* str, std.wstring* _Right) {
         // Self-assignment is skipped; otherwise the old contents are released before taking over
         // _Right's storage.
         if ((nint)str != (nint)_Right) {
@@ -142,11 +142,11 @@ internal partial class Module1 {
             FreeHeapBuffer(buffer);
         }
     }
-    internal static unsafe void ReleaseResource(ATL.bi* holder) {
+    internal static unsafe void ReleaseResource(ATL.CAutoVectorPtr* holder) {
         DeleteArray(*(int*)holder);
         *(int*)holder = 0;
     }
-    internal static unsafe void SimpleMapRemoveAll(ATL.bj* map) {
+    internal static unsafe void SimpleMapRemoveAll(ATL.CSimpleMap* map) {
         // Both arrays are freed and the count is reset, so the map can be reused empty afterwards.
         void* keys = *(void**)map;
         if (keys != null) {
@@ -160,7 +160,7 @@ internal partial class Module1 {
         }
         *(int*)((nint)map + 8) = 0;
     }
-    internal static unsafe int SimpleMapAdd(ATL.bj* map, char** key, char** val) {
+    internal static unsafe int SimpleMapAdd(ATL.CSimpleMap* map, char** key, char** val) {
         int* size = (int*)((nint)map + 8);
         // Keys and values are grown one slot at a time with _recalloc, so the new slot starts
         // zeroed. If the values grow fails, the keys array is already larger but the count is
@@ -190,10 +190,10 @@ internal partial class Module1 {
         *size = *size + 1;
         return 1;
     }
-    internal static unsafe void SimpleMapDestruct(ATL.bj* map) {
+    internal static unsafe void SimpleMapDestruct(ATL.CSimpleMap* map) {
         SimpleMapRemoveAll(map);
     }
-    internal static unsafe void ConversionBufferFree(ATL.jh* buffer) {
+    internal static unsafe void ConversionBufferFree(ATL.CA2WEX* buffer) {
         char* data = *(char**)buffer;
         // Same inline-versus-heap test as the temp buffers: memory is freed only when it is not
         // the embedded array.
@@ -201,7 +201,7 @@ internal partial class Module1 {
             free((void*)data);
         }
     }
-    internal static unsafe uint StringReverseFind(std.bd* str, char* _Ptr, uint _Off, uint _Count) {
+    internal static unsafe uint StringReverseFind(std.wstring* str, char* _Ptr, uint _Off, uint _Count) {
         uint size = (uint)(*(int*)((nint)str + 16));
         // An empty pattern matches at the clamped offset: _Off 50 on a string of size 10 returns
         // 10.
@@ -255,7 +255,7 @@ internal partial class Module1 {
     internal static unsafe void FreeHeapBuffer(ATL.bh* buffer) {
         free(*(void**)buffer);
     }
-    internal static unsafe void ConversionBufferInit(ATL.jh* buffer, sbyte* psz, uint nCodePage) {
+    internal static unsafe void ConversionBufferInit(ATL.CA2WEX* buffer, sbyte* psz, uint nCodePage) {
         // A null source leaves the data pointer null instead of pointing at an empty string.
         if (psz == null) {
             *(int*)buffer = 0;
@@ -294,7 +294,7 @@ internal partial class Module1 {
             ThrowLastError();
         }
     }
-    internal static unsafe void StringFillChars(std.bd* str, uint _Off, uint _Count, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U2)] char _Ch) {
+    internal static unsafe void StringFillChars(std.wstring* str, uint _Off, uint _Count, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U2)] char _Ch) {
         // A single character is stored directly; longer runs use the loop, and a zero count writes
         // nothing.
         if (_Count == 1u) {
@@ -441,13 +441,13 @@ internal partial class Module1 {
     }
     internal static unsafe void RenameDialogDoDataExchange(CmxuRenameItemDlg* dialog, CDataExchange* pDX) {
         DDX_Control(pDX, 11141, (CWnd*)((nint)dialog + 176));
-        DDX_Text(pDX, 11141, (ATL.ba*)((nint)dialog + 168));
+        DDX_Text(pDX, 11141, (ATL.CString*)((nint)dialog + 168));
     }
     internal static unsafe int RenameDialogOnInitDialog(CmxuRenameItemDlg* dialog) {
         // Base initialization runs first so the edit control is attached before its text is set
         // from the stored string.
         OnInitDialog((CDialog*)dialog);
-        SetWindowTextW((CWnd*)((nint)dialog + 176), GetString((ATL.bl*)((nint)dialog + 168)));
+        SetWindowTextW((CWnd*)((nint)dialog + 176), GetString((ATL.CString*)((nint)dialog + 168)));
         // EM_SETSEL from 0 to -1 selects all of the current name, so typing replaces it.
         SendMessageW(*(HWND__**)((nint)dialog + 208), 177u, 0u, -1);
         return 1;
@@ -479,7 +479,7 @@ internal partial class Module1 {
         *(int*)result = *(int*)tree;
         return result;
     }
-    internal static unsafe std.kq* GetHeadIterator(std.kp* tree, std.kq* result) {
+    internal static unsafe std.KeyVectorIterator* GetHeadIterator(std.KeyVectorMap* tree, std.KeyVectorIterator* result) {
         *(int*)result = *(int*)tree;
         return result;
     }
@@ -487,7 +487,7 @@ internal partial class Module1 {
         *(int*)result = *(int*)tree;
         return result;
     }
-    internal static unsafe void HelpInfoVectorPushBack(std.kt* vector, CmxuViewCache.HelpInfo* _Val) {
+    internal static unsafe void HelpInfoVectorPushBack(std.HelpInfoVector* vector, CmxuViewCache.HelpInfo* _Val) {
         CmxuViewCache.HelpInfo* last = *(CmxuViewCache.HelpInfo**)((nint)vector + 4);
         bool inside;
         // _Val may point into this same vector. A regrow would free that storage, so its index is
@@ -524,16 +524,16 @@ internal partial class Module1 {
             *(int*)((nint)vector + 4) = *(int*)((nint)vector + 4) + 76;
         }
     }
-    internal static unsafe std.km* VectorEnd(std.kt* vector, std.km* result) {
+    internal static unsafe std.HelpInfoIterator* VectorEnd(std.HelpInfoVector* vector, std.HelpInfoIterator* result) {
         *(int*)result = *(int*)((nint)vector + 4);
         return result;
     }
-    internal static unsafe std.km* VectorBegin(std.kt* vector, std.km* result) {
+    internal static unsafe std.HelpInfoIterator* VectorBegin(std.HelpInfoVector* vector, std.HelpInfoIterator* result) {
         *(int*)result = *(int*)vector;
         return result;
     }
     [System.Security.SecuritySafeCritical]
-    internal static unsafe NationalInstruments.SignalExpress.UI.ViewInfo GetViewInfoTarget(ht* root) {
+    internal static unsafe NationalInstruments.SignalExpress.UI.ViewInfo GetViewInfoTarget(ViewInfoGcRoot* root) {
         // The stored int is a GCHandle to the managed ViewInfo; Target may be null right after
         // AllocViewInfoRoot.
         nint pointer = new System.IntPtr(*(int*)root);
@@ -541,14 +541,14 @@ internal partial class Module1 {
         return (NationalInstruments.SignalExpress.UI.ViewInfo)handle.Target;
     }
     [System.Security.SecuritySafeCritical]
-    internal static unsafe NationalInstruments.SignalExpress.UI.ViewInfo GetViewInfoPointer(ht* root) {
+    internal static unsafe NationalInstruments.SignalExpress.UI.ViewInfo GetViewInfoPointer(ViewInfoGcRoot* root) {
         nint pointer = new System.IntPtr(*(int*)root);
         System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)pointer;
         return (NationalInstruments.SignalExpress.UI.ViewInfo)handle.Target;
     }
     [System.Diagnostics.DebuggerStepThrough]
     [System.Security.SecurityCritical]
-    internal static unsafe ht* SetViewInfoTarget(ht* root, NationalInstruments.SignalExpress.UI.ViewInfo t) {
+    internal static unsafe ViewInfoGcRoot* SetViewInfoTarget(ViewInfoGcRoot* root, NationalInstruments.SignalExpress.UI.ViewInfo t) {
         nint pointer = new System.IntPtr(*(int*)root);
         System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)pointer;
         handle.Target = (object)t;
@@ -556,7 +556,7 @@ internal partial class Module1 {
     }
     [System.Security.SecurityCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe void FreeViewInfoRoot(ht* root) {
+    internal static unsafe void FreeViewInfoRoot(ViewInfoGcRoot* root) {
         nint pointer = new System.IntPtr(*(int*)root);
         System.Runtime.InteropServices.GCHandle handle = (System.Runtime.InteropServices.GCHandle)pointer;
         // The handle slot is zeroed after Free so a freed handle is not kept in the root.
@@ -565,7 +565,7 @@ internal partial class Module1 {
     }
     [System.Security.SecuritySafeCritical]
     [System.Diagnostics.DebuggerStepThrough]
-    internal static unsafe ht* AllocViewInfoRoot(ht* root) {
+    internal static unsafe ViewInfoGcRoot* AllocViewInfoRoot(ViewInfoGcRoot* root) {
         // A normal handle to null is allocated here; SetViewInfoTarget fills it in later.
         System.IntPtr handle = (System.IntPtr)System.Runtime.InteropServices.GCHandle.Alloc((object)null);
         *(void**)root = handle.ToPointer();
@@ -582,7 +582,7 @@ internal partial class Module1 {
     internal static unsafe void VectorDestruct(std.ki* vector) {
         TidyVector(vector);
     }
-    internal static unsafe std.bd* StringAssign(std.bd* str, char* _Ptr) {
+    internal static unsafe std.wstring* StringAssign(std.wstring* str, char* _Ptr) {
         uint length;
         // The length is counted in UTF-16 units without the terminator and handed to the
         // length-taking assign.
@@ -597,7 +597,7 @@ internal partial class Module1 {
         }
         return StringAssign(str, _Ptr, length);
     }
-    internal static unsafe std.bd* StringCopyAssign(std.bd* str, std.bd* _Right) {
+    internal static unsafe std.wstring* StringCopyAssign(std.wstring* str, std.wstring* _Right) {
         if ((nint)str != (nint)_Right) {
             StringAssign(str, _Right, 0u, uint.MaxValue);
         }
@@ -664,14 +664,14 @@ internal partial class Module1 {
         *(int*)result = *(int*)tree;
         return result;
     }
-    internal static unsafe void EraseSubtree(std.kp* tree, std.kz* _Rootnode) {
-        std.kz* node = _Rootnode;
+    internal static unsafe void EraseSubtree(std.KeyVectorMap* tree, std.KeyVectorNode* _Rootnode) {
+        std.KeyVectorNode* node = _Rootnode;
         if (*(sbyte*)((nint)_Rootnode + 13) == 0) {
             do {
-                EraseSubtree(tree, *(std.kz**)((nint)node + 8));
-                node = *(std.kz**)node;
+                EraseSubtree(tree, *(std.KeyVectorNode**)((nint)node + 8));
+                node = *(std.KeyVectorNode**)node;
                 // The stored value is destroyed before its node is released.
-                DestroyKeyVectorPair((std.lg*)((nint)_Rootnode + 16), 0u);
+                DestroyKeyVectorPair((std.KeyVectorPair*)((nint)_Rootnode + 16), 0u);
                 DeallocateElements((void*)_Rootnode, 1u, 32u);
                 _Rootnode = node;
             } while (*(sbyte*)((nint)node + 13) == 0);
@@ -709,11 +709,11 @@ internal partial class Module1 {
         *(gz**)iterator = value;
         return iterator;
     }
-    internal static unsafe std.md* InitIterator(std.md* iterator, CmxuViewCache.CookieRecipe** value) {
+    internal static unsafe std.CookieRecipeIterator* InitIterator(std.CookieRecipeIterator* iterator, CmxuViewCache.CookieRecipe** value) {
         *(CmxuViewCache.CookieRecipe***)iterator = value;
         return iterator;
     }
-    internal static unsafe void HelpInfoVectorTidy(std.kt* vector) {
+    internal static unsafe void HelpInfoVectorTidy(std.HelpInfoVector* vector) {
         CmxuViewCache.HelpInfo* first = *(CmxuViewCache.HelpInfo**)vector;
         if (first != null) {
             CmxuViewCache.HelpInfo* last = *(CmxuViewCache.HelpInfo**)((nint)vector + 4);
@@ -771,10 +771,10 @@ internal partial class Module1 {
         }
         return (byte)equal != 0;
     }
-    internal static unsafe void CommandPairDestruct(std.nb* pair) {
+    internal static unsafe void CommandPairDestruct(std.ItemCommandPair* pair) {
         DestroyItemCommand((CmxuItemCommand*)((nint)pair + 4));
     }
-    internal static unsafe std.nc* GetHeadIterator(std.nd* tree, std.nc* result) {
+    internal static unsafe std.ItemCommandIterator* GetHeadIterator(std.ItemCommandMap* tree, std.ItemCommandIterator* result) {
         *(int*)result = *(int*)tree;
         return result;
     }
@@ -782,13 +782,13 @@ internal partial class Module1 {
         *(int*)result = *(int*)tree;
         return result;
     }
-    internal static unsafe void ReleaseNodeHolder(std.nj* holder) {
+    internal static unsafe void ReleaseNodeHolder(std.ItemCommandNodeHolder* holder) {
         DeallocateElements(*(void**)holder, 1u, 112u);
     }
     internal static unsafe void ReleaseNodeHolder(std.nm* holder) {
         DeallocateElements(*(void**)holder, 1u, 24u);
     }
-    internal static unsafe uint StringFind(std.bd* str, char* _Ptr, uint _Off, uint _Count) {
+    internal static unsafe uint StringFind(std.wstring* str, char* _Ptr, uint _Off, uint _Count) {
         // An empty pattern matches at _Off as long as _Off is not past the end; _Off == size is
         // allowed.
         if (_Count == 0u && _Off <= (uint)(*(int*)((nint)str + 16))) {
@@ -832,13 +832,13 @@ internal partial class Module1 {
         }
         return uint.MaxValue;
     }
-    internal static unsafe void EraseSubtree(std.nd* tree, std.nh* _Rootnode) {
-        std.nh* node = _Rootnode;
+    internal static unsafe void EraseSubtree(std.ItemCommandMap* tree, std.ItemCommandNode* _Rootnode) {
+        std.ItemCommandNode* node = _Rootnode;
         if (*(sbyte*)((nint)_Rootnode + 13) == 0) {
             do {
-                EraseSubtree(tree, *(std.nh**)((nint)node + 8));
-                node = *(std.nh**)node;
-                std.nb* value = (std.nb*)((nint)_Rootnode + 16);
+                EraseSubtree(tree, *(std.ItemCommandNode**)((nint)node + 8));
+                node = *(std.ItemCommandNode**)node;
+                std.ItemCommandPair* value = (std.ItemCommandPair*)((nint)_Rootnode + 16);
                 DestroyItemCommand((CmxuItemCommand*)((nint)value + 4));
                 DeallocateElements((void*)_Rootnode, 1u, 112u);
                 _Rootnode = node;
@@ -856,7 +856,7 @@ internal partial class Module1 {
             } while (*(sbyte*)((nint)node + 13) == 0);
         }
     }
-    internal static unsafe void DestroyNode(std.ni* allocator, std.nh** _Ptr) {
+    internal static unsafe void DestroyNode(std.ItemCommandAllocator* allocator, std.ItemCommandNode** _Ptr) {
     }
     internal static unsafe CmxuItemToolBar* CreateItemToolBar(HWND__* context, nr* toolbar, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool dlgMode, NationalInstruments.SignalExpress.UI.mswToolStrip strip) {
         CmxuItemToolBar* bar = AllocItemToolBar();

@@ -40,8 +40,8 @@ internal partial class Module1
         (nint)(delegate*<CmxuNotifyTarget*, HWND__*, void>)&NotifyContextChanged,
         (nint)(delegate*<CmxuNotifyTarget*, __MIDL___MIDL_itf_niim_0000_0000_0001*, uint, _GUID*, uint, void>)&NotifyUpdateUI,
         (nint)(delegate*<CmxuNotifyTarget*, __MIDL___MIDL_itf_niim_0000_0000_0001*, HWND__*, HWND__*, uint, uint, uint, void>)&NotifyUpdateItemViews,
-        (nint)(delegate*<CmxuNotifyTarget*, __MIDL___MIDL_itf_niim_0000_0000_0001*, HWND__*, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016, std.bd*, uint, void>)&NotifySetActiveHelp,
-        (nint)(delegate*<CmxuNotifyTarget*, __MIDL___MIDL_itf_niim_0000_0000_0001*, _mxViewID, HWND__*, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016, std.bd*, uint, void>)&NotifySetActiveViewHelp);
+        (nint)(delegate*<CmxuNotifyTarget*, __MIDL___MIDL_itf_niim_0000_0000_0001*, HWND__*, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016, std.wstring*, uint, void>)&NotifySetActiveHelp,
+        (nint)(delegate*<CmxuNotifyTarget*, __MIDL___MIDL_itf_niim_0000_0000_0001*, _mxViewID, HWND__*, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016, std.wstring*, uint, void>)&NotifySetActiveViewHelp);
 
     unsafe static T* InitDispatch<T>(T* d, void** vtable, __MIDL___MIDL_itf_niim_0000_0000_0001* id) where T : unmanaged
     {
@@ -51,11 +51,11 @@ internal partial class Module1
         memmove((void*)((long)d + 12), id, ItemIdSize);
         return d;
     }
-    unsafe static void InitHelpPath(void* d, std.bd* helpPath)
+    unsafe static void InitHelpPath(void* d, std.wstring* helpPath)
     {
         *(int*)((long)d + 20) = 7;
         SetStringLength((std.wstring*)d, 0U);
-        StringCopyAssign((std.bd*)d, helpPath);
+        StringCopyAssign((std.wstring*)d, helpPath);
     }
     internal unsafe static CmxuNotifyTarget.NotifyAddItemDispatch* ConstructAddItemDispatch(CmxuNotifyTarget.NotifyAddItemDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id)
     {
@@ -115,7 +115,7 @@ internal partial class Module1
         *(uint*)((long)d + 80) = param2;
         return d;
     }
-    internal unsafe static CmxuNotifyTarget.NotifySetActiveHelpDispatch* ConstructSetActiveHelpDispatch(CmxuNotifyTarget.NotifySetActiveHelpDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id, int context, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 type, std.bd* helpPath, uint helpContextID)
+    internal unsafe static CmxuNotifyTarget.NotifySetActiveHelpDispatch* ConstructSetActiveHelpDispatch(CmxuNotifyTarget.NotifySetActiveHelpDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id, int context, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 type, std.wstring* helpPath, uint helpContextID)
     {
         InitDispatch(d, SetActiveHelpDispatchVtable, id);
         *(int*)((long)d + 64) = context;
@@ -124,7 +124,7 @@ internal partial class Module1
         *(uint*)((long)d + 96) = helpContextID;
         return d;
     }
-    internal unsafe static CmxuNotifyTarget.NotifySetActiveViewHelpDispatch* ConstructSetActiveViewHelpDispatch(CmxuNotifyTarget.NotifySetActiveViewHelpDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id, _mxViewID viewID, int context, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 type, std.bd* helpPath, uint helpContextID)
+    internal unsafe static CmxuNotifyTarget.NotifySetActiveViewHelpDispatch* ConstructSetActiveViewHelpDispatch(CmxuNotifyTarget.NotifySetActiveViewHelpDispatch* d, __MIDL___MIDL_itf_niim_0000_0000_0001* id, _mxViewID viewID, int context, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 type, std.wstring* helpPath, uint helpContextID)
     {
         InitDispatch(d, SetActiveViewHelpDispatchVtable, id);
         *(_mxViewID*)((long)d + 64) = viewID;
@@ -189,7 +189,7 @@ internal partial class Module1
         *(int*)((long)bar + 4) = (int)toolbar;
         *(byte*)((long)bar + 8) = (byte)(dlgMode ? 1 : 0);
         *(int*)((long)bar + 12) = (int)context;
-        SetToolStrip(AllocToolStripHandle((ny*)((long)bar + 16)), strip);
+        SetToolStrip(AllocToolStripHandle((ToolStripGcRoot*)((long)bar + 16)), strip);
         strip.DialogMode = dlgMode;
         strip.Context = (IntPtr)context;
     }

@@ -67,12 +67,12 @@ internal partial class Module1
     }
     internal unsafe static void SetActiveView(CmxuExplorerFrame* d, ViewInfo view)
     {
-        SetViewInfoTarget((ht*)((long)d + 712), view);
+        SetViewInfoTarget((ViewInfoGcRoot*)((long)d + 712), view);
     }
     internal unsafe static void ClearActiveView(CmxuExplorerFrame* d, ViewInfo view)
     {
-        if (GetViewInfoTarget((ht*)((long)d + 712)) == view)
-            SetViewInfoTarget((ht*)((long)d + 712), null);
+        if (GetViewInfoTarget((ViewInfoGcRoot*)((long)d + 712)) == view)
+            SetViewInfoTarget((ViewInfoGcRoot*)((long)d + 712), null);
     }
     internal unsafe static void RefreshViews(CmxuExplorerFrame* d)
     {
@@ -96,12 +96,12 @@ internal partial class Module1
     {
         tool.Run?.Invoke((IntPtr)context);
     }
-    internal unsafe static CmxuExplorerFrame.delegate_proxy_type GetGcRoot(ic* d)
+    internal unsafe static CmxuExplorerFrame.delegate_proxy_type GetGcRoot(ProxyGcRoot* d)
     {
         int slot = *(int*)d;
         return slot == 0 ? null : (CmxuExplorerFrame.delegate_proxy_type)GCHandle.FromIntPtr(new IntPtr(slot)).Target;
     }
-    internal unsafe static void SetGcRoot(ic* d, CmxuExplorerFrame.delegate_proxy_type proxy)
+    internal unsafe static void SetGcRoot(ProxyGcRoot* d, CmxuExplorerFrame.delegate_proxy_type proxy)
     {
         if (*(int*)d == 0)
             *(int*)d = GCHandle.ToIntPtr(GCHandle.Alloc(proxy)).ToInt32();
@@ -133,14 +133,14 @@ internal partial class Module1
         *(void***)d = FrameVtable;
         mswExplorerFrame frame = new mswExplorerFrame();
         *(int*)((long)d + 700) = GCHandle.ToIntPtr(GCHandle.Alloc(frame)).ToInt32();
-        AllocViewInfoRoot((ht*)((long)d + 712));
+        AllocViewInfoRoot((ViewInfoGcRoot*)((long)d + 712));
         AfxCreateWindow((CWnd*)d, 0x10CF0000U, null, 0);
         CmxuItemHelpWnd* help = ConstructHelpWnd((CmxuItemHelpWnd*)@new(368U), null, 0, false);
         CreateHelpWnd(help, (CWnd*)d);
         *(int*)((long)d + 312) = (int)help;
         *(int*)((long)d + 476) = *(int*)((long)context + 8);
         *(byte*)((long)d + 687) = 1;
-        CmxuExplorerFrame.delegate_proxy_type proxy = GetDelegateProxy((msclr.delegate_map.@internal.hs*)((long)d + 704), d);
+        CmxuExplorerFrame.delegate_proxy_type proxy = GetDelegateProxy((msclr.delegate_map.@internal.delegate_proxy_factory*)((long)d + 704), d);
         frame.HandleCreated += proxy.FrameOnHandleCreated;
         frame.ToolRun += proxy.FrameOnToolRun;
         frame.UpdateRequested += proxy.FrameOnUpdateRequested;
@@ -159,7 +159,7 @@ internal partial class Module1
         free(*(void**)((long)help + 132));
         free(*(void**)((long)help + 148));
         delete(help);
-        FreeViewInfoRoot((ht*)((long)d + 712));
+        FreeViewInfoRoot((ViewInfoGcRoot*)((long)d + 712));
         GCHandle.FromIntPtr(new IntPtr(*(int*)((long)d + 700))).Free();
         GCHandle.FromIntPtr(new IntPtr(*(int*)((long)d + 708))).Free();
         free(d);

@@ -9,21 +9,21 @@ internal partial class Module1
     // flag bytes. Each slot goes through StringCopyAssign, while the plain fields are copied directly. Offsets
     // 24/28 go with slot 0, 56/60/61 with slot 32, 88/92 with slot 64, 120 with slot 96, 148 with
     // slot 124, and 176 with slot 152.
-    StringCopyAssign((std.bd*)d, (std.bd*)source);
+    StringCopyAssign((std.wstring*)d, (std.wstring*)source);
     *(int*)((IntPtr)d + 24) = *(int*)((IntPtr)source + 24);
     *(byte*)((IntPtr)d + 28) = *(byte*)((IntPtr)source + 28);
-    StringCopyAssign((std.bd*)((IntPtr)d + 32), (std.bd*)((IntPtr)source + 32));
+    StringCopyAssign((std.wstring*)((IntPtr)d + 32), (std.wstring*)((IntPtr)source + 32));
     *(int*)((IntPtr)d + 56) = *(int*)((IntPtr)source + 56);
     *(byte*)((IntPtr)d + 60) = *(byte*)((IntPtr)source + 60);
     *(byte*)((IntPtr)d + 61) = *(byte*)((IntPtr)source + 61);
-    StringCopyAssign((std.bd*)((IntPtr)d + 64), (std.bd*)((IntPtr)source + 64));
+    StringCopyAssign((std.wstring*)((IntPtr)d + 64), (std.wstring*)((IntPtr)source + 64));
     *(int*)((IntPtr)d + 88) = *(int*)((IntPtr)source + 88);
     *(byte*)((IntPtr)d + 92) = *(byte*)((IntPtr)source + 92);
-    StringCopyAssign((std.bd*)((IntPtr)d + 96), (std.bd*)((IntPtr)source + 96));
+    StringCopyAssign((std.wstring*)((IntPtr)d + 96), (std.wstring*)((IntPtr)source + 96));
     *(int*)((IntPtr)d + 120) = *(int*)((IntPtr)source + 120);
-    StringCopyAssign((std.bd*)((IntPtr)d + 124), (std.bd*)((IntPtr)source + 124));
+    StringCopyAssign((std.wstring*)((IntPtr)d + 124), (std.wstring*)((IntPtr)source + 124));
     *(int*)((IntPtr)d + 148) = *(int*)((IntPtr)source + 148);
-    StringCopyAssign((std.bd*)((IntPtr)d + 152), (std.bd*)((IntPtr)source + 152));
+    StringCopyAssign((std.wstring*)((IntPtr)d + 152), (std.wstring*)((IntPtr)source + 152));
     *(int*)((IntPtr)d + 176) = *(int*)((IntPtr)source + 176);
     return d;
   }
@@ -272,7 +272,7 @@ internal partial class Module1
   /// </summary>
   [return: MarshalAs(UnmanagedType.U1)]
   unsafe internal static bool SetBaseHelp(CmxuHelpInfo* d,
-      __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 helpType, std.bd* help, UInt32 helpContextID)
+      __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 helpType, std.wstring* help, UInt32 helpContextID)
   {
     UInt32 current;
     bool changed = true;
@@ -299,7 +299,7 @@ internal partial class Module1
           changed = false;
         }
       }
-      StringCopyAssign((std.bd*)((IntPtr)d + 96), help);
+      StringCopyAssign((std.wstring*)((IntPtr)d + 96), help);
       *(int*)((IntPtr)d + 120) = (int)helpContextID;
     }
     else
@@ -325,7 +325,7 @@ internal partial class Module1
           changed = false;
         }
       }
-      StringCopyAssign((std.bd*)d, help);
+      StringCopyAssign((std.wstring*)d, help);
       *(int*)((IntPtr)d + 24) = (int)helpContextID;
       // Byte 28 is set only when helpType is 0.
       int isDefault = helpType == (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)0 ? 1 : 0;
@@ -339,7 +339,7 @@ internal partial class Module1
   /// string does not skip the comparison here.
   /// </summary>
   [return: MarshalAs(UnmanagedType.U1)]
-  unsafe internal static bool SetViewHelp(CmxuHelpInfo* d, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 helpType, std.bd* help, UInt32 helpContextID)
+  unsafe internal static bool SetViewHelp(CmxuHelpInfo* d, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 helpType, std.wstring* help, UInt32 helpContextID)
   {
     UInt32 current;
     bool changed = true;
@@ -364,7 +364,7 @@ internal partial class Module1
           changed = false;
         }
       }
-      StringCopyAssign((std.bd*)((IntPtr)d + 152), help);
+      StringCopyAssign((std.wstring*)((IntPtr)d + 152), help);
       *(int*)((IntPtr)d + 176) = (int)helpContextID;
     }
     else
@@ -388,7 +388,7 @@ internal partial class Module1
           changed = false;
         }
       }
-      StringCopyAssign((std.bd*)((IntPtr)d + 64), help);
+      StringCopyAssign((std.wstring*)((IntPtr)d + 64), help);
       *(int*)((IntPtr)d + 88) = (int)helpContextID;
       int isDefault = helpType == (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)0 ? 1 : 0;
       *(sbyte*)((IntPtr)d + 92) = (sbyte)isDefault;
@@ -400,7 +400,7 @@ internal partial class Module1
   /// This has the same comparison as SetViewHelp, but it writes slots 124/148 or 32/56/60.
   /// </summary>
   [return: MarshalAs(UnmanagedType.U1)]
-  unsafe internal static bool SetItemHelp(CmxuHelpInfo* d, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 helpType, std.bd* help, UInt32 helpContextID)
+  unsafe internal static bool SetItemHelp(CmxuHelpInfo* d, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 helpType, std.wstring* help, UInt32 helpContextID)
   {
     UInt32 current;
     bool changed = true;
@@ -425,7 +425,7 @@ internal partial class Module1
           changed = false;
         }
       }
-      StringCopyAssign((std.bd*)((IntPtr)d + 124), help);
+      StringCopyAssign((std.wstring*)((IntPtr)d + 124), help);
       *(int*)((IntPtr)d + 148) = (int)helpContextID;
     }
     else
@@ -449,7 +449,7 @@ internal partial class Module1
           changed = false;
         }
       }
-      StringCopyAssign((std.bd*)((IntPtr)d + 32), help);
+      StringCopyAssign((std.wstring*)((IntPtr)d + 32), help);
       *(int*)((IntPtr)d + 56) = (int)helpContextID;
       int isDefault = helpType == (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)0 ? 1 : 0;
       *(sbyte*)((IntPtr)d + 60) = (sbyte)isDefault;
@@ -461,34 +461,34 @@ internal partial class Module1
   /// Slot 32 wins when byte 61 is set or slot 32 is nonempty. Slot 64 comes next, and slot 0 is
   /// used last.
   /// </summary>
-  unsafe internal static std.bd* FirstHelpText(CmxuHelpInfo* d)
+  unsafe internal static std.wstring* FirstHelpText(CmxuHelpInfo* d)
   {
     if (*(byte*)((IntPtr)d + 61) == 0 && *(int*)((IntPtr)d + 48) == 0)
     {
       if (*(int*)((IntPtr)d + 80) != 0)
       {
-        return (std.bd*)((IntPtr)d + 64);
+        return (std.wstring*)((IntPtr)d + 64);
       }
-      return (std.bd*)d;
+      return (std.wstring*)d;
     }
-    return (std.bd*)((IntPtr)d + 32);
+    return (std.wstring*)((IntPtr)d + 32);
   }
 
   /// <summary>
   /// Byte 61 also forces slot 124. Otherwise slot 124 is used if nonempty, then slot 152, then slot
   /// 96.
   /// </summary>
-  unsafe internal static std.bd* SecondHelpText(CmxuHelpInfo* d)
+  unsafe internal static std.wstring* SecondHelpText(CmxuHelpInfo* d)
   {
     if (*(byte*)((IntPtr)d + 61) == 0 && *(int*)((IntPtr)d + 140) == 0)
     {
       if (*(int*)((IntPtr)d + 168) != 0)
       {
-        return (std.bd*)((IntPtr)d + 152);
+        return (std.wstring*)((IntPtr)d + 152);
       }
-      return (std.bd*)((IntPtr)d + 96);
+      return (std.wstring*)((IntPtr)d + 96);
     }
-    return (std.bd*)((IntPtr)d + 124);
+    return (std.wstring*)((IntPtr)d + 124);
   }
 
   unsafe internal static void ScreenToClient(CWnd* d, tagPOINT* lpPoint)
@@ -1056,7 +1056,7 @@ internal partial class Module1
   }
 
   [System.Security.SecuritySafeCritical]
-  unsafe internal static byte[] GetGcRoot(tp* d)
+  unsafe internal static byte[] GetGcRoot(BytesGcRoot* d)
   {
     IntPtr handle = new IntPtr(*(int*)d);
     GCHandle gcHandle = GCHandle.FromIntPtr(handle);
@@ -1065,7 +1065,7 @@ internal partial class Module1
 
   [System.Diagnostics.DebuggerStepThrough]
   [System.Security.SecurityCritical]
-  unsafe internal static tp* SetGcRoot(tp* d, byte[] t)
+  unsafe internal static BytesGcRoot* SetGcRoot(BytesGcRoot* d, byte[] t)
   {
     IntPtr handle = new IntPtr(*(int*)d);
     GCHandle gcHandle = GCHandle.FromIntPtr(handle);
@@ -1075,7 +1075,7 @@ internal partial class Module1
 
   [System.Diagnostics.DebuggerStepThrough]
   [System.Security.SecurityCritical]
-  unsafe internal static void DestroyGcRoot(tp* d)
+  unsafe internal static void DestroyGcRoot(BytesGcRoot* d)
   {
     IntPtr handle = new IntPtr(*(int*)d);
     GCHandle gcHandle = GCHandle.FromIntPtr(handle);
@@ -1087,7 +1087,7 @@ internal partial class Module1
 
   [System.Diagnostics.DebuggerStepThrough]
   [System.Security.SecuritySafeCritical]
-  unsafe internal static tp* ConstructGcRoot(tp* d)
+  unsafe internal static BytesGcRoot* ConstructGcRoot(BytesGcRoot* d)
   {
     // The handle is allocated with no target, which SetGcRoot sets later. It is stored as a 32-bit int,
     // so it assumes a 32-bit process.
@@ -1135,13 +1135,13 @@ internal partial class Module1
     TidyVector(d);
   }
 
-  unsafe internal static CmxuExplorerFrame.delegate_proxy_type GetDelegateProxy(msclr.delegate_map.@internal.hs* d, CmxuExplorerFrame* pNativeTarget)
+  unsafe internal static CmxuExplorerFrame.delegate_proxy_type GetDelegateProxy(msclr.delegate_map.@internal.delegate_proxy_factory* d, CmxuExplorerFrame* pNativeTarget)
   {
-    msclr.delegate_map.@internal.hs* proxyHolder = (msclr.delegate_map.@internal.hs*)((IntPtr)d + 4);
+    msclr.delegate_map.@internal.delegate_proxy_factory* proxyHolder = (msclr.delegate_map.@internal.delegate_proxy_factory*)((IntPtr)d + 4);
     // The proxy is created once, on first request, and the same one is returned from then on.
-    if (GetGcRoot((ic*)proxyHolder) == null)
-      SetGcRoot((ic*)proxyHolder, new CmxuExplorerFrame.delegate_proxy_type(pNativeTarget));
-    return GetGcRoot((ic*)proxyHolder);
+    if (GetGcRoot((ProxyGcRoot*)proxyHolder) == null)
+      SetGcRoot((ProxyGcRoot*)proxyHolder, new CmxuExplorerFrame.delegate_proxy_type(pNativeTarget));
+    return GetGcRoot((ProxyGcRoot*)proxyHolder);
   }
 
   unsafe internal static void DestroyEmpty(std.tr* d)

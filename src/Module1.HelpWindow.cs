@@ -96,7 +96,7 @@ internal partial class Module1
     {
         ShowHelpText(*(CWnd**)((long)d + 148), SecondHelpText((CmxuHelpInfo*)((long)d + 180)));
     }
-    unsafe static void ShowHelpText(CWnd* pane, std.bd* text)
+    unsafe static void ShowHelpText(CWnd* pane, std.wstring* text)
     {
         if (pane != null)
             SetWindowTextW(pane, 8U <= (uint)(*(int*)((long)text + 20)) ? (char*)*(int*)text : (char*)text);
@@ -106,7 +106,7 @@ internal partial class Module1
     {
         foreach (int offset in HelpSlots)
         {
-            StringTidy((std.bd*)((long)d + offset), true, 0U);
+            StringTidy((std.wstring*)((long)d + offset), true, 0U);
             *(int*)((long)d + offset + 24) = 0;
         }
         *(byte*)((long)d + 28) = 0;

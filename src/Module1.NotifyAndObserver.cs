@@ -27,7 +27,7 @@ internal partial class Module1
     }
 
     [SecuritySafeCritical]
-    internal static unsafe mswToolStrip GetToolStrip(ny* handleSlot)
+    internal static unsafe mswToolStrip GetToolStrip(ToolStripGcRoot* handleSlot)
     {
         // The slot holds the handle as a 32-bit integer; this assumes the handle fits in 32 bits.
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)handleSlot));
@@ -35,7 +35,7 @@ internal partial class Module1
     }
 
     [SecuritySafeCritical]
-    internal static unsafe mswToolStrip ReadToolStrip(ny* handleSlot)
+    internal static unsafe mswToolStrip ReadToolStrip(ToolStripGcRoot* handleSlot)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)handleSlot));
         return (mswToolStrip)handle.Target;
@@ -43,7 +43,7 @@ internal partial class Module1
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static unsafe ny* SetToolStrip(ny* handleSlot, mswToolStrip toolStrip)
+    internal static unsafe ToolStripGcRoot* SetToolStrip(ToolStripGcRoot* handleSlot, mswToolStrip toolStrip)
     {
         GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*(int*)handleSlot));
         // Only the handle's target is replaced; the slot keeps the same handle, so no handle is
@@ -54,7 +54,7 @@ internal partial class Module1
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static unsafe void FreeToolStripHandle(ny* handleSlot)
+    internal static unsafe void FreeToolStripHandle(ToolStripGcRoot* handleSlot)
     {
         // The handle is freed and the slot zeroed; using the slot again before
         // AllocToolStripHandle would build a handle from 0.
@@ -65,7 +65,7 @@ internal partial class Module1
 
     [SecuritySafeCritical]
     [DebuggerStepThrough]
-    internal static unsafe ny* AllocToolStripHandle(ny* handleSlot)
+    internal static unsafe ToolStripGcRoot* AllocToolStripHandle(ToolStripGcRoot* handleSlot)
     {
         // A handle with a null target is allocated first, and the tool strip is attached later
         // through SetToolStrip.
@@ -399,11 +399,11 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe void NotifySetActiveHelp(CmxuNotifyTarget* target, __MIDL___MIDL_itf_niim_0000_0000_0001* id, HWND__* context, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 type, std.bd* helpPath, uint helpContextID)
+    internal static unsafe void NotifySetActiveHelp(CmxuNotifyTarget* target, __MIDL___MIDL_itf_niim_0000_0000_0001* id, HWND__* context, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 type, std.wstring* helpPath, uint helpContextID)
     {
     }
 
-    internal static unsafe void NotifySetActiveViewHelp(CmxuNotifyTarget* target, __MIDL___MIDL_itf_niim_0000_0000_0001* id, _mxViewID viewID, HWND__* context, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 type, std.bd* helpPath, uint helpContextID)
+    internal static unsafe void NotifySetActiveViewHelp(CmxuNotifyTarget* target, __MIDL___MIDL_itf_niim_0000_0000_0001* id, _mxViewID viewID, HWND__* context, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 type, std.wstring* helpPath, uint helpContextID)
     {
     }
 
@@ -701,7 +701,7 @@ internal partial class Module1
     internal static unsafe void Dispatch(CmxuNotifyTarget.NotifySetActiveHelpDispatch* dispatch)
     {
         int target = *(int*)((byte*)dispatch + 4);
-        ((delegate*<int, __MIDL___MIDL_itf_niim_0000_0000_0001*, HWND__*, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016, std.bd*, uint, void>)(*(void***)target)[15])(target, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)dispatch + 12), (HWND__*)(*(int*)((byte*)dispatch + 64)), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)(*(int*)((byte*)dispatch + 68)), (std.bd*)((byte*)dispatch + 72), (uint)(*(int*)((byte*)dispatch + 96)));
+        ((delegate*<int, __MIDL___MIDL_itf_niim_0000_0000_0001*, HWND__*, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016, std.wstring*, uint, void>)(*(void***)target)[15])(target, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)dispatch + 12), (HWND__*)(*(int*)((byte*)dispatch + 64)), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)(*(int*)((byte*)dispatch + 68)), (std.wstring*)((byte*)dispatch + 72), (uint)(*(int*)((byte*)dispatch + 96)));
     }
 
     internal static unsafe CmxuNotifyTarget.BaseDispatch* Clone(CmxuNotifyTarget.NotifySetActiveHelpDispatch* source)
@@ -713,7 +713,7 @@ internal partial class Module1
         {
             if (copy != null)
             {
-                result = ConstructSetActiveHelpDispatch(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12), *(int*)((byte*)source + 64), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)(*(int*)((byte*)source + 68)), (std.bd*)((byte*)source + 72), (uint)(*(int*)((byte*)source + 96)));
+                result = ConstructSetActiveHelpDispatch(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12), *(int*)((byte*)source + 64), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)(*(int*)((byte*)source + 68)), (std.wstring*)((byte*)source + 72), (uint)(*(int*)((byte*)source + 96)));
             }
             constructed = true;
         }
@@ -730,7 +730,7 @@ internal partial class Module1
     internal static unsafe void Dispatch(CmxuNotifyTarget.NotifySetActiveViewHelpDispatch* dispatch)
     {
         int target = *(int*)((byte*)dispatch + 4);
-        ((delegate*<int, __MIDL___MIDL_itf_niim_0000_0000_0001*, _mxViewID, HWND__*, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016, std.bd*, uint, void>)(*(void***)target)[16])(target, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)dispatch + 12), *(_mxViewID*)((byte*)dispatch + 64), (HWND__*)(*(int*)((byte*)dispatch + 84)), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)(*(int*)((byte*)dispatch + 88)), (std.bd*)((byte*)dispatch + 92), (uint)(*(int*)((byte*)dispatch + 116)));
+        ((delegate*<int, __MIDL___MIDL_itf_niim_0000_0000_0001*, _mxViewID, HWND__*, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016, std.wstring*, uint, void>)(*(void***)target)[16])(target, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)dispatch + 12), *(_mxViewID*)((byte*)dispatch + 64), (HWND__*)(*(int*)((byte*)dispatch + 84)), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)(*(int*)((byte*)dispatch + 88)), (std.wstring*)((byte*)dispatch + 92), (uint)(*(int*)((byte*)dispatch + 116)));
     }
 
     internal static unsafe CmxuNotifyTarget.BaseDispatch* Clone(CmxuNotifyTarget.NotifySetActiveViewHelpDispatch* source)
@@ -744,7 +744,7 @@ internal partial class Module1
             {
                 // The view id is copied by value from offset 64; the help path at offset 92 is
                 // passed by address so the constructor can copy it.
-                result = ConstructSetActiveViewHelpDispatch(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12), *(_mxViewID*)((byte*)source + 64), *(int*)((byte*)source + 84), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)(*(int*)((byte*)source + 88)), (std.bd*)((byte*)source + 92), (uint)(*(int*)((byte*)source + 116)));
+                result = ConstructSetActiveViewHelpDispatch(copy, (__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)source + 12), *(_mxViewID*)((byte*)source + 64), *(int*)((byte*)source + 84), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)(*(int*)((byte*)source + 88)), (std.wstring*)((byte*)source + 92), (uint)(*(int*)((byte*)source + 116)));
             }
             constructed = true;
         }
@@ -785,13 +785,13 @@ internal partial class Module1
         }
     }
 
-    internal static unsafe std.qj* ToConstIterator(std.ql* source, std.qj* target)
+    internal static unsafe std.ItemIdIterator* ToConstIterator(std.ItemIdMap* source, std.ItemIdIterator* target)
     {
         *(int*)target = *(int*)source;
         return target;
     }
 
-    internal static unsafe std.qm* ToConstIterator(std.qo* source, std.qm* target)
+    internal static unsafe std.SelectedInfoIterator* ToConstIterator(std.SelectedInfoMap* source, std.SelectedInfoIterator* target)
     {
         *(int*)target = *(int*)source;
         return target;
@@ -853,14 +853,14 @@ internal partial class Module1
         DeallocateElements((void*)*(int*)tree, 1u, 72u);
     }
 
-    internal static unsafe void EraseSubtree(std.ql* tree, std.rc* rootNode)
+    internal static unsafe void EraseSubtree(std.ItemIdMap* tree, std.ItemIdNode* rootNode)
     {
-        std.rc* node = rootNode;
+        std.ItemIdNode* node = rootNode;
         while (*((sbyte*)node + 13) == 0)
         {
-            EraseSubtree(tree, *(std.rc**)((byte*)node + 8));
-            node = *(std.rc**)node;
-            std.qk* value = (std.qk*)((byte*)rootNode + 16);
+            EraseSubtree(tree, *(std.ItemIdNode**)((byte*)node + 8));
+            node = *(std.ItemIdNode**)node;
+            std.ItemIdPair* value = (std.ItemIdPair*)((byte*)rootNode + 16);
             // The stored value's payload at offset 4 inside the node's value is released before
             // the 72-byte node is freed; freeing first would leave that payload unreachable.
             NIIMCleanup((__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)value + 4));
@@ -874,14 +874,14 @@ internal partial class Module1
         DeallocateElements((void*)*(int*)tree, 1u, 76u);
     }
 
-    internal static unsafe void EraseSubtree(std.qo* tree, std.re* rootNode)
+    internal static unsafe void EraseSubtree(std.SelectedInfoMap* tree, std.SelectedInfoNode* rootNode)
     {
-        std.re* node = rootNode;
+        std.SelectedInfoNode* node = rootNode;
         while (*((sbyte*)node + 13) == 0)
         {
-            EraseSubtree(tree, *(std.re**)((byte*)node + 8));
-            node = *(std.re**)node;
-            std.qn* value = (std.qn*)((byte*)rootNode + 16);
+            EraseSubtree(tree, *(std.SelectedInfoNode**)((byte*)node + 8));
+            node = *(std.SelectedInfoNode**)node;
+            std.SelectedInfoPair* value = (std.SelectedInfoPair*)((byte*)rootNode + 16);
             // The payload is released through NIIMCleanup before the 76-byte node goes back to the
             // allocator.
             CmxuNotifyTarget.NotifySelectedInfo* info = (CmxuNotifyTarget.NotifySelectedInfo*)((byte*)value + 4);
@@ -945,7 +945,7 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe std.ro* InitializeWindowReference(std.ro* reference, HWND__** windowHandle)
+    internal static unsafe std.WindowReference* InitializeWindowReference(std.WindowReference* reference, HWND__** windowHandle)
     {
         *(int*)reference = (int)windowHandle;
         return reference;
@@ -962,20 +962,20 @@ internal partial class Module1
         return (CmxuNotifyTarget.BaseDispatch***)((byte*)dest + byteCount);
     }
 
-    internal static unsafe void FreeNode(std.ql* tree, std.rc* newNode)
+    internal static unsafe void FreeNode(std.ItemIdMap* tree, std.ItemIdNode* newNode)
     {
         // A single node is freed the same way as inside EraseSubtree: payload first, then the
         // 72-byte block.
-        std.qk* value = (std.qk*)((byte*)newNode + 16);
+        std.ItemIdPair* value = (std.ItemIdPair*)((byte*)newNode + 16);
         NIIMCleanup((__MIDL___MIDL_itf_niim_0000_0000_0001*)((byte*)value + 4));
         DeallocateElements((void*)newNode, 1u, 72u);
     }
 
-    internal static unsafe void FreeNode(std.qo* tree, std.re* newNode)
+    internal static unsafe void FreeNode(std.SelectedInfoMap* tree, std.SelectedInfoNode* newNode)
     {
         // Same order as the tree erase for this node type: release the payload, then free the 76
         // bytes.
-        std.qn* value = (std.qn*)((byte*)newNode + 16);
+        std.SelectedInfoPair* value = (std.SelectedInfoPair*)((byte*)newNode + 16);
         CmxuNotifyTarget.NotifySelectedInfo* info = (CmxuNotifyTarget.NotifySelectedInfo*)((byte*)value + 4);
         NIIMCleanup((__MIDL___MIDL_itf_niim_0000_0000_0001*)info);
         DeallocateElements((void*)newNode, 1u, 76u);

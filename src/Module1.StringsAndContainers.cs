@@ -3,21 +3,17 @@ using System.Runtime.InteropServices;
 
 internal partial class Module1
 {
-    // Strings: std.wstring and std.bd are one layout (chars inline while the capacity at +20 is
-    // below 8, else a heap pointer at +0; size at +16).
-    internal unsafe static void StringTidy(std.bd* d, bool built, uint newSize)
+    // Strings: std.wstring keeps its chars inline while the capacity at +20 is below 8, else a heap
+    // pointer at +0; size at +16.
+    internal unsafe static void StringTidy(std.wstring* d, bool built, uint newSize)
     {
         // Frees a heap buffer when built, then the string is inline again with the given size.
         if (built && 8U <= (uint)(*(int*)((long)d + 20)))
             DeallocateElements((void*)*(int*)d, (uint)(*(int*)((long)d + 20)) + 1U, 2U);
         *(int*)((long)d + 20) = 7;
-        SetStringLength((std.wstring*)d, newSize);
+        SetStringLength(d, newSize);
     }
-    internal unsafe static void StringTidy(std.wstring* d, bool built, uint newSize)
-    {
-        StringTidy((std.bd*)d, built, newSize);
-    }
-    internal unsafe static std.bd* StringAssign(std.bd* d, char* _Ptr, uint _Count)
+    internal unsafe static std.wstring* StringAssign(std.wstring* d, char* _Ptr, uint _Count)
     {
         uint capacity = (uint)(*(int*)((long)d + 20));
         if (_Count <= capacity)
@@ -34,14 +30,10 @@ internal partial class Module1
             *(int*)d = (int)buffer;
             *(int*)((long)d + 20) = (int)newCapacity;
         }
-        SetStringLength((std.wstring*)d, _Count);
+        SetStringLength(d, _Count);
         return d;
     }
-    internal unsafe static std.wstring* StringAssign(std.wstring* d, char* _Ptr, uint _Count)
-    {
-        return (std.wstring*)StringAssign((std.bd*)d, _Ptr, _Count);
-    }
-    internal unsafe static std.bd* StringAssign(std.bd* d, std.bd* _Right, uint _Roff, uint _Count)
+    internal unsafe static std.wstring* StringAssign(std.wstring* d, std.wstring* _Right, uint _Roff, uint _Count)
     {
         uint size = (uint)(*(int*)((long)_Right + 16));
         if (_Roff > size)
@@ -51,11 +43,7 @@ internal partial class Module1
         char* chars = 8U <= (uint)(*(int*)((long)_Right + 20)) ? (char*)*(int*)_Right : (char*)_Right;
         return StringAssign(d, chars + _Roff, _Count);
     }
-    internal unsafe static void MoveString(std.bd* d, std.bd* _Right)
-    {
-        MoveString((std.wstring*)d, (std.wstring*)_Right);
-    }
-    internal unsafe static int StringCompare(std.bd* d, std.bd* _Right)
+    internal unsafe static int StringCompare(std.wstring* d, std.wstring* _Right)
     {
         uint left = (uint)(*(int*)((long)d + 16));
         uint right = (uint)(*(int*)((long)_Right + 16));
@@ -159,7 +147,7 @@ internal partial class Module1
         TidyTreeItemVector((std.TreeItemVector*)((long)d + 16));
     }
     /// <summary>A key, then a vector of 4-byte elements at +4.</summary>
-    internal unsafe static void DestroyKeyVectorPair(std.lg* d, uint flags)
+    internal unsafe static void DestroyKeyVectorPair(std.KeyVectorPair* d, uint flags)
     {
         TidyElements((void*)((long)d + 4), 4U);
     }
@@ -167,13 +155,13 @@ internal partial class Module1
     internal unsafe static void DestroyItemCommand(CmxuItemCommand* d)
     {
         for (int offset = 20; offset < 92; offset += 24)
-            StringTidy((std.bd*)((long)d + offset), true, 0U);
+            StringTidy((std.wstring*)((long)d + offset), true, 0U);
     }
     /// <summary>HelpInfo: three strings, then the help context ID at +72 (76 bytes).</summary>
     internal unsafe static void DestroyCachedHelpInfo(CmxuViewCache.HelpInfo* d)
     {
         for (int offset = 0; offset < 72; offset += 24)
-            StringTidy((std.bd*)((long)d + offset), true, 0U);
+            StringTidy((std.wstring*)((long)d + offset), true, 0U);
     }
     internal unsafe static void CopyCachedHelpInfo(CmxuViewCache.HelpInfo* d, CmxuViewCache.HelpInfo* source)
     {
@@ -181,12 +169,12 @@ internal partial class Module1
         {
             *(int*)((long)d + offset + 20) = 7;
             SetStringLength((std.wstring*)((long)d + offset), 0U);
-            StringCopyAssign((std.bd*)((long)d + offset), (std.bd*)((long)source + offset));
+            StringCopyAssign((std.wstring*)((long)d + offset), (std.wstring*)((long)source + offset));
         }
         *(int*)((long)d + 72) = *(int*)((long)source + 72);
     }
     /// <summary>Grows the HelpInfo vector to hold count more; the elements move as bytes.</summary>
-    internal unsafe static void GrowCachedHelpInfos(std.kt* d, uint count)
+    internal unsafe static void GrowCachedHelpInfos(std.HelpInfoVector* d, uint count)
     {
         uint first = (uint)(*(int*)d);
         uint size = (uint)(*(int*)((long)d + 4) - (int)first) / 76U;
@@ -240,7 +228,7 @@ internal partial class Module1
             DeleteArray((*(int**)d)[i]);
             DeleteArray((*(int**)((long)d + 4))[i]);
         }
-        SimpleMapRemoveAll((ATL.bj*)d);
+        SimpleMapRemoveAll((ATL.CSimpleMap*)d);
         return 0;
     }
     /// <summary>The registry script is a "REGISTRY" resource of this DLL; a failed lookup gives its error as an HRESULT.</summary>

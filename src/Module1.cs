@@ -533,7 +533,7 @@ internal partial class Module1
     {
         TidyVector(d);
     }
-    internal unsafe static void FreeStringBuffer(ATL.CString* d)
+    internal unsafe static void FreeStringBuffer(ATL.CW2WEX* d)
     {
         char* buffer = (char*)*(int*)d;
         // The buffer is freed only when it is on the heap. The inline buffer at offset 4 is part
@@ -545,7 +545,7 @@ internal partial class Module1
     {
         DeallocateElements((void*)*(int*)d, 1U, 12U);
     }
-    internal unsafe static void CopyToStringBuffer(ATL.CString* d, char* psz)
+    internal unsafe static void CopyToStringBuffer(ATL.CW2WEX* d, char* psz)
     {
         if (psz == null)
         {

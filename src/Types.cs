@@ -23,27 +23,26 @@ namespace std
     internal unsafe struct WideStringValue { internal unsafe struct _Bxty { } }
     internal unsafe struct _Container_base12 { }
     internal unsafe struct _Iterator_base12 { }
-    internal unsafe struct bd { }
     internal unsafe struct kb { }
     internal unsafe struct kg { }
     internal unsafe struct kh { }
     internal unsafe struct ki { }
     internal unsafe struct kk { }
-    internal unsafe struct km { }
+    internal unsafe struct HelpInfoIterator { }
     internal unsafe struct kn { }
     internal unsafe struct ko { }
-    internal unsafe struct kp { }
-    internal unsafe struct kq { }
+    internal unsafe struct KeyVectorMap { }
+    internal unsafe struct KeyVectorIterator { }
     internal unsafe struct ks { }
-    internal unsafe struct kt { }
+    internal unsafe struct HelpInfoVector { }
     internal unsafe struct ku { }
     internal unsafe struct kv { }
-    internal unsafe struct kz { }
+    internal unsafe struct KeyVectorNode { }
     internal unsafe struct la { }
     internal unsafe struct lb { }
     internal unsafe struct lc { }
     internal unsafe struct lf { }
-    internal unsafe struct lg { }
+    internal unsafe struct KeyVectorPair { }
     internal unsafe struct lh { }
     internal unsafe struct li { }
     internal unsafe struct lj { }
@@ -53,18 +52,18 @@ namespace std
     internal unsafe struct lo { }
     internal unsafe struct lr { }
     internal unsafe struct mc { }
-    internal unsafe struct md { }
+    internal unsafe struct CookieRecipeIterator { }
     internal unsafe struct me { }
     internal unsafe struct mi { }
     internal unsafe struct mk { }
     internal unsafe struct my { }
-    internal unsafe struct nb { }
-    internal unsafe struct nc { }
-    internal unsafe struct nd { }
+    internal unsafe struct ItemCommandPair { }
+    internal unsafe struct ItemCommandIterator { }
+    internal unsafe struct ItemCommandMap { }
     internal unsafe struct ne { }
-    internal unsafe struct nh { }
-    internal unsafe struct ni { }
-    internal unsafe struct nj { }
+    internal unsafe struct ItemCommandNode { }
+    internal unsafe struct ItemCommandAllocator { }
+    internal unsafe struct ItemCommandNodeHolder { }
     internal unsafe struct nk { }
     internal unsafe struct nm { }
     internal unsafe struct nv { }
@@ -85,12 +84,12 @@ namespace std
     internal unsafe struct qg { }
     internal unsafe struct qh { }
     internal unsafe struct qi { }
-    internal unsafe struct qj { }
-    internal unsafe struct qk { }
-    internal unsafe struct ql { }
-    internal unsafe struct qm { }
-    internal unsafe struct qn { }
-    internal unsafe struct qo { }
+    internal unsafe struct ItemIdIterator { }
+    internal unsafe struct ItemIdPair { }
+    internal unsafe struct ItemIdMap { }
+    internal unsafe struct SelectedInfoIterator { }
+    internal unsafe struct SelectedInfoPair { }
+    internal unsafe struct SelectedInfoMap { }
     internal unsafe struct qq { }
     internal unsafe struct qr { }
     internal unsafe struct qs { }
@@ -99,12 +98,12 @@ namespace std
     internal unsafe struct qx { }
     internal unsafe struct qy { }
     internal unsafe struct qz { }
-    internal unsafe struct rc { }
+    internal unsafe struct ItemIdNode { }
     internal unsafe struct rd { }
-    internal unsafe struct re { }
+    internal unsafe struct SelectedInfoNode { }
     internal unsafe struct rf { }
     internal unsafe struct rg { }
-    internal unsafe struct ro { }
+    internal unsafe struct WindowReference { }
     internal unsafe struct rv { }
     internal unsafe struct sf { }
     internal unsafe struct sg { }
@@ -149,17 +148,16 @@ namespace ATL
     internal unsafe struct CRegKey { }
     internal unsafe struct CRegObject { }
     internal unsafe struct CRegParser { internal unsafe struct CParseBuffer { } }
-    internal unsafe struct CString { }
+    internal unsafe struct CW2WEX { }
     internal unsafe struct _ATL_MODULE70 { }
     internal unsafe struct _ATL_REGMAP_ENTRY { }
-    internal unsafe struct ba { }
+    internal unsafe struct CString { }
     internal unsafe struct bf { }
     internal unsafe struct bg { }
     internal unsafe struct bh { }
-    internal unsafe struct bi { }
-    internal unsafe struct bj { }
-    internal unsafe struct bl { }
-    internal unsafe struct jh { }
+    internal unsafe struct CAutoVectorPtr { }
+    internal unsafe struct CSimpleMap { }
+    internal unsafe struct CA2WEX { }
 }
 
 internal unsafe struct CDib { }
@@ -203,20 +201,20 @@ internal unsafe struct CniGDIObj { }
 internal unsafe struct CmxuContext { }
 internal unsafe struct PageInfoTitle { }
 internal unsafe struct gz { }
-internal unsafe struct ht { }
+internal unsafe struct ViewInfoGcRoot { }
 internal unsafe struct ik { }
-internal unsafe struct ic { }
+internal unsafe struct ProxyGcRoot { }
 internal unsafe struct ma { }
 internal unsafe struct nr { }
 internal unsafe struct ns { }
-internal unsafe struct ny { }
+internal unsafe struct ToolStripGcRoot { }
 internal unsafe struct oa { }
 internal unsafe struct ob { }
 internal unsafe struct oc { }
 internal unsafe struct pg { }
 internal unsafe struct ph { }
 internal unsafe struct pi { }
-internal unsafe struct tp { }
+internal unsafe struct BytesGcRoot { }
 [StructLayout(LayoutKind.Sequential, Size = 1008)] internal unsafe struct CmxuCreateNewWizard { [StructLayout(LayoutKind.Sequential, Size = 12)] internal unsafe struct PageInfo { } }
 internal unsafe struct CmxuViewCache { internal unsafe struct HelpInfo { } internal unsafe struct CookieRecipe { } internal unsafe struct ViewInfo { } }
 internal unsafe struct CmxuNotifyTarget
@@ -256,5 +254,5 @@ internal unsafe struct CmxuExplorerFrame
 }
 namespace msclr.delegate_map.@internal
 {
-    internal unsafe struct hs { }
+    internal unsafe struct delegate_proxy_factory { }
 }

@@ -212,7 +212,7 @@ internal unsafe partial class Module1
             Attach(control, (HWND__*)DdxItem(dx, id));
     }
     /// <summary>Moves a control's text to (save) or from (load) the CString, a heap string pointer at +0.</summary>
-    internal static void DDX_Text(CDataExchange* dx, int id, ATL.ba* value)
+    internal static void DDX_Text(CDataExchange* dx, int id, ATL.CString* value)
     {
         Win item = FindWindow(DdxItem(dx, id));
         if (*(int*)dx != 0)
@@ -233,7 +233,7 @@ internal unsafe partial class Module1
     }
     static readonly char* emptyText = (char*)calloc(1u, 2u);
     /// <summary>CString's operator LPCWSTR</summary>
-    internal static char* GetString(ATL.bl* value)
+    internal static char* GetString(ATL.CString* value)
     {
         char* p = *(char**)value;
         return p == null ? emptyText : p;

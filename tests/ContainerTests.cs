@@ -8,23 +8,23 @@ public unsafe class ContainerTests
     {
         byte* info = Block<byte>(76);
         for (int i = 0; i < 3; i++)
-            Module1.StringTidy((std.bd*)(info + 24 * i), false, 0);
-        Module1.StringAssign((std.bd*)info, W(a));
+            Module1.StringTidy((std.wstring*)(info + 24 * i), false, 0);
+        Module1.StringAssign((std.wstring*)info, W(a));
         *(int*)(info + 72) = id;
         return (CmxuViewCache.HelpInfo*)info;
     }
-    static string HelpText(std.kt* vector, int i) => Text((std.bd*)(*(byte**)vector + 76 * i));
+    static string HelpText(std.HelpInfoVector* vector, int i) => Text((std.wstring*)(*(byte**)vector + 76 * i));
 
     [Fact]
     public void HelpInfoVectorGrowsAndTidies()
     {
-        std.kt* vector = Block<std.kt>(12);
+        std.HelpInfoVector* vector = Block<std.HelpInfoVector>(12);
         Module1.HelpInfoVectorPushBack(vector, Help("outside value", 1));
         Module1.HelpInfoVectorPushBack(vector, (CmxuViewCache.HelpInfo*)*(byte**)vector);
         Module1.HelpInfoVectorPushBack(vector, (CmxuViewCache.HelpInfo*)(*(byte**)vector + 76));
         Assert.Equal(new[] { "outside value", "outside value", "outside value" }, new[] { HelpText(vector, 0), HelpText(vector, 1), HelpText(vector, 2) });
         Assert.Equal(1, *(int*)(*(byte**)vector + 76 * 2 + 72));
-        std.km* it = Block<std.km>(4);
+        std.HelpInfoIterator* it = Block<std.HelpInfoIterator>(4);
         Assert.Equal(*(int*)vector + 3 * 76, *(int*)Module1.VectorEnd(vector, it));
         Assert.Equal(*(int*)vector, *(int*)Module1.VectorBegin(vector, it));
         Module1.HelpInfoVectorTidy(vector);
@@ -112,10 +112,10 @@ public unsafe class ContainerTests
         }));
 
         std.qc* tree = Module1.InitializeTree(Block<std.qc>(8));
-        Assert.Equal(1000, Heap.Freed(() => { int root = Chain(*(int*)tree, 76, 500); return () => Module1.EraseSubtree((std.qo*)tree, (std.re*)root); }));
+        Assert.Equal(1000, Heap.Freed(() => { int root = Chain(*(int*)tree, 76, 500); return () => Module1.EraseSubtree((std.SelectedInfoMap*)tree, (std.SelectedInfoNode*)root); }));
         std.qd* other = Module1.InitializeTree(Block<std.qd>(8));
         int single = Node(*(int*)other, 72);
-        Module1.FreeNode((std.ql*)other, (std.rc*)single);
+        Module1.FreeNode((std.ItemIdMap*)other, (std.ItemIdNode*)single);
         Module1.FreeHeadNode((std.rd*)other);
         Module1.FreeHeadNode((std.rf*)tree);
         Module1.FreeHeadNode((std.ue*)Module1.InitializeTree(Block<std.sl>(8)));
@@ -142,26 +142,26 @@ public unsafe class ContainerTests
     [Fact]
     public void ManagedRootsHoldTheirTargets()
     {
-        ht* root = Module1.AllocViewInfoRoot(Block<ht>(4));
+        ViewInfoGcRoot* root = Module1.AllocViewInfoRoot(Block<ViewInfoGcRoot>(4));
         Assert.Null(Module1.GetViewInfoTarget(root));
         var view = new NationalInstruments.SignalExpress.UI.ViewInfo();
         Module1.SetViewInfoTarget(root, view);
         Assert.Same(view, Module1.GetViewInfoPointer(root));
         Module1.FreeViewInfoRoot(root);
         Assert.Equal(0, *(int*)root);
-        ny* strip = Module1.AllocToolStripHandle(Block<ny>(4));
+        ToolStripGcRoot* strip = Module1.AllocToolStripHandle(Block<ToolStripGcRoot>(4));
         var toolStrip = new NationalInstruments.SignalExpress.UI.mswToolStrip();
         Module1.SetToolStrip(strip, toolStrip);
         Assert.Same(toolStrip, Module1.GetToolStrip(strip));
         Assert.Same(toolStrip, Module1.ReadToolStrip(strip));
         Module1.FreeToolStripHandle(strip);
-        tp* bytes = Module1.ConstructGcRoot(Block<tp>(4));
+        BytesGcRoot* bytes = Module1.ConstructGcRoot(Block<BytesGcRoot>(4));
         byte[] data = { 1, 2 };
         Module1.SetGcRoot(bytes, data);
         Assert.Same(data, Module1.GetGcRoot(bytes));
         Module1.DestroyGcRoot(bytes);
         Assert.Equal(0, *(int*)bytes);
-        var map = Block<msclr.delegate_map.@internal.hs>(8);
+        var map = Block<msclr.delegate_map.@internal.delegate_proxy_factory>(8);
         var frame = Block<CmxuExplorerFrame>(720);
         var proxy = Module1.GetDelegateProxy(map, frame);
         Assert.Same(proxy, Module1.GetDelegateProxy(map, frame));

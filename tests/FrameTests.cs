@@ -44,7 +44,7 @@ public unsafe class FrameTests
         Assert.Equal(*(int*)(frame + 32), Module1.FindWindow(*(int*)(*(int*)(frame + 312) + 32)).Parent);
         _mxViewID* id = ViewId(1);
         ViewInfo view = managed.ShowView(Module1.ToNETmxViewID(*id));
-        Assert.Same(view, Module1.GetViewInfoTarget((ht*)(frame + 712)));
+        Assert.Same(view, Module1.GetViewInfoTarget((ViewInfoGcRoot*)(frame + 712)));
         Assert.Equal(0, Module1.PinView(null, *id, 0));
         Assert.False(view.Pinned);
         Module1.PinView(null, *id, 1);
@@ -54,7 +54,7 @@ public unsafe class FrameTests
         Assert.Equal(new[] { false, true, false }, new[] { view.CanClose, view.CanFloat, view.CanPin });
         Module1.HideView(null, *id);
         Assert.False(view.Visible);
-        Assert.Null(Module1.GetViewInfoTarget((ht*)(frame + 712)));
+        Assert.Null(Module1.GetViewInfoTarget((ViewInfoGcRoot*)(frame + 712)));
         Module1.ShowToolTip(1, 10, 20, W("title"), W("text"), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0031)4, (HICON__*)99);
         Assert.Equal(new object[] { 10, 20, "title", "text", 1, 0 }, managed.ToolTip);
         Module1.ShowToolTip(1, 10, 20, W("title"), W("text"), (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0031)2, (HICON__*)98);
@@ -177,11 +177,11 @@ public unsafe class FrameTests
         Assert.Equal(new[] { 11000, 1, 16, 16 }, Module1.Icons[icons]);
         var strip = new mswToolStrip();
         byte* tool = (byte*)Module1.CreateItemToolBar((HWND__*)7, null, true, strip);
-        Assert.Same(strip, Module1.GetToolStrip((ny*)(tool + 16)));
+        Assert.Same(strip, Module1.GetToolStrip((ToolStripGcRoot*)(tool + 16)));
         Assert.True(strip.DialogMode);
         byte* menu = (byte*)Module1.CreateItemMenuBar((HWND__*)8, null, false, strip);
         byte* popup = (byte*)Module1.CreateItemPopupMenuBar((HWND__*)9, null, false, strip);
         Assert.Equal(new[] { 8, 9 }, new[] { *(int*)(menu + 12), *(int*)(popup + 12) });
-        Assert.Same(strip, Module1.GetToolStrip((ny*)(popup + 16)));
+        Assert.Same(strip, Module1.GetToolStrip((ToolStripGcRoot*)(popup + 16)));
     }
 }

@@ -61,7 +61,7 @@ public unsafe class HelperTests
 
         foreach (string text in new[] { "short", new string('y', 300) })
         {
-            ATL.CString* str = Block<ATL.CString>(4 + 256);
+            ATL.CW2WEX* str = Block<ATL.CW2WEX>(4 + 256);
             *(int*)str = (int)str + 4;
             Module1.CopyToStringBuffer(str, W(text));
             Assert.Equal(text, Module1.ToNETString(*(char**)str));
@@ -77,7 +77,7 @@ public unsafe class HelperTests
         Assert.Equal(200, *(int*)((byte*)Module1.ParseBufferInit(parse, 200) + 4));
         Module1.ParseBufferFree(parse);
         Assert.True(*(void**)((byte*)Module1.ParseBufferInit(parse, 0x7fffffff) + 8) == null);
-        ATL.bj* map = Block<ATL.bj>(12);
+        ATL.CSimpleMap* map = Block<ATL.CSimpleMap>(12);
         char* key = W("k"), value = W("v");
         Assert.Equal(1, Module1.SimpleMapAdd(map, &key, &value));
         Assert.Equal(1, Module1.SimpleMapAdd(map, &value, &key));
@@ -92,14 +92,14 @@ public unsafe class HelperTests
         foreach (string text in new[] { "\u20ac\u201cA\u201d caf\u00e9", new string('\u00e9', 200) })
             foreach (uint codePage in new uint[] { 0, 65001 })
             {
-                ATL.jh* buffer = Block<ATL.jh>(4 + 256);
+                ATL.CA2WEX* buffer = Block<ATL.CA2WEX>(4 + 256);
                 byte[] bytes = codePage == 0 ? System.Text.Encoding.GetEncoding(1252).GetBytes(text + "\0") : Utf8(text);
                 fixed (byte* source = bytes)
                     Module1.ConversionBufferInit(buffer, (sbyte*)source, codePage);
                 Assert.Equal(text, Module1.ToNETString(*(char**)buffer));
                 Module1.ConversionBufferFree(buffer);
             }
-        ATL.jh* failed = Block<ATL.jh>(260);
+        ATL.CA2WEX* failed = Block<ATL.CA2WEX>(260);
         Assert.Equal(unchecked((int)0x80070057), Assert.Throws<COleException>(() => Module1.ConversionBufferInit(failed, A("x"), 42)).m_sc);
 
         char* dest = Block<char>(64);
@@ -185,7 +185,7 @@ public unsafe class HelperTests
 
         ATL.CRegObject* registrar = Block<ATL.CRegObject>(64);
         Module1.InitCriticalSection((ATL.CComCriticalSection*)((byte*)registrar + 16));
-        ATL.bj* map = (ATL.bj*)((byte*)registrar + 4);
+        ATL.CSimpleMap* map = (ATL.CSimpleMap*)((byte*)registrar + 4);
         char* key1 = (char*)Module1.CopyToHeap("k"), value1 = (char*)Module1.CopyToHeap("v");
         Module1.SimpleMapAdd(map, &key1, &value1);
         Assert.Equal(0, Module1.ClearReplacements(registrar));

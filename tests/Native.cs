@@ -8,14 +8,14 @@ static unsafe class Native
     public static char* W(string s) => (char*)Marshal.StringToHGlobalUni(s);
     public static sbyte* A(string s) => (sbyte*)Marshal.StringToHGlobalAnsi(s);
     public static byte[] Utf8(string s) => System.Text.Encoding.UTF8.GetBytes(s + "\0");
-    /// <summary>A wide string (std.bd layout) holding the text.</summary>
-    public static std.bd* Str(string s)
+    /// <summary>A wide string (std.wstring layout) holding the text.</summary>
+    public static std.wstring* Str(string s)
     {
-        std.bd* str = Block<std.bd>(24);
+        std.wstring* str = Block<std.wstring>(24);
         *(int*)((byte*)str + 20) = 7;
         return Module1.StringAssign(str, W(s));
     }
-    public static string Text(std.bd* s)
+    public static string Text(std.wstring* s)
     {
         char* p = *(int*)((byte*)s + 20) >= 8 ? *(char**)s : (char*)s;
         return new string(p, 0, *(int*)((byte*)s + 16));

@@ -21,16 +21,16 @@ public unsafe class NotifyTests
     static void Delayed(void* t, ID* id, HWND__* context) => Call($"delayed {*(byte*)id} {(int)context}");
     static void UpdateUI(void* t, ID* id, uint action, _GUID* extra, uint data) => Call($"update ui {*(byte*)id} {action} {(int)extra} {data}");
     static void UpdateViews(void* t, ID* id, HWND__* context, HWND__* sibling, uint msg, uint p1, uint p2) => Call($"update views {*(byte*)id} {(int)context} {(int)sibling} {msg} {p1} {p2}");
-    static void Help(void* t, ID* id, HWND__* context, HelpType type, std.bd* path, uint help) => Call($"help {*(byte*)id} {(int)context} {type} {Text(path)} {help}");
-    static void ViewHelp(void* t, ID* id, _mxViewID view, HWND__* context, HelpType type, std.bd* path, uint help) => Call($"view help {*(byte*)id} {((int*)&view)[4]} {(int)context} {type} {Text(path)} {help}");
+    static void Help(void* t, ID* id, HWND__* context, HelpType type, std.wstring* path, uint help) => Call($"help {*(byte*)id} {(int)context} {type} {Text(path)} {help}");
+    static void ViewHelp(void* t, ID* id, _mxViewID view, HWND__* context, HelpType type, std.wstring* path, uint help) => Call($"view help {*(byte*)id} {((int*)&view)[4]} {(int)context} {type} {Text(path)} {help}");
     static void* Target()
     {
         void** vtable = (void**)Module1.AfxMakeVtable((nint)(delegate*<void*, void>)&Begin, (nint)(delegate*<void*, void>)&End, (nint)(delegate*<void*, ID*, void>)&Add,
             (nint)(delegate*<void*, ImxItemUI*, void>)&AddUI, (nint)(delegate*<void*, ID*, void>)&Remove, (nint)(delegate*<void*, ID*, void>)&Removing,
             (nint)(delegate*<void*, ID*, uint, uint*, void>)&Attributes, 0, (nint)(delegate*<void*, ID*, HWND__*, bool, void>)&Selected,
             (nint)(delegate*<void*, ID*, HWND__*, void>)&Delayed, 0, 0, 0, (nint)(delegate*<void*, ID*, uint, _GUID*, uint, void>)&UpdateUI,
-            (nint)(delegate*<void*, ID*, HWND__*, HWND__*, uint, uint, uint, void>)&UpdateViews, (nint)(delegate*<void*, ID*, HWND__*, HelpType, std.bd*, uint, void>)&Help,
-            (nint)(delegate*<void*, ID*, _mxViewID, HWND__*, HelpType, std.bd*, uint, void>)&ViewHelp);
+            (nint)(delegate*<void*, ID*, HWND__*, HWND__*, uint, uint, uint, void>)&UpdateViews, (nint)(delegate*<void*, ID*, HWND__*, HelpType, std.wstring*, uint, void>)&Help,
+            (nint)(delegate*<void*, ID*, _mxViewID, HWND__*, HelpType, std.wstring*, uint, void>)&ViewHelp);
         void** target = (void**)Block<int>(8);
         *target = vtable;
         return target;
@@ -48,7 +48,7 @@ public unsafe class NotifyTests
     public void ClonesCarryEveryField()
     {
         var id = Id(4);
-        std.bd* path = Str("c:\\help\\a long help path.chm");
+        std.wstring* path = Str("c:\\help\\a long help path.chm");
         _mxViewID* view = Block<_mxViewID>(20);
         ((int*)view)[4] = 3;
         var kinds = new (int size, int dispatch, int[] fields)[]
@@ -76,7 +76,7 @@ public unsafe class NotifyTests
         }
         Assert.Equal(1, Clone((void*)kinds[4].dispatch)[68]);
         byte* help = Clone((void*)kinds[8].dispatch), viewHelp = Clone((void*)kinds[9].dispatch);
-        Assert.Equal(new object[] { Text(path), 11, Text(path), 12 }, new object[] { Text((std.bd*)(help + 72)), *(int*)(help + 96), Text((std.bd*)(viewHelp + 92)), *(int*)(viewHelp + 116) });
+        Assert.Equal(new object[] { Text(path), 11, Text(path), 12 }, new object[] { Text((std.wstring*)(help + 72)), *(int*)(help + 96), Text((std.wstring*)(viewHelp + 92)), *(int*)(viewHelp + 116) });
         Assert.NotEqual(*(int*)(help + 72), *(int*)path);
         int* item = Block<int>(16);
         *(void***)item = Module1.AddItemInterfaceDispatchVtable;
@@ -106,7 +106,7 @@ public unsafe class NotifyTests
         Module1.AfxCreateWindow((CWnd*)wnd, 0, null, 0);
         int hWnd = *(int*)(wnd + 32);
         var id = Id(6);
-        std.bd* path = Str("a.chm");
+        std.wstring* path = Str("a.chm");
         _mxViewID* view = Block<_mxViewID>(20);
         ((int*)view)[4] = 3;
         int* mxs = Block<int>(16), ui = Block<int>(16);

@@ -3,12 +3,12 @@ using static Native;
 
 public unsafe class StringTests
 {
-    static bool Inline(std.bd* s) => *(int*)((byte*)s + 20) < 8;
+    static bool Inline(std.wstring* s) => *(int*)((byte*)s + 20) < 8;
 
     [Fact]
     public void AssignKeepsShortTextInline()
     {
-        std.bd* s = Str("1234567");
+        std.wstring* s = Str("1234567");
         Assert.True(Inline(s));
         Module1.StringAssign(s, W("12345678"));
         Assert.False(Inline(s));
@@ -17,7 +17,7 @@ public unsafe class StringTests
         Assert.Equal("ab", Text(s));
         Module1.AssignFromCString((std.wstring*)s, W(""));
         Assert.Equal("", Text(s));
-        std.bd* copy = Str("x");
+        std.wstring* copy = Str("x");
         Module1.StringCopyAssign(copy, Str("a longer text"));
         Assert.Equal("a longer text", Text(copy));
         Module1.StringCopyAssign(copy, copy);
@@ -35,12 +35,12 @@ public unsafe class StringTests
     {
         foreach (string text in new[] { "short", "a heap string" })
         {
-            std.bd* source = Str(text), target = Str("old and long text");
+            std.wstring* source = Str(text), target = Str("old and long text");
             Module1.StringMoveAssign(target, source);
             Assert.Equal(text, Text(target));
             Assert.Equal("", Text(source));
             Assert.True(Inline(source));
-            std.bd* moved = Str("");
+            std.wstring* moved = Str("");
             Module1.MoveString((std.wstring*)moved, (std.wstring*)target);
             Assert.Equal(text, Text(moved));
             Assert.Equal("", Text(target));
@@ -50,7 +50,7 @@ public unsafe class StringTests
     [Fact]
     public void FindsForwardAndBackward()
     {
-        std.bd* s = Str("0123456789");
+        std.wstring* s = Str("0123456789");
         Assert.Equal(7u, Module1.StringFind(s, W("789"), 2, 3));
         Assert.Equal(uint.MaxValue, Module1.StringFind(s, W("89a"), 2, 3));
         Assert.Equal(1u, Module1.StringFind(Str("aab"), W("ab"), 0, 2));
