@@ -26,7 +26,7 @@ internal partial class Module1 {
     internal static unsafe int RegObjectQueryInterface(ATL.CRegObject* regObject, _GUID* riid, void** ppvObject) {
         // E_NOTIMPL: no interface is handed out. AddRef and Release below return constants, so the
         // object's lifetime is not reference-counted.
-        return -2147467263;
+        return HResultNotImplemented;
     }
     internal static unsafe uint RegObjectAddRef(ATL.CRegObject* regObject) {
         return 1u;
@@ -326,21 +326,21 @@ internal partial class Module1 {
     internal static unsafe void AllocateHeapBuffer(ATL.bf* buffer, uint nBytes) {
         byte* data = (byte*)malloc(nBytes);
         if (data == null) {
-            ThrowHResult(-2147024882);
+            ThrowHResult(HResultOutOfMemory);
         }
         *(byte**)buffer = data;
     }
     internal static unsafe void AllocateHeapBuffer(ATL.bg* buffer, uint nBytes) {
         char* data = (char*)malloc(nBytes);
         if (data == null) {
-            ThrowHResult(-2147024882);
+            ThrowHResult(HResultOutOfMemory);
         }
         *(char**)buffer = data;
     }
     internal static unsafe void AllocateHeapBuffer(ATL.bh* buffer, uint nBytes) {
         char* data = (char*)malloc(nBytes);
         if (data == null) {
-            ThrowHResult(-2147024882);
+            ThrowHResult(HResultOutOfMemory);
         }
         *(char**)buffer = data;
     }
@@ -742,10 +742,10 @@ internal partial class Module1 {
     }
     internal static unsafe int ActionStackEnumUndo(CmxuActionStack* stack, ImxEnumActions** enumerator) {
         // Undo and redo enumeration both report E_NOTIMPL.
-        return -2147467263;
+        return HResultNotImplemented;
     }
     internal static unsafe int ActionStackEnumRedo(CmxuActionStack* stack, ImxEnumActions** enumerator) {
-        return -2147467263;
+        return HResultNotImplemented;
     }
     internal static unsafe std.me* GetHeadIterator(std.mi* tree, std.me* result) {
         *(int*)result = *(int*)tree;
@@ -756,20 +756,8 @@ internal partial class Module1 {
     }
     [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]
     internal static unsafe bool CmdIDEquals(CmxCmdID* cmdID, _mxCmdID* other) {
-        int sameGuid;
-        if (IsEqualGUID((_GUID*)cmdID, (_GUID*)other) == 0) {
-            sameGuid = 0;
-        } else {
-            sameGuid = 1;
-        }
-        int equal;
         // Equal only when both the GUID and the numeric ID at offset 16 match.
-        if ((byte)sameGuid != 0 && *(int*)((nint)cmdID + 16) == *(int*)((nint)other + 16)) {
-            equal = 1;
-        } else {
-            equal = 0;
-        }
-        return (byte)equal != 0;
+        return IsEqualGUID((_GUID*)cmdID, (_GUID*)other) != 0 && *(int*)((nint)cmdID + 16) == *(int*)((nint)other + 16);
     }
     internal static unsafe void CommandPairDestruct(std.ItemCommandPair* pair) {
         DestroyItemCommand((CmxuItemCommand*)((nint)pair + 4));

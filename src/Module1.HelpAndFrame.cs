@@ -63,19 +63,10 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   unsafe internal static bool HasBothHelpTexts(CmxuItemHelpWnd* d)
   {
-    int bothPresent;
-    CmxuItemHelpWnd* helpInfo = (CmxuItemHelpWnd*)((IntPtr)d + 180);
+    CmxuHelpInfo* helpInfo = (CmxuHelpInfo*)((IntPtr)d + 180);
     // The result is true only when both the current FirstHelpText slot and the current SecondHelpText slot have a
     // nonzero int at offset 16.
-    if (*(int*)((IntPtr)FirstHelpText((CmxuHelpInfo*)helpInfo) + 16) != 0 && *(int*)((IntPtr)SecondHelpText((CmxuHelpInfo*)helpInfo) + 16) != 0)
-    {
-      bothPresent = 1;
-    }
-    else
-    {
-      bothPresent = 0;
-    }
-    return (byte)bothPresent != 0;
+    return *(int*)((IntPtr)FirstHelpText(helpInfo) + 16) != 0 && *(int*)((IntPtr)SecondHelpText(helpInfo) + 16) != 0;
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
@@ -87,16 +78,7 @@ internal partial class Module1
     {
       return false;
     }
-    int anyTabbed;
-    if (*(byte*)((IntPtr)d + 141) == 0 && *(byte*)((IntPtr)d + 157) == 0)
-    {
-      anyTabbed = 0;
-    }
-    else
-    {
-      anyTabbed = 1;
-    }
-    return (byte)anyTabbed != 0;
+    return *(byte*)((IntPtr)d + 141) != 0 || *(byte*)((IntPtr)d + 157) != 0;
   }
 
   unsafe internal static void HelpWndOnSize(CmxuItemHelpWnd* d, UInt32 nType, int cx, int cy)
@@ -121,7 +103,7 @@ internal partial class Module1
   /// </summary>
   unsafe internal static void TogglePane(CmxuItemHelpWnd* d, CmxuItemHelpPane* pane)
   {
-    if (*(byte*)((IntPtr)d + 141) == 0 && *(byte*)((IntPtr)d + 157) == 0 && (byte)(HasBothHelpTexts(d) ? 1 : 0) != 0)
+    if (*(byte*)((IntPtr)d + 141) == 0 && *(byte*)((IntPtr)d + 157) == 0 && HasBothHelpTexts(d))
     {
       // When neither pane is expanded yet, the split ratio at offset 168 is read from the layout
       // before either flag changes. This keeps the ratio for restoring the side-by-side layout
@@ -130,12 +112,6 @@ internal partial class Module1
       {
         *(double*)((IntPtr)d + 168) = GetPaneShare(*(int*)((IntPtr)d + 160), 0);
       }
-      bool tabbed;
-      HWND__* nextHandle;
-      CWnd* nextWnd;
-      HWND__* nowHandle;
-      CWnd* nowWnd;
-      int anyTab;
       uint nextHelpWnd = (uint)(*(int*)((IntPtr)d + 148));
       // The pane passed in is compared with the window pointer stored at offset 148. A match
       // toggles flag 156; any other pane toggles flag 140.
@@ -156,62 +132,30 @@ internal partial class Module1
           *(sbyte*)((IntPtr)d + 156) = 0;
       }
       SetPaneToggle(nextHelpWnd, *(byte*)((IntPtr)d + 156) != 0, true);
-      byte showNow = (byte)(*(byte*)((IntPtr)d + 140) != 0 ? 1 : 0);
       // These set the panes' toggle states: the pane at offset 132 gets flag 140, the pane at
       // offset 148 gets flag 156. The layout calls below show the panes.
-      SetPaneToggle(*(int*)((IntPtr)d + 132), showNow != 0, true);
+      SetPaneToggle(*(int*)((IntPtr)d + 132), *(byte*)((IntPtr)d + 140) != 0, true);
       byte useNow = *(byte*)((IntPtr)d + 140);
-      if (useNow == 0 && *(byte*)((IntPtr)d + 156) == 0)
-      {
-        anyTab = 0;
-      }
-      else
-      {
-        anyTab = 1;
-      }
-      tabbed = (byte)anyTab != 0;
+      bool tabbed = useNow != 0 || *(byte*)((IntPtr)d + 156) != 0;
       SetPaneExpanded(*(int*)((IntPtr)d + 160), 0, useNow != 0, tabbed, false);
       SetPaneExpanded(*(int*)((IntPtr)d + 160), 1, *(byte*)((IntPtr)d + 156) != 0, tabbed, false);
       // When neither flag is set, both panes are sized from the saved ratio, and the two shares
       // sum to 1. For example, a ratio of 0.3 gives the first pane 0.3 and the second 0.7.
       if (!tabbed)
       {
-        nowWnd = *(CWnd**)((IntPtr)d + 132);
-        if (nowWnd == null)
-        {
-          nowHandle = null;
-        }
-        else
-        {
-          // The window handle is read at offset 32 of the CWnd. A null pane passes a null handle.
-          nowHandle = *(HWND__**)((IntPtr)nowWnd + 32);
-        }
+        CWnd* nowWnd = *(CWnd**)((IntPtr)d + 132);
+        // The window handle is read at offset 32 of the CWnd. A null pane passes a null handle.
+        HWND__* nowHandle = nowWnd == null ? null : *(HWND__**)((IntPtr)nowWnd + 32);
         SetPaneShare(*(int*)((IntPtr)d + 160), nowHandle, 100d, *(double*)((IntPtr)d + 168), false);
-        nextWnd = *(CWnd**)((IntPtr)d + 148);
-        if (nextWnd == null)
-        {
-          nextHandle = null;
-        }
-        else
-        {
-          nextHandle = *(HWND__**)((IntPtr)nextWnd + 32);
-        }
+        CWnd* nextWnd = *(CWnd**)((IntPtr)d + 148);
+        HWND__* nextHandle = nextWnd == null ? null : *(HWND__**)((IntPtr)nextWnd + 32);
         SetPaneShare(*(int*)((IntPtr)d + 160), nextHandle, 100d, 1d - *(double*)((IntPtr)d + 168), true);
       }
       else
       {
-        int tabIndex;
-        if (*(byte*)((IntPtr)d + 156) == 0)
-        {
-          tabIndex = 0;
-        }
-        else
-        {
-          tabIndex = 1;
-        }
         // When one pane is expanded, layout index 1 is selected if flag 156 is set, and index 0
         // otherwise.
-        SelectPane(*(int*)((IntPtr)d + 160), tabIndex, 27, true);
+        SelectPane(*(int*)((IntPtr)d + 160), *(byte*)((IntPtr)d + 156) == 0 ? 0 : 1, 27, true);
       }
     }
   }
@@ -278,7 +222,7 @@ internal partial class Module1
     bool changed = true;
     if (helpType == (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)1)
     {
-      if ((uint)*(int*)((IntPtr)help + 16) != 0 && (byte)(StringCompare(SecondHelpText(d), help) == 0 ? 1 : 0) != 0)
+      if (*(int*)((IntPtr)help + 16) != 0 && StringCompare(SecondHelpText(d), help) == 0)
       {
         // The shown context ID comes from the first nonempty slot, checked in this order: slot 124
         // (ID 148), slot 152 (ID 176), then slot 96 (ID 120).
@@ -304,7 +248,7 @@ internal partial class Module1
     }
     else
     {
-      if ((uint)(*(int*)((IntPtr)help + 16)) != 0 && (byte)(StringCompare(FirstHelpText(d), help) == 0 ? 1 : 0) != 0)
+      if (*(int*)((IntPtr)help + 16) != 0 && StringCompare(FirstHelpText(d), help) == 0)
       {
         // The same precedence applies on this side: slot 32 (ID 56), then slot 64 (ID 88), then
         // slot 0 (ID 24).
@@ -328,8 +272,7 @@ internal partial class Module1
       StringCopyAssign((std.wstring*)d, help);
       *(int*)((IntPtr)d + 24) = (int)helpContextID;
       // Byte 28 is set only when helpType is 0.
-      int isDefault = helpType == (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)0 ? 1 : 0;
-      *(sbyte*)((IntPtr)d + 28) = (sbyte)isDefault;
+      *(sbyte*)((IntPtr)d + 28) = (sbyte)(helpType == (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)0 ? 1 : 0);
     }
     return changed;
   }
@@ -345,7 +288,7 @@ internal partial class Module1
     bool changed = true;
     if (helpType == (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)1)
     {
-      if ((byte)(StringCompare(SecondHelpText(d), help) == 0 ? 1 : 0) != 0)
+      if (StringCompare(SecondHelpText(d), help) == 0)
       {
         if (*(int*)((IntPtr)d + 140) != 0)
         {
@@ -369,7 +312,7 @@ internal partial class Module1
     }
     else
     {
-      if ((byte)(StringCompare(FirstHelpText(d), help) == 0 ? 1 : 0) != 0)
+      if (StringCompare(FirstHelpText(d), help) == 0)
       {
         if (*(int*)((IntPtr)d + 48) != 0)
         {
@@ -390,8 +333,7 @@ internal partial class Module1
       }
       StringCopyAssign((std.wstring*)((IntPtr)d + 64), help);
       *(int*)((IntPtr)d + 88) = (int)helpContextID;
-      int isDefault = helpType == (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)0 ? 1 : 0;
-      *(sbyte*)((IntPtr)d + 92) = (sbyte)isDefault;
+      *(sbyte*)((IntPtr)d + 92) = (sbyte)(helpType == (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)0 ? 1 : 0);
     }
     return changed;
   }
@@ -406,7 +348,7 @@ internal partial class Module1
     bool changed = true;
     if (helpType == (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)1)
     {
-      if ((byte)(StringCompare(SecondHelpText(d), help) == 0 ? 1 : 0) != 0)
+      if (StringCompare(SecondHelpText(d), help) == 0)
       {
         if (*(int*)((IntPtr)d + 140) != 0)
         {
@@ -430,7 +372,7 @@ internal partial class Module1
     }
     else
     {
-      if ((byte)(StringCompare(FirstHelpText(d), help) == 0 ? 1 : 0) != 0)
+      if (StringCompare(FirstHelpText(d), help) == 0)
       {
         if (*(int*)((IntPtr)d + 48) != 0)
         {
@@ -451,8 +393,7 @@ internal partial class Module1
       }
       StringCopyAssign((std.wstring*)((IntPtr)d + 32), help);
       *(int*)((IntPtr)d + 56) = (int)helpContextID;
-      int isDefault = helpType == (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)0 ? 1 : 0;
-      *(sbyte*)((IntPtr)d + 60) = (sbyte)isDefault;
+      *(sbyte*)((IntPtr)d + 60) = (sbyte)(helpType == (__MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016)0 ? 1 : 0);
     }
     return changed;
   }
@@ -535,16 +476,7 @@ internal partial class Module1
     {
       return false;
     }
-    int equal;
-    if (*(int*)((IntPtr)d + 12) == *(int*)((IntPtr)rhs + 12))
-    {
-      equal = 1;
-    }
-    else
-    {
-      equal = 0;
-    }
-    return (byte)equal != 0;
+    return *(int*)((IntPtr)d + 12) == *(int*)((IntPtr)rhs + 12);
   }
 
   unsafe internal static void RegisterIconCleanup()
@@ -561,14 +493,14 @@ internal partial class Module1
   {
     HWND__* frameWnd = GetFrameWindow();
     if (frameWnd != null)
-      PostMessageW(frameWnd, 1134U, 0U, 0);
+      PostMessageW(frameWnd, WM_UPDATEFRAME, 0U, 0);
   }
 
   unsafe internal static void GetActiveItem(ImxItemUI** activeItem)
   {
     HWND__* frameWnd = GetFrameWindow();
     if (frameWnd != null)
-      SendMessageW(frameWnd, 1130u, 0U, activeItem);
+      SendMessageW(frameWnd, WM_GETACTIVEITEM, 0U, activeItem);
   }
 
   unsafe internal static void DestroyItemViewInfo(CmxuExplorerFrame.ItemViewInfo* d)
@@ -667,17 +599,8 @@ internal partial class Module1
   {
     HWND__* frameWnd = GetFrameWindow();
     if (frameWnd == null)
-      return unchecked((int)0x80004005);
-    int result;
-    if (SendMessageW(frameWnd, 1141u, 0, 0) == 0)
-    {
-      result = 1;
-    }
-    else
-    {
-      result = 0;
-    }
-    return result;
+      return HResultFail;
+    return SendMessageW(frameWnd, WM_ISMENUSHOWN, 0, 0) == 0 ? 1 : 0;
   }
 
   unsafe internal static int FrameOnIsMenuShown(CmxuExplorerFrame* d, UInt32 wParam, int lParam)
@@ -746,16 +669,7 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   unsafe internal static bool IsBusy()
   {
-    int busy;
-    if (BusyCount <= 0 && OtherBusyCount <= 0)
-    {
-      busy = 0;
-    }
-    else
-    {
-      busy = 1;
-    }
-    return (byte)busy != 0;
+    return BusyCount > 0 || OtherBusyCount > 0;
   }
 
   unsafe internal static void ejb(CmxuExplorerFrame* d, object sender, EventArgs args)
@@ -810,18 +724,9 @@ internal partial class Module1
 
   unsafe internal static void RefreshFrame(CmxuExplorerFrame* d)
   {
-    int hasProject;
-    if (*(int*)((IntPtr)d + 476) == 0)
-    {
-      hasProject = 0;
-    }
-    else
-    {
-      hasProject = 1;
-    }
     // This runs only with a nonzero project field at offset 476 and byte 687 set. The three
     // updates are batched between BeginChanges and EndChanges of the same type.
-    if ((byte)hasProject != 0 && *(byte*)((IntPtr)d + 687) != 0)
+    if (*(int*)((IntPtr)d + 476) != 0 && *(byte*)((IntPtr)d + 687) != 0)
     {
       GetManagedFrame(d).BeginChanges((NationalInstruments.SignalExpress.UI.BeginChangeType)2);
       RefreshTools(d);
@@ -833,7 +738,7 @@ internal partial class Module1
 
   internal static int ShowView(int show, _mxViewID viewID)
   {
-    return unchecked((int)0x80004001);
+    return HResultNotImplemented;
   }
 
   unsafe internal static int SetCanClosePanes(int canClose)
@@ -848,27 +753,17 @@ internal partial class Module1
       d = (CmxuExplorerFrame*)FromHandle(frameWnd);
       if (d != null)
       {
-        byte closable;
-        if (canClose == 0)
-        {
-          closable = 0;
-        }
-        else
-        {
-          closable = 1;
-        }
-        byte canClosePanes = closable;
-        GetManagedFrame(d).CanClosePanes = (canClosePanes != 0);
+        GetManagedFrame(d).CanClosePanes = canClose != 0;
         result = 0;
       }
       else
       {
-        result = -2147467259;
+        result = HResultFail;
       }
     }
     else
     {
-      result = -2147467259;
+      result = HResultFail;
     }
     return result;
   }
@@ -947,50 +842,19 @@ internal partial class Module1
     d = GetFrame();
     if (d != null)
     {
-      byte closable, floatable, pinnable;
       NationalInstruments.SignalExpress.UI.mxTypes.mxViewID netViewID;
 
       netViewID = ToNETmxViewID(viewID);
       view = null;
       // An unknown view ID fails before any option is changed.
       if (!GetManagedFrame(d).FindView(netViewID, out view))
-        return unchecked((int)0x80004005);
-      byte pinFlag;
-      if (canPin == 0)
-      {
-        pinFlag = 0;
-      }
-      else
-      {
-        pinFlag = 1;
-      }
-      pinnable = pinFlag;
-      byte floatFlag;
-      if (canFloat == 0)
-      {
-        floatFlag = 0;
-      }
-      else
-      {
-        floatFlag = 1;
-      }
-      floatable = floatFlag;
-      byte closeFlag;
-      if (canClose == 0)
-      {
-        closeFlag = 0;
-      }
-      else
-      {
-        closeFlag = 1;
-      }
-      closable = closeFlag;
-      GetManagedFrame(d).UpdateViewOptions(view, closable != 0, floatable != 0, pinnable != 0);
+        return HResultFail;
+      GetManagedFrame(d).UpdateViewOptions(view, canClose != 0, canFloat != 0, canPin != 0);
       result = 0;
     }
     else
     {
-      result = -2147467259;
+      result = HResultFail;
     }
     return result;
   }

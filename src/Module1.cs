@@ -6,7 +6,7 @@ internal partial class Module1
     {
         // This value is E_OUTOFMEMORY. It is raised as an MFC memory exception; every other
         // HRESULT becomes an OLE exception.
-        if (hr == -2147024882) AfxThrowMemoryException();
+        if (hr == HResultOutOfMemory) AfxThrowMemoryException();
         AfxThrowOleException(hr);
     }
     internal unsafe static void TermCriticalSection(ATL.CComCriticalSection* d)
@@ -260,7 +260,7 @@ internal partial class Module1
     internal unsafe static HWND__* CreateStartPage(CmxuCreateNewStartPage* d, HWND__* parent)
     {
         CWnd* parentWnd = FromHandle(parent);
-        Create((CDialog*)d, 10106, parentWnd);
+        Create((CDialog*)d, IDD_CREATENEW_START, parentWnd);
         return (HWND__*)*(int*)((long)d + 32);
     }
     internal unsafe static int StartPageSetCookie(CmxuCreateNewStartPage* d, _mxCreateCookie* cookie)
@@ -448,12 +448,7 @@ internal partial class Module1
     }
     internal unsafe static int WizardOnCreate(CmxuCreateNewWizard* d, tagCREATESTRUCTW* cs)
     {
-        int result;
-        if (PreCreateWindow((CWnd*)d, cs) != 0)
-            result = 1;
-        else
-            result = -1;
-        return result;
+        return PreCreateWindow((CWnd*)d, cs) != 0 ? 1 : -1;
     }
     internal unsafe static int WizardOnInitDialog(CmxuCreateNewWizard* d)
     {
@@ -672,7 +667,7 @@ internal partial class Module1
                 // _recalloc zeroes any newly added space; each character takes 2 bytes.
                 char* resized = (char*)_recalloc(current, (uint)nLength, 2U);
                 if (resized == null)
-                    ThrowHResult(-2147024882);
+                    ThrowHResult(HResultOutOfMemory);
 
                 *ppBuff = resized;
             }
@@ -692,7 +687,7 @@ internal partial class Module1
 
         // This catches a failed calloc in the fixed-to-large path.
         if (*ppBuff == null)
-            ThrowHResult(-2147024882);
+            ThrowHResult(HResultOutOfMemory);
     }
     internal unsafe static int StringProviderGetString(CmxuStringProvider* d, uint A_0, char** A_1, uint* A_2)
     {
@@ -911,12 +906,12 @@ internal partial class Module1
     }
     internal unsafe static int UpdateRegistryFromResourceDefault(ATL.CComModule* d, char* lpszRes, int bRegister, ATL._ATL_REGMAP_ENTRY* pMapEntries)
     {
-        // -2147467259 is E_FAIL; this overload always reports failure.
-        return -2147467259;
+        // This overload always reports failure.
+        return HResultFail;
     }
     internal unsafe static int UpdateRegistryFromResourceDefault(ATL.CComModule* d, uint nResID, int bRegister, ATL._ATL_REGMAP_ENTRY* pMapEntries)
     {
-        return -2147467259;
+        return HResultFail;
     }
     internal unsafe static int UpdateRegistryFromResource(ATL.CComModule* d, char* lpszRes, int bRegister, ATL._ATL_REGMAP_ENTRY* pMapEntries)
     {
