@@ -900,7 +900,7 @@ internal partial class Module1
     return result;
   }
 
-  unsafe internal static void AdvanceIterator(std.tm* d)
+  unsafe internal static void DequePopFront(std.tm* d)
   {
     *(int*)((IntPtr)d + 16) = *(int*)((IntPtr)d + 16) + -1;
     if (*(int*)((IntPtr)d + 16) == 0)

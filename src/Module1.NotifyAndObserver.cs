@@ -770,18 +770,18 @@ internal partial class Module1
         return target;
     }
 
-    internal static unsafe void AdvanceIterator(std.qi* iterator)
+    internal static unsafe void DequePopFront(std.qi* deque)
     {
-        int* remaining = (int*)((byte*)iterator + 16);
-        int* position = (int*)((byte*)iterator + 12);
-        *remaining = *remaining - 1;
-        if (*remaining == 0)
+        int* size = (int*)((byte*)deque + 16);
+        int* offset = (int*)((byte*)deque + 12);
+        *size = *size - 1;
+        if (*size == 0)
         {
-            *position = 0;
+            *offset = 0;
         }
         else
         {
-            *position = *position + 1;
+            *offset = *offset + 1;
         }
     }
 
@@ -917,15 +917,15 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Like AdvanceIterator, but the position is only cleared, never advanced.
+    /// Like DequePopFront, but the start offset is only reset when the deque empties, never advanced.
     /// </summary>
-    internal static unsafe void ConsumeIteratorCount(std.qi* iterator)
+    internal static unsafe void DequePopBack(std.qi* deque)
     {
-        int* remaining = (int*)((byte*)iterator + 16);
-        *remaining = *remaining - 1;
-        if (*remaining == 0)
+        int* size = (int*)((byte*)deque + 16);
+        *size = *size - 1;
+        if (*size == 0)
         {
-            *(int*)((byte*)iterator + 12) = 0;
+            *(int*)((byte*)deque + 12) = 0;
         }
     }
 

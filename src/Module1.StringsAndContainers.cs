@@ -193,7 +193,7 @@ internal partial class Module1
         *(int*)((long)d + 8) = (int)buffer + (int)(newCapacity * 76U);
     }
 
-    // App and COM bits.
+    // Deleters, reference-counted releases, the registry script and the DC destructors.
     internal unsafe static void DeleteBlock(void* p)
     {
         delete(p);

@@ -131,11 +131,11 @@ public unsafe class ContainerTests
         Module1.DequePopBack((std.ku*)deque);
         Assert.Equal(new[] { 0, 0 }, new[] { deque[3], deque[4] });
         deque[3] = 4; deque[4] = 2;
-        Module1.AdvanceIterator((std.qi*)deque);
-        Module1.AdvanceIterator((std.tm*)deque);
+        Module1.DequePopFront((std.qi*)deque);
+        Module1.DequePopFront((std.tm*)deque);
         Assert.Equal(new[] { 0, 0 }, new[] { deque[3], deque[4] });
         deque[3] = 4; deque[4] = 2;
-        Module1.ConsumeIteratorCount((std.qi*)deque);
+        Module1.DequePopBack((std.qi*)deque);
         Assert.Equal(new[] { 4, 1 }, new[] { deque[3], deque[4] });
     }
 
