@@ -123,7 +123,7 @@ public unsafe class ContainerTests
     }
 
     [Fact]
-    public void DequesAndIteratorsStep()
+    public void DequesPopFromEitherEnd()
     {
         int* deque = stackalloc int[] { 0, 0, 0, 4, 2 };
         Module1.DequePopFront((std.ku*)deque);
