@@ -6,9 +6,9 @@ internal partial class Module1
   unsafe internal static CmxuHelpInfo* AssignHelpInfo(CmxuHelpInfo* d, CmxuHelpInfo* source)
   {
     // The help info holds six text slots, each followed by an int context ID, and some followed by
-    // flag bytes. Each slot goes through StringCopyAssign, while the plain fields are copied directly. Offsets
-    // 24/28 go with slot 0, 56/60/61 with slot 32, 88/92 with slot 64, 120 with slot 96, 148 with
-    // slot 124, and 176 with slot 152.
+    // flag bytes. Each slot goes through StringCopyAssign, while the plain fields are copied
+    // directly. Offsets 24/28 go with slot 0, 56/60/61 with slot 32, 88/92 with slot 64, 120 with
+    // slot 96, 148 with slot 124, and 176 with slot 152.
     StringCopyAssign((std.wstring*)d, (std.wstring*)source);
     *(int*)((IntPtr)d + 24) = *(int*)((IntPtr)source + 24);
     *(byte*)((IntPtr)d + 28) = *(byte*)((IntPtr)source + 28);
@@ -45,7 +45,8 @@ internal partial class Module1
     // true calls, the count goes negative and later refreshes are skipped.
     if (*(int*)((IntPtr)d + 360) != 0)
       return;
-    // The refresh runs in the same order as in FrameOnHelpDisplayChanged (UpdateFirstHelpPane, then UpdateSecondHelpPane), and HelpWndRecalcLayout follows.
+    // The refresh runs in the same order as in FrameOnHelpDisplayChanged (UpdateFirstHelpPane, then
+    // UpdateSecondHelpPane), and HelpWndRecalcLayout follows.
     UpdateFirstHelpPane(d);
     UpdateSecondHelpPane(d);
     HelpWndRecalcLayout(d);
@@ -53,8 +54,8 @@ internal partial class Module1
 
   unsafe internal static void HelpWndSetItem(CmxuItemHelpWnd* d, gz* item)
   {
-    // If IsSameItem matches the item's first int against the field at offset 164, the help info is left
-    // as it is.
+    // If IsSameItem matches the item's first int against the field at offset 164, the help info is
+    // left as it is.
     if (IsSameItem((gz*)((nint)d + 164), *(int*)item))
       return;
     ClearHelpInfo((CmxuHelpInfo*)((nint)d + 180));
@@ -64,16 +65,16 @@ internal partial class Module1
   unsafe internal static bool HasBothHelpTexts(CmxuItemHelpWnd* d)
   {
     CmxuHelpInfo* helpInfo = (CmxuHelpInfo*)((IntPtr)d + 180);
-    // The result is true only when both the current FirstHelpText slot and the current SecondHelpText slot have a
-    // nonzero int at offset 16.
+    // The result is true only when both the current FirstHelpText slot and the current
+    // SecondHelpText slot have a nonzero int at offset 16.
     return *(int*)((IntPtr)FirstHelpText(helpInfo) + 16) != 0 && *(int*)((IntPtr)SecondHelpText(helpInfo) + 16) != 0;
   }
 
   [return: MarshalAs(UnmanagedType.U1)]
   unsafe internal static bool IsAnyPaneTabbed(CmxuItemHelpWnd* d)
   {
-    // When TabsAllowed() reports false, the method returns false whatever the tab flags at offsets 141 and
-    // 157 hold.
+    // When TabsAllowed() reports false, the method returns false whatever the tab flags at offsets
+    // 141 and 157 hold.
     if (!TabsAllowed())
     {
       return false;
@@ -98,8 +99,8 @@ internal partial class Module1
   }
 
   /// <summary>
-  /// This method acts only when neither pane is tabbed (bytes 141 and 157 are zero) and HasBothHelpTexts reports
-  /// both help texts present.
+  /// This method acts only when neither pane is tabbed (bytes 141 and 157 are zero) and
+  /// HasBothHelpTexts reports both help texts present.
   /// </summary>
   unsafe internal static void TogglePane(CmxuItemHelpWnd* d, CmxuItemHelpPane* pane)
   {
@@ -181,9 +182,9 @@ internal partial class Module1
   unsafe internal static void CreateViewHelpWnd(CmxuViewWithHelp* d, CWnd* wnd)
   {
     CmxuItemHelpWnd* helpWnd;
-    // 368 bytes are allocated for the help window. If ConstructHelpWnd throws, the finally block frees that
-    // memory through DeleteBlock, so a half-built window never leaks. If the allocation fails, CreateHelpWnd
-    // receives null.
+    // 368 bytes are allocated for the help window. If ConstructHelpWnd throws, the finally block
+    // frees that memory through DeleteBlock, so a half-built window never leaks. If the allocation
+    // fails, CreateHelpWnd receives null.
     CmxuItemHelpWnd* memory = (CmxuItemHelpWnd*)@new(368u);
     bool constructed = false;
     try
@@ -278,8 +279,8 @@ internal partial class Module1
   }
 
   /// <summary>
-  /// This has the same comparison as SetBaseHelp, but it writes slots 152/176 or 64/88/92. An empty text
-  /// string does not skip the comparison here.
+  /// This has the same comparison as SetBaseHelp, but it writes slots 152/176 or 64/88/92. An empty
+  /// text string does not skip the comparison here.
   /// </summary>
   [return: MarshalAs(UnmanagedType.U1)]
   unsafe internal static bool SetViewHelp(CmxuHelpInfo* d, __MIDL___MIDL_itf_MxProviderInterface_0000_0000_0016 helpType, std.wstring* help, UInt32 helpContextID)
@@ -562,8 +563,8 @@ internal partial class Module1
 
   unsafe internal static int FrameOnMouseActivate(CmxuExplorerFrame* d, CWnd* pDesktopWnd, UInt32 nHitTest, UInt32 message)
   {
-    // The window handle is recorded in MouseActivatedWindow before default handling, and open menus are closed
-    // afterward.
+    // The window handle is recorded in MouseActivatedWindow before default handling, and open menus
+    // are closed afterward.
     MouseActivatedWindow = *(int*)((IntPtr)d + 32);
     int result = Default((CWnd*)d);
     GetManagedFrame(d).CloseMenus();
@@ -636,8 +637,8 @@ internal partial class Module1
 
   unsafe internal static int FrameOnSetCursor(CmxuExplorerFrame* d, CWnd* pWnd, UInt32 nHitTest, UInt32 message)
   {
-    // The busy cursor is kept while BusyCount is positive. It is also kept while OtherBusyCount is positive, unless
-    // this window's handle equals BusyExemptWindow.
+    // The busy cursor is kept while BusyCount is positive. It is also kept while OtherBusyCount is
+    // positive, unless this window's handle equals BusyExemptWindow.
     if (BusyCount <= 0)
     {
       if (OtherBusyCount <= 0 || new IntPtr((int)(*(int*)((IntPtr)d + 32))) == BusyExemptWindow)
@@ -953,8 +954,8 @@ internal partial class Module1
   [System.Security.SecuritySafeCritical]
   unsafe internal static BytesGcRoot* ConstructGcRoot(BytesGcRoot* d)
   {
-    // The handle is allocated with no target, which SetGcRoot sets later. It is stored as a 32-bit int,
-    // so it assumes a 32-bit process.
+    // The handle is allocated with no target, which SetGcRoot sets later. It is stored as a 32-bit
+    // int, so it assumes a 32-bit process.
     IntPtr handle = GCHandle.ToIntPtr(GCHandle.Alloc(null));
     *(int*)d = handle.ToInt32();
     return d;

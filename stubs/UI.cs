@@ -1,5 +1,6 @@
 // Stands in for the managed UI library that the explorer frame is built on (the namespace that
-// Module1.NotifyAndObserver.cs imports): the frame with its views, menus, tooltip, image list and events.
+// Module1.NotifyAndObserver.cs imports): the frame with its views, menus, tooltip, image list and
+// events.
 using System;
 using System.Collections.Generic;
 
